@@ -303,7 +303,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
       if (string.Compare(twoLetterISOLanguageNameFinal, "en", true) == 0) { twoLetterISOLanguageNameFinal = string.Empty; }//HACK: "en" will never be eliminated below!!!
       // The match is done in lower case against the list, so only codes in that list keep their
       // dictionaries. Anything else falls back to the same path as English.
-      if (!string.IsNullOrEmpty(twoLetterISOLanguageNameFinal) && !LIST_OF_VALID_TWO_LETTER_ISO_LANGUAGE.Contains(twoLetterISOLanguageNameFinal.ToLower())) { twoLetterISOLanguageNameFinal = string.Empty; }//HACK: invalid languages will never be eliminated below!!!
+      if (!string.IsNullOrEmpty(twoLetterISOLanguageNameFinal) && !LIST_OF_VALID_TWO_LETTER_ISO_LANGUAGE.Contains(twoLetterISOLanguageNameFinal.Split('-')[0].ToLower())) { twoLetterISOLanguageNameFinal = string.Empty; }//HACK: invalid languages will never be eliminated below!!!
       if (string.IsNullOrEmpty(twoLetterISOLanguageNameFinal) || string.Compare(twoLetterISOLanguageNameFinal, "auto", true) == 0)
       {
         // The merged dictionaries are copied first, because removing from the live collection

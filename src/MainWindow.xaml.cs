@@ -152,7 +152,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                                 {
                                     if (pair.Value.DictOfVariableContent.ContainsKey("___CLIENT_ADDRESS_OF_SENDER___"))
                                     {
-                                        if (pair.Value.DictOfVariableContent["___CLIENT_ADDRESS_OF_SENDER___"] != null || String.IsNullOrEmpty(Convert.ToString(pair.Value.DictOfVariableContent["___CLIENT_ADDRESS_OF_SENDER___"])))
+                                        if (pair.Value.DictOfVariableContent["___CLIENT_ADDRESS_OF_SENDER___"] == null || String.IsNullOrEmpty(Convert.ToString(pair.Value.DictOfVariableContent["___CLIENT_ADDRESS_OF_SENDER___"])))
                                         {
                                             pair.Value.DictOfVariableContent["___CLIENT_ADDRESS_OF_SENDER___"] = dlg.AddressOfSender;
                                         }
@@ -364,7 +364,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                             // Without a reset, only the selected entry changes. Its placeholders,
                             // its common row and its device placeholder rows are all written, so
                             // screen and database stay in sync.
-                            if (_Last_UC_FileWavEntry != null)
+                            if (_Last_UC_FileWavEntry != null && _DictOfWavFileContent.ContainsKey(_Last_UC_FileWavEntry.FileOfWav_FileName))
                             {
                                 if (_DictOfWavFileContent.ContainsKey(_Last_UC_FileWavEntry.FileOfWav_FileName))
                                 {

@@ -599,7 +599,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                                     doPdf = false;
                                     if (MessageBox.Show(this, (string)Application.Current.FindResource("MessageBox_Text_AskOpenAlreadyExistingPdf"), this.Title, MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
                                     {
-                                        System.Diagnostics.Process.Start(pathToStorePdf);
+                                        System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(pathToStorePdf) { UseShellExecute = true });
                                     }
                                 }
                             }

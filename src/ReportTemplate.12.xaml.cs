@@ -619,7 +619,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                     {
                         // Only the selected report is changed, both in memory and in its common
                         // data row looked up by PdfId.
-                        this._DictOfWavFileContent[this._Last_UC_FileWavEntry.FileOfWav_FileName].DictOfVariableContent["___REPORT_RECT_LOGO___"] = fileName;
+                        this._DictOfWavFileContent[this._Last_UC_FileWavEntry.FileOfWav_FileName].DictOfVariableContent["___REPORT_RECT_LOGO___"] = fileName_logo_dest;
 
                         using (Library.Database.Tables.PdfDataCommon pdfDataCommon = new Library.Database.Tables.PdfDataCommon())
                         {
@@ -638,7 +638,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
             }
 
             // With an open file, the logo on the page canvas is updated. Without one, the empty
-            // template's logo is used, and it is created when it is still null.
+            // template keeps the logo path.
             if (this._Last_UC_FileWavEntry != null && this._DictOfWavFileContent != null && this._DictOfWavFileContent.ContainsKey(this._Last_UC_FileWavEntry.FileOfWav_FileName))
             {
                 ((System.Windows.Controls.Image)(this._DictOfCanvasPageObject["___REPORT_RECT_LOGO___"])).Source = logoBitmapImage;
@@ -647,11 +647,11 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
             {
                 if (this._WavFileContentEmpty.DictOfVariableContent["___REPORT_RECT_LOGO___"] == null)
                 {
-                    this._WavFileContentEmpty.DictOfVariableContent["___REPORT_RECT_LOGO___"] = logoBitmapImage;
+                    this._WavFileContentEmpty.DictOfVariableContent["___REPORT_RECT_LOGO___"] = fileName_logo_dest;
                 }
                 else
                 {
-                    ((System.Windows.Controls.Image)(this._WavFileContentEmpty.DictOfVariableContent["___REPORT_RECT_LOGO___"])).Source = logoBitmapImage;
+                    this._WavFileContentEmpty.DictOfVariableContent["___REPORT_RECT_LOGO___"] = fileName_logo_dest;
                 }
             }
         }

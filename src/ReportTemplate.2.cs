@@ -641,7 +641,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
         // Without the built-in player, the file opens in the program the shell links to it; a
         // missing program or file shows a warning instead of an exception.
         try {
-          Process.Start(ucFileWavEnry.FileOfWav);
+          Process.Start(new ProcessStartInfo(ucFileWavEnry.FileOfWav) { UseShellExecute = true });
         } catch (Exception ex) {
           MessageBox.Show
           (

@@ -210,7 +210,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
             // INI or taken from the default location is replaced.
             string tmpCurLatitude = IniFile.ReadFromIni(App.IniFileValues.IniFile_User, IniFile.INI_SECTION.GEO, "CurLatitude", LOCATION_JALNOLIN_GMBH.LatLon.LatitudeAsStringWithComma).Replace(".", ",");
             string tmpCurLongitude = IniFile.ReadFromIni(App.IniFileValues.IniFile_User, IniFile.INI_SECTION.GEO, "CurLongitude", LOCATION_JALNOLIN_GMBH.LatLon.LongitudeAsStringWithComma).Replace(".", ",");
-            if (string.IsNullOrEmpty(iniLanguage) && 0 == string.Compare(iniLanguage, "fr", true))
+            if (string.IsNullOrEmpty(IniFile.ReadFromIni(App.IniFileValues.IniFile_User, IniFile.INI_SECTION.GEO, "CurLatitude", string.Empty)) && 0 == string.Compare(iniLanguage, "fr", true))
             {
                 tmpCurLatitude = LOCATION_JALNOLIN_SARL.LatLon.LatitudeAsStringWithComma.Replace(".", ",");
                 tmpCurLongitude = LOCATION_JALNOLIN_SARL.LatLon.LongitudeAsStringWithComma.Replace(".", ",");
@@ -308,11 +308,11 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                 }
                 else if (0 == string.Compare(Thread.CurrentThread.CurrentUICulture.TwoLetterISOLanguageName, "hr"))
                 {
-                    this._TemplatePrintingSeCorrA200Xml = Properties.Resources.template_printing_a200_a200_hu_xml;
+                    this._TemplatePrintingSeCorrA200Xml = Properties.Resources.template_printing_a200_a200_hr_xml;
                 }
                 else if (0 == string.Compare(Thread.CurrentThread.CurrentUICulture.TwoLetterISOLanguageName, "hu"))
                 {
-                    this._TemplatePrintingSeCorrA200Xml = Properties.Resources.template_printing_a200_a200_hr_xml;
+                    this._TemplatePrintingSeCorrA200Xml = Properties.Resources.template_printing_a200_a200_hu_xml;
                 }
                 else if (0 == string.Compare(Thread.CurrentThread.CurrentUICulture.TwoLetterISOLanguageName, "it"))
                 {
@@ -389,11 +389,11 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                 }
                 else if (0 == string.Compare(Thread.CurrentThread.CurrentUICulture.TwoLetterISOLanguageName, "hr"))
                 {
-                    this._TemplatePrintingSeCorrC200MetricXml = Properties.Resources.template_printing_c200_metric_c200_hu_xml;
+                    this._TemplatePrintingSeCorrC200MetricXml = Properties.Resources.template_printing_c200_metric_c200_hr_xml;
                 }
                 else if (0 == string.Compare(Thread.CurrentThread.CurrentUICulture.TwoLetterISOLanguageName, "hu"))
                 {
-                    this._TemplatePrintingSeCorrC200MetricXml = Properties.Resources.template_printing_c200_metric_c200_hr_xml;
+                    this._TemplatePrintingSeCorrC200MetricXml = Properties.Resources.template_printing_c200_metric_c200_hu_xml;
                 }
                 else if (0 == string.Compare(Thread.CurrentThread.CurrentUICulture.TwoLetterISOLanguageName, "it"))
                 {
@@ -470,11 +470,11 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                 }
                 else if (0 == string.Compare(Thread.CurrentThread.CurrentUICulture.TwoLetterISOLanguageName, "hr"))
                 {
-                    this._TemplatePrintingSeCorrC200InchXml = Properties.Resources.template_printing_c200_inch_c200_hu_xml;
+                    this._TemplatePrintingSeCorrC200InchXml = Properties.Resources.template_printing_c200_inch_c200_hr_xml;
                 }
                 else if (0 == string.Compare(Thread.CurrentThread.CurrentUICulture.TwoLetterISOLanguageName, "hu"))
                 {
-                    this._TemplatePrintingSeCorrC200InchXml = Properties.Resources.template_printing_c200_inch_c200_hr_xml;
+                    this._TemplatePrintingSeCorrC200InchXml = Properties.Resources.template_printing_c200_inch_c200_hu_xml;
                 }
                 else if (0 == string.Compare(Thread.CurrentThread.CurrentUICulture.TwoLetterISOLanguageName, "it"))
                 {

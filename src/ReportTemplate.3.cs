@@ -527,7 +527,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                                     // that file still exists.
                                     if (s_Map.StartsWith(Path.GetTempPath()))       // Image aus DB holen, ansonsten ist eine Map ausgewählt worden, die zwar grau dargestellt worden ist, aber abgebrochen wurde
                                     {
-                                        if (imageMapCanvasPageHidden.Tag.ToString().Equals(s_Map))
+                                        if (s_Map.Equals(imageMapCanvasPageHidden.Tag))
                                         {
                                             using (C.PdfDataDevice pdd = new C.PdfDataDevice())
                                             {

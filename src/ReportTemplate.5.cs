@@ -28,19 +28,6 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
         {
             using (OptionsDlg dlg = new OptionsDlg(App.IniFileValues.IniFile_Common, this.Title, App.PathToStorePdf))
             {
-                // The PDF path is checked before the dialog is shown, so this is the path the
-                // dialog was built with, not one the user edits here. It is stored only if it
-                // names an existing directory; an empty or missing path leaves the stored value
-                // unchanged.
-                if (!string.IsNullOrEmpty(dlg.txtPdf.Text))
-                {
-                    if (Directory.Exists(dlg.txtPdf.Text))
-                    {
-                        IniFile.WriteToIni(App.IniFileValues.IniFile_Common, IniFile.INI_SECTION.PDF, "Path", dlg.txtPdf.Text);
-                        App.PathToStorePdf = dlg.txtPdf.Text;
-                    }
-                }
-
                 // "metrisch" and "metric" both select metric, compared case-insensitively. Any
                 // other value, including an empty one, falls through to automatic.
                 string uiSystem = IniFile.ReadFromIni(App.IniFileValues.IniFile_User, IniFile.INI_SECTION.GUI, "UnitSystem", "auto");
@@ -82,6 +69,17 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                 // runs when the dialog is cancelled.
                 if (dlg.ShowDialog().Value)
                 {
+                    // The PDF path is stored only if it names an existing directory; an empty or
+                    // missing path leaves the stored value unchanged.
+                    if (!string.IsNullOrEmpty(dlg.txtPdf.Text))
+                    {
+                        if (Directory.Exists(dlg.txtPdf.Text))
+                        {
+                            IniFile.WriteToIni(App.IniFileValues.IniFile_Common, IniFile.INI_SECTION.PDF, "Path", dlg.txtPdf.Text);
+                            App.PathToStorePdf = dlg.txtPdf.Text;
+                        }
+                    }
+
                     // Each branch keeps three things in step: the in-memory unit system, the
                     // stored ini value, and the status bar text. If no radio button is checked,
                     // all three stay as they were.
@@ -481,7 +479,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                         // Bit 0 of the chunk's Properties field selects black-or-white graphics.
                         // Any failure while reading the ini or the structure leaves both flags
                         // false.
-                        if (_DictOfWavFileContent.ContainsKey(fileName) && ((_DictOfWavFileContent[fileName].WavAnalyzer.Structure.WavStructure_C200_PCI0_Chunk.Properties & 1) == 1))
+                        if (_DictOfWavFileContent.ContainsKey(Path.GetFileName(fileName)) && ((_DictOfWavFileContent[Path.GetFileName(fileName)].WavAnalyzer.Structure.WavStructure_C200_PCI0_Chunk.Properties & 1) == 1))
                         {
                             useBlackOrWhiteGraphics = true;
                         }
@@ -537,9 +535,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                 using (MediaPlayerDlg dlg = new MediaPlayerDlg(_Last_UC_FileWavEntry.FileOfWav))
                 {
                     dlg.Owner = this;
-                    // Show is modeless and does not block, so the using block disposes the dialog
-                    // as soon as it opens.
-                    dlg.Show();
+                    dlg.ShowDialog();
                 }
             }
         }

@@ -165,7 +165,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                                 { 4  , sIssueDate },
                                 { 2  , sSender },
                                 { 3  , sPlaceOfIssue },
-                                { 6  , sComment },
+                                { 18 , sComment },
                                 { 7  , sCusto },
                                 { 8  , sCustomer_1 },
                                 { 9  , sCustomer_2 },
@@ -304,8 +304,6 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                     }
                     if (wfc.DictOfVariableContent["___REPORT_NOTICE___"] != null)
                     {
-                        // Here the report notice goes to column 18 and the device comment to
-                        // column 6. CreatePdf stored the notice in column 6.
                         values.Add(18, wfc.DictOfVariableContent["___REPORT_NOTICE___"]);
                     }
                     if (wfc.DictOfVariableContent["___DEVICE_COMMENT___"] != null)
@@ -332,10 +330,8 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                         values.Add(21, latlon.LatitudeAsStringWithComma);
                         values.Add(22, latlon.LongitudeAsStringWithComma);
                     }
-                    // The filter key here is index 0, while SavePdfDataDevice filters
-                    // PdfDataCommon on index 1 with the same PdfId. Success means at least one row
-                    // changed.
-                    ok = t.Update(values, new Dictionary<int, string> { { 0, wfc.PdfId.ToString() } }) > 0;
+                    // Success means at least one row changed.
+                    ok = t.Update(values, new Dictionary<int, string> { { 1, wfc.PdfId.ToString() } }) > 0;
                 }
             }
             catch (Exception ex)

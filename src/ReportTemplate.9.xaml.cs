@@ -122,7 +122,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
 			// a dot in the INI file; each read or write converts between the two.
 			string latitude=Library.Tools.IniFile.ReadFromIni(App.IniFileValues.IniFile_User, Library.Tools.IniFile.INI_SECTION.GEO, "CurLatitude", Library.Maps.Location.LOCATION_JALNOLIN_GMBH.LatLon.LatitudeAsStringWithComma).Replace(".", ",");
 			string longitude=Library.Tools.IniFile.ReadFromIni(App.IniFileValues.IniFile_User, Library.Tools.IniFile.INI_SECTION.GEO, "CurLongitude", Library.Maps.Location.LOCATION_JALNOLIN_GMBH.LatLon.LongitudeAsStringWithComma).Replace(".", ",");
-			if (string.IsNullOrEmpty(language) && string.Compare(language, "fr", true)==0)
+			if (string.IsNullOrEmpty(Library.Tools.IniFile.ReadFromIni(App.IniFileValues.IniFile_User, Library.Tools.IniFile.INI_SECTION.GEO, "CurLatitude", string.Empty)) && string.Compare(language, "fr", true)==0)
 			{
 				latitude=Library.Maps.Location.LOCATION_JALNOLIN_SARL.LatLon.LatitudeAsStringWithComma.Replace(".", ",");
 				longitude=Library.Maps.Location.LOCATION_JALNOLIN_SARL.LatLon.LongitudeAsStringWithComma.Replace(".", ",");
@@ -194,7 +194,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
 			// The defaults here are the same as in menuDataGeoLocation_Click; keep both in step.
 			string latitude=Library.Tools.IniFile.ReadFromIni(App.IniFileValues.IniFile_User, Library.Tools.IniFile.INI_SECTION.GEO, "CurLatitude", Library.Maps.Location.LOCATION_JALNOLIN_GMBH.LatLon.LatitudeAsStringWithComma).Replace(".", ",");
 			string longitude=Library.Tools.IniFile.ReadFromIni(App.IniFileValues.IniFile_User, Library.Tools.IniFile.INI_SECTION.GEO, "CurLongitude", Library.Maps.Location.LOCATION_JALNOLIN_GMBH.LatLon.LongitudeAsStringWithComma).Replace(".", ",");
-			if (string.IsNullOrEmpty(language) && string.Compare(language, "fr", true)==0)
+			if (string.IsNullOrEmpty(Library.Tools.IniFile.ReadFromIni(App.IniFileValues.IniFile_User, Library.Tools.IniFile.INI_SECTION.GEO, "CurLatitude", string.Empty)) && string.Compare(language, "fr", true)==0)
 			{
 				latitude=Library.Maps.Location.LOCATION_JALNOLIN_SARL.LatLon.LatitudeAsStringWithComma.Replace(".", ",");
 				longitude=Library.Maps.Location.LOCATION_JALNOLIN_SARL.LatLon.LongitudeAsStringWithComma.Replace(".", ",");
@@ -295,7 +295,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
 							var vDictOfWavFileContent=_DictOfWavFileContent;
 							foreach (var entry in vDictOfWavFileContent)
 							{
-								entry.Value.DictOfVariableContent["___REPORT_SIGNATURE_DATE___"]=_SignatureDate;
+								entry.Value.DictOfVariableContent["___REPORT_SIGNATURE_DATE___"]=_SignatureDate.ToShortDateString();
 								entry.Value.DictOfVariableContent["___CLIENT_CUSTOMER_1___"]=_DefaultCustomer.Value0;
 								entry.Value.DictOfVariableContent["___CLIENT_CUSTOMER_2___"]=_DefaultCustomer.Value1;
 								entry.Value.DictOfVariableContent["___CLIENT_CUSTOMER_3___"]=_DefaultCustomer.Value2;
@@ -345,14 +345,14 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
 					// The visible text joins place and short date with ", ", for example "Berlin,
 					// 01.02.2024".
 					txtClientSignatureLocationDate.Text=string.Format("{0}, {1}", _SignaturePlace, _SignatureDate.ToShortDateString());
-					_WavFileContentEmpty.DictOfVariableContent["___REPORT_SIGNATURE_DATE___"]=_SignatureDate;
+					_WavFileContentEmpty.DictOfVariableContent["___REPORT_SIGNATURE_DATE___"]=_SignatureDate.ToShortDateString();
 					_WavFileContentEmpty.DictOfVariableContent["___REPORT_SIGNATURE_PLACE___"]=_SignaturePlace;
 					if (_DictOfWavFileContent!=null)
 					{
 						var vDictOfWavFileContent=_DictOfWavFileContent;
 						foreach (var entry in vDictOfWavFileContent)
 						{
-							entry.Value.DictOfVariableContent["___REPORT_SIGNATURE_DATE___"]=_SignatureDate;
+							entry.Value.DictOfVariableContent["___REPORT_SIGNATURE_DATE___"]=_SignatureDate.ToShortDateString();
 							entry.Value.DictOfVariableContent["___REPORT_SIGNATURE_PLACE___"]=_SignaturePlace;
 						}
 					}

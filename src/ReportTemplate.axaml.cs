@@ -79,7 +79,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
 					{
 						StartInfo = new ProcessStartInfo()
 						{
-							FileName = filePdf,
+							FileName = filePdf, UseShellExecute = true,
 							WindowStyle = ProcessWindowStyle.Maximized
 						}
 					}.Start();
@@ -104,7 +104,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
 		{
 			// Underscores are doubled because a WPF label treats a single underscore as an
 			// access-key marker.
-			labelPreviewMaps.Content = $"{labelPreviewMaps.Tag.ToString()}{string.Format(": {0}", uc_FileWavEntry.FileOfWav_FileName.Replace("_", "__"))}";
+			labelPreviewMaps.Content = $"{labelPreviewMaps.Tag.ToString()}{string.Format(": {0}", uc_FileWavEntry?.FileOfWav_FileName.Replace("_", "__"))}";
 			SetCustomerValues(_DefaultCustomer);
 
 			if (_Last_UC_FileWavEntry != null)
