@@ -752,7 +752,9 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
 
         if (startAgain)
         {
-          Process.Start(Assembly.GetExecutingAssembly().Location, args);
+          // The mutex is given up first, so that the new process is not refused as a second instance.
+          Mutex.ReleaseMutex(); Mutex = null;
+          Process.Start(Environment.ProcessPath, args);
           Current.Shutdown();
           return true;
         }

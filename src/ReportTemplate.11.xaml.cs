@@ -486,6 +486,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                     {
                         encoder.Frames.Add(BitmapFrame.Create(BitmapSource));
                         encoder.Save(filePng);
+                        filePng.Close();
 
                         wavFileContent.DictOfVariableContent["___DEVICE_RECT_MAP___"] = filePng.Name;
                     }
@@ -572,9 +573,9 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
 
                 string pathToStorePdf = string.Empty;
                 // doPdf is reused from here on. The database update, the generation and the copy
-                // below run only when the template returned a path and App.PathToStorePdf names an
-                // existing folder.
-                doPdf = false;
+                // below run only when the template returned a path; the copy also needs
+                // App.PathToStorePdf to name an existing folder.
+                doPdf = !string.IsNullOrEmpty(pdfFilePath);
                 if (!string.IsNullOrEmpty(pdfFilePath) && !string.IsNullOrEmpty(App.PathToStorePdf))
                 {
                     if (Directory.Exists(App.PathToStorePdf))
