@@ -324,12 +324,10 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
 
                     if (!doItForAll)
                     {
-                        if (_Last_UC_FileWavEntry != null)
+                        // A closed selection was already dropped above, so null clears the page too.
+                        if (_Last_UC_FileWavEntry == null || _Last_UC_FileWavEntry.FileOfWav_FileName.Equals(Path.GetFileName(fileWav)))
                         {
-                            if (_Last_UC_FileWavEntry.FileOfWav_FileName.Equals(Path.GetFileName(fileWav)))
-                            {
-                                DisplayWavFileContent(_WavFileContentEmpty);
-                            }
+                            DisplayWavFileContent(_WavFileContentEmpty);
                         }
                     }
                 }

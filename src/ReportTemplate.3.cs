@@ -308,7 +308,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                                 if (wfc.TypeOfWav == D.WavStructure.TYPE_OF_WAV.A200)
                                 {
                                     wfc.WavAnalyzer.ChangeLocation1(dlgMapViewer.LatLon_Transmitter1);
-                                    ((TextBlock)_DictOfCanvasPageObject["___DEVICE_COORDINATE___"]).Text = string.Format("{0} / {1}", wfc.WavAnalyzer.Transmitter1_Latitude_AsString, wfc.WavAnalyzer.Transmitter1_Longitude_AsString);
+                                    wfc.DictOfVariableContent["___DEVICE_COORDINATE___"] = ((TextBlock)_DictOfCanvasPageObject["___DEVICE_COORDINATE___"]).Text = string.Format("{0} / {1}", wfc.WavAnalyzer.Transmitter1_Latitude_AsString, wfc.WavAnalyzer.Transmitter1_Longitude_AsString);
                                     wfc.WavAnalyzer.ChangeCommentInSnd(dlgMapViewer.Comment);
                                 }
                                 else if (dlgMapViewer != null)

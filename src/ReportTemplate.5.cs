@@ -578,7 +578,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                                 if (File.Exists(fileOfWav))
                                 {
                                     GenerateNewFileUI(fileOfWav, string.Empty, pdfId, false, true, 0);
-                                    ((IList)lvFiles.ItemsSource).Add(new LvFileItem(Path.GetDirectoryName(measurementFile.WavFile), Path.GetFileName(measurementFile.WavFile)));
+                                    ((IList)lvFiles.ItemsSource).Add(new LvFileItem(Path.GetDirectoryName(fileOfWav), Path.GetFileName(measurementFile.WavFile)));
                                     // re-order after adding
                                     SortFileEntries(ReadSortingOrderFromIni(), ReadSortingFieldFromIni(), false);
 
