@@ -787,8 +787,8 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
 			#region wfcSignature
 
 			// Values from this content are copied into the stored content of the last selected
-			// entry, but only for keys it already has and never from the empty content. The graphic
-			// entry is skipped so it keeps its own value.
+			// entry, but only for keys it already has; the empty content hands on only its client and
+			// report keys. The graphic entry is skipped so it keeps its own value.
 			if (_Last_UC_FileWavEntry != null &&
 				_DictOfWavFileContent != null &&
 				_DictOfWavFileContent.ContainsKey(_Last_UC_FileWavEntry.FileOfWav_FileName))
@@ -801,7 +801,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
 				// does not break it, even when both refer to the same dictionary.
 				foreach (KeyValuePair<string, object> kvp in new Dictionary<string, object>(wfc.DictOfVariableContent))
 				{
-					if (wfc != _WavFileContentEmpty && _DictOfWavFileContent[_Last_UC_FileWavEntry.FileOfWav_FileName].DictOfVariableContent.ContainsKey(kvp.Key))
+					if ((wfc != _WavFileContentEmpty || kvp.Key.StartsWith("___CLIENT_") || kvp.Key.StartsWith("___REPORT_")) && _DictOfWavFileContent[_Last_UC_FileWavEntry.FileOfWav_FileName].DictOfVariableContent.ContainsKey(kvp.Key))
 					{
 						if( string.Compare(kvp.Key, "___DEVICE_RECT_GRAPHIC___", true ) == 0 )
 							continue;
