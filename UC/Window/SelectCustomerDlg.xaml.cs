@@ -88,12 +88,12 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.UC.Window
                 {
                     Dictionary<int, object> values = new Dictionary<int, object>()
                     {
-                        { (int)Customers.COLUMNS.NAME, c.Name ?? string.Empty },
-                        { (int)Customers.COLUMNS.VALUE1, c.Value0 ?? string.Empty },
-                        { (int)Customers.COLUMNS.VALUE2, c.Value1 ?? string.Empty },
-                        { (int)Customers.COLUMNS.VALUE3, c.Value2 ?? string.Empty },
-                        { (int)Customers.COLUMNS.VALUE4, c.Value3 ?? string.Empty },
-                        { (int)Customers.COLUMNS.VALUE5, c.Value4 ?? string.Empty },
+                        { (int)Customers.COLUMNS.NAME, c.Name },
+                        { (int)Customers.COLUMNS.VALUE1, c.Value0 },
+                        { (int)Customers.COLUMNS.VALUE2, c.Value1 },
+                        { (int)Customers.COLUMNS.VALUE3, c.Value2 },
+                        { (int)Customers.COLUMNS.VALUE4, c.Value3 },
+                        { (int)Customers.COLUMNS.VALUE5, c.Value4 },
                     };
                     if (c.Id == 0)
                     {
