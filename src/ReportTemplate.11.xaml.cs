@@ -324,12 +324,10 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
 
                     if (!doItForAll)
                     {
-                        if (_Last_UC_FileWavEntry != null)
+                        // A closed selection was already dropped above, so null clears the page too.
+                        if (_Last_UC_FileWavEntry == null || _Last_UC_FileWavEntry.FileOfWav_FileName.Equals(Path.GetFileName(fileWav)))
                         {
-                            if (_Last_UC_FileWavEntry.FileOfWav_FileName.Equals(Path.GetFileName(fileWav)))
-                            {
-                                DisplayWavFileContent(_WavFileContentEmpty);
-                            }
+                            DisplayWavFileContent(_WavFileContentEmpty);
                         }
                     }
                 }
@@ -486,6 +484,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                     {
                         encoder.Frames.Add(BitmapFrame.Create(BitmapSource));
                         encoder.Save(filePng);
+                        filePng.Close();
 
                         wavFileContent.DictOfVariableContent["___DEVICE_RECT_MAP___"] = filePng.Name;
                     }
@@ -572,9 +571,9 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
 
                 string pathToStorePdf = string.Empty;
                 // doPdf is reused from here on. The database update, the generation and the copy
-                // below run only when the template returned a path and App.PathToStorePdf names an
-                // existing folder.
-                doPdf = false;
+                // below run only when the template returned a path; the copy also needs
+                // App.PathToStorePdf to name an existing folder.
+                doPdf = !string.IsNullOrEmpty(pdfFilePath);
                 if (!string.IsNullOrEmpty(pdfFilePath) && !string.IsNullOrEmpty(App.PathToStorePdf))
                 {
                     if (Directory.Exists(App.PathToStorePdf))
@@ -599,7 +598,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                                     doPdf = false;
                                     if (MessageBox.Show(this, (string)Application.Current.FindResource("MessageBox_Text_AskOpenAlreadyExistingPdf"), this.Title, MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
                                     {
-                                        System.Diagnostics.Process.Start(pathToStorePdf);
+                                        System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(pathToStorePdf) { UseShellExecute = true });
                                     }
                                 }
                             }

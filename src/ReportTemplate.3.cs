@@ -308,7 +308,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                                 if (wfc.TypeOfWav == D.WavStructure.TYPE_OF_WAV.A200)
                                 {
                                     wfc.WavAnalyzer.ChangeLocation1(dlgMapViewer.LatLon_Transmitter1);
-                                    ((TextBlock)_DictOfCanvasPageObject["___DEVICE_COORDINATE___"]).Text = string.Format("{0} / {1}", wfc.WavAnalyzer.Transmitter1_Latitude_AsString, wfc.WavAnalyzer.Transmitter1_Longitude_AsString);
+                                    wfc.DictOfVariableContent["___DEVICE_COORDINATE___"] = ((TextBlock)_DictOfCanvasPageObject["___DEVICE_COORDINATE___"]).Text = string.Format("{0} / {1}", wfc.WavAnalyzer.Transmitter1_Latitude_AsString, wfc.WavAnalyzer.Transmitter1_Longitude_AsString);
                                     wfc.WavAnalyzer.ChangeCommentInSnd(dlgMapViewer.Comment);
                                 }
                                 else if (dlgMapViewer != null)
@@ -527,7 +527,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                                     // that file still exists.
                                     if (s_Map.StartsWith(Path.GetTempPath()))       // Image aus DB holen, ansonsten ist eine Map ausgewählt worden, die zwar grau dargestellt worden ist, aber abgebrochen wurde
                                     {
-                                        if (imageMapCanvasPageHidden.Tag.ToString().Equals(s_Map))
+                                        if (s_Map.Equals(imageMapCanvasPageHidden.Tag))
                                         {
                                             using (C.PdfDataDevice pdd = new C.PdfDataDevice())
                                             {
