@@ -115,7 +115,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Library.Tests
                 // SavePdfDataCommon, the comment of the map viewer, the customer of MainWindow
                 Assert.Equal(1, t.Update(new Dictionary<int, object> { { 2, "Client" }, { 16, 15 }, { 18, "notice" }, { 6, null }, { 14, "52,1" }, { 15, "13,4" } },
                                          new Dictionary<int, string> { { 1, pdfId.ToString() } }));
-                Assert.Equal(1, t.Update(new Dictionary<int, string> { { 6, Helper.GetStringValue("it's") } }, new Dictionary<int, string> { { 1, pdfId.ToString() } }));
+                Assert.Equal(1, t.Update(new Dictionary<int, string> { { 6, Database.Helper.GetStringValue("it's") } }, new Dictionary<int, string> { { 1, pdfId.ToString() } }));
                 t.Update(new Dictionary<int, object> { { (int)PdfDataCommon.COLUMNS.CLIENTDETAIL1, "Customer" } }, new Dictionary<int, string> { { 1, pdfId.ToString() } });
 
                 // ReadPdfDataCommon
@@ -148,7 +148,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Library.Tests
             using (PdfDataDevice t = new())
             {
                 Assert.Equal(1, t.Update(new Dictionary<int, object> { { (int)PdfDataDevice.COLUMNS.VALUE, "Customer" } },
-                                         new Dictionary<int, string> { { (int)PdfDataDevice.COLUMNS.PLACEHOLDER, Helper.GetStringValue("___CLIENT_CUSTOMER_1___") }, { (int)PdfDataDevice.COLUMNS.PDFID, pdfId.ToString() } }));
+                                         new Dictionary<int, string> { { (int)PdfDataDevice.COLUMNS.PLACEHOLDER, Database.Helper.GetStringValue("___CLIENT_CUSTOMER_1___") }, { (int)PdfDataDevice.COLUMNS.PDFID, pdfId.ToString() } }));
                 DataTable table = t.GetDataTable($"select fieldname, fieldtype, fieldvalue from pdfdatadevice where pdfid = {pdfId} order by id");
                 Assert.Equal("Customer", table.Rows[0]["fieldvalue"]);
                 Assert.Equal(3L, Count("pdfdatadevicevalues", $"where pdfdatadeviceid = {graphId}"));
