@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Media;
-using System.Windows.Media.Imaging;
 using Jalnolin.EA20.Storage.USB.Transfer.Library.Database.Tables;
 using Microsoft.Win32;
 
@@ -70,7 +69,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.UC.Window
                 dlg.Owner = this;
                 if (dlg.ShowDialog().Value && !string.IsNullOrEmpty(dlg.FileName))
                 {
-                    imageLogo.Source = new BitmapImage(new Uri(dlg.FileName));
+                    imageLogo.Source = dlg.imageLogo.Source;
                     imageLogo.Tag = dlg.FileName;
                     Changed_Logo = true;
                 }
