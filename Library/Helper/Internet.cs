@@ -83,7 +83,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Library.Helper
             return string.Empty;
         }
 
-        private static HttpClient CreateHttpClient(Proxy proxy)
+        public static HttpClient CreateHttpClient(Proxy proxy)
         {
             HttpClientHandler handler = new HttpClientHandler();
             switch (proxy?.KindOfProxy)

@@ -68,7 +68,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.UC.Window
             }
 
             Exception lastException = null;
-            using (HttpClient client = new HttpClient(CreateHandler(Proxy.Get(iniFileCommon))) { Timeout = TimeSpan.FromSeconds(10) })
+            using (HttpClient client = Internet.CreateHttpClient(Proxy.Get(iniFileCommon)))
             {
                 foreach (string url in urls.Split(';', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries))
                 {
@@ -89,26 +89,6 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.UC.Window
                 }
             }
             throw lastException;
-        }
-
-        // The same proxy kinds as the start-up version check (ReportTemplate _Bgw_NewVersion_DoWork).
-        private static HttpClientHandler CreateHandler(Proxy proxy)
-        {
-            HttpClientHandler handler = new HttpClientHandler();
-            if (proxy.KindOfProxy == Proxy.KIND_OF_PROXY.PROXY_DEFAULT)
-            {
-                handler.UseDefaultCredentials = true;
-            }
-            else if (proxy.KindOfProxy == Proxy.KIND_OF_PROXY.PROXY_SERVER)
-            {
-                handler.Proxy = new WebProxy(proxy.Host, string.IsNullOrEmpty(proxy.Port) ? 0 : Convert.ToInt32(proxy.Port));
-                handler.Proxy.Credentials = new NetworkCredential(proxy.User, proxy.Password);
-            }
-            else if (proxy.KindOfProxy == Proxy.KIND_OF_PROXY.NETWORK)
-            {
-                handler.Credentials = new NetworkCredential(proxy.User, proxy.Password);
-            }
-            return handler;
         }
 
         public void Dispose()
