@@ -110,7 +110,6 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.UC.Window
                         {
                             last = sections[i] ?? last;
                             var pipeData = new PipeData(true, i, last.fLaenge, last.iMaterial.ToString(), last.fDurchmesser, Convert.ToInt32(last.fSchallV));
-                            d[$"___DEVICE_PIPEDATA_R{i + 2}C1___"] = (i + 1).ToString();
                             d[$"___DEVICE_PIPEDATA_R{i + 2}C2___"] = pipeData.Length;
                             d[$"___DEVICE_PIPEDATA_R{i + 2}C3___"] = pipeData.Material;
                             d[$"___DEVICE_PIPEDATA_R{i + 2}C4___"] = pipeData.Diameter;
@@ -147,7 +146,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.UC.Window
                 {
                     for (int c = 1; c <= 5; c++)
                     {
-                        d[$"___DEVICE_PIPEDATA_R{r}C{c}___"] = string.Empty;
+                        d[$"___DEVICE_PIPEDATA_R{r}C{c}___"] = c == 1 ? (r - 1).ToString() : string.Empty;
                     }
                 }
                 string inch = kind == KIND_OF_MEAS_SYSTEM.INCH ? "_INCH" : string.Empty;
@@ -171,7 +170,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.UC.Window
 
             private static string A200Text(string field, int value)
             {
-                return FindResource?.Invoke($"PrintTemplate_A200_{field}_{value}") ?? value.ToString();
+                return FindResource?.Invoke($"A200_{field}_{value}") ?? value.ToString();
             }
 
             /// <summary>"mm:ss" (or "hh:mm:ss") as seconds, the form the report formats; 0 when unreadable.</summary>
