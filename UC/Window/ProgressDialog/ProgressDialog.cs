@@ -34,17 +34,10 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.UC.Window.ProgressDialog
         }
     }
 
-    public class ProgressDialogSettings
+    public class ProgressDialogSettings : ProgressDialogEx.ProgressDialogSettings
     {
-        public ProgressDialogSettings(bool showSubLabel, bool showCancelButton, bool indeterminate)
+        public ProgressDialogSettings(bool showSubLabel, bool showCancelButton, bool indeterminate) : base(showSubLabel, showCancelButton, indeterminate)
         {
-            ShowSubLabel = showSubLabel;
-            ShowCancelButton = showCancelButton;
-            Indeterminate = indeterminate;
         }
-
-        public bool ShowSubLabel { get; }
-        public bool ShowCancelButton { get; }
-        public bool Indeterminate { get; }
     }
 }
