@@ -6,6 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
 using Jalnolin.EA20.Storage.USB.Transfer.Library;
+using Database = Jalnolin.EA20.Storage.USB.Transfer.Library.Database;
 
 namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
 {

@@ -578,7 +578,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
             {
                 // JalnolinUpload.UploadFiles reports problems by returning an exception, and that
                 // value is kept for the check after the dialog closes.
-                errorOfUpload = JalnolinUpload.UploadFiles(dictOfUploadFiles);
+                UploadJob uploadJob = new UploadJob { dictOfUploadFiles = dictOfUploadFiles }; uploadJob.UploadFiles(); errorOfUpload = uploadJob.errorOfUpload;
 
             }, new ProgressDialogSettings(true, true, false));
 

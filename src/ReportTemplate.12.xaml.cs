@@ -166,7 +166,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
 
                                             Dispatcher.Invoke((System.Action)(delegate ()
                                             {
-                                                tbMeasurementOpenFile_Click_Generate(wavAnalyzer, null, "___TO_BE_DEFINED___", false);
+                                                tbMeasurementOpenFile_Click_Generate(wavAnalyzer, dlgConnectedDevicesDlg, "___TO_BE_DEFINED___", false);
                                             }));
                                         }
                                     }
@@ -181,7 +181,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
 
                                             if (dlg.ShowDialog().Value)
                                             {
-                                                FileMoveOk(true, dlg.comboBox_PathWhereToMoveFile);
+                                                FileMoveOk(true, dlg.comboBox_PathWhereToMoveFile, dlgConnectedDevicesDlg, keyValue.Key);
                                             }
                                         }
                                     }

@@ -7,7 +7,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Jalnolin.EA20.Storage.USB.Transfer.Library.Maps.Helper;
 using Jalnolin.EA20.Storage.USB.Transfer.Report.UC.Window;
-using Jalnolin.EA20.Storage.USB.Transfer.Report.UC.Window.ReportTemplate;
+using static Jalnolin.EA20.Storage.USB.Transfer.Report.UC.Window.ReportTemplate;
 
 namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
 {

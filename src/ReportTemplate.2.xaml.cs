@@ -1,7 +1,7 @@
 using Conversions;
-using Jalnolin.EA20.Storage.USB.Transfer.Library.Database.Tables.Clients;
-using Jalnolin.EA20.Storage.USB.Transfer.Library.Database.Tables.Customers;
-using Jalnolin.EA20.Storage.USB.Transfer.Library.Helper.JalnolinBus;
+using static Jalnolin.EA20.Storage.USB.Transfer.Library.Database.Tables.Clients;
+using static Jalnolin.EA20.Storage.USB.Transfer.Library.Database.Tables.Customers;
+using static Jalnolin.EA20.Storage.USB.Transfer.Library.Helper.JalnolinBus;
 using Jalnolin.EA20.Storage.USB.Transfer.Library.Maps.Location;
 using Jalnolin.EA20.Storage.USB.Transfer.Library.Tools;
 using Jalnolin.EA20.Storage.USB.Transfer.Report.UC;
@@ -37,6 +37,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
         public ReportTemplate()
         {
             InitializeComponent();
+            ConnectEventHandlers();
 
             // Any failure while reading the media player setting, including a FormatException from
             // Convert.ToBoolean on text that is not "True" or "False", falls back to using the

@@ -12,7 +12,7 @@ using System.Xml;
 using Jalnolin.EA20.Storage.USB.Transfer.Library;
 using Jalnolin.EA20.Storage.USB.Transfer.Library.Helper;
 using Jalnolin.EA20.Storage.USB.Transfer.Library.Tools;
-using Jalnolin.EA20.Storage.USB.Transfer.Library.Helper.WavAnalyzer;
+using static Jalnolin.EA20.Storage.USB.Transfer.Library.Helper.WavAnalyzer;
 using static Jalnolin.EA20.Storage.USB.Transfer.Library.Tools.IniFile;
 using static Jalnolin.EA20.Storage.USB.Transfer.Library.Helper.Proxy;
 

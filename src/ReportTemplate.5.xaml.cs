@@ -1,8 +1,8 @@
 using Jalnolin.EA20.Storage.USB.Transfer.Library.Database;
 using Jalnolin.EA20.Storage.USB.Transfer.Library.Database.Tables;
-using Jalnolin.EA20.Storage.USB.Transfer.Library.Database.Tables.Clients;
-using Jalnolin.EA20.Storage.USB.Transfer.Library.Database.Tables.Customers;
-using Jalnolin.EA20.Storage.USB.Transfer.Library.Helper.WavAnalyzer;
+using static Jalnolin.EA20.Storage.USB.Transfer.Library.Database.Tables.Clients;
+using static Jalnolin.EA20.Storage.USB.Transfer.Library.Database.Tables.Customers;
+using static Jalnolin.EA20.Storage.USB.Transfer.Library.Helper.WavAnalyzer;
 using Jalnolin.EA20.Storage.USB.Transfer.Report.UC;
 using Jalnolin.EA20.Storage.USB.Transfer.Report.UC.Window;
 using System;
@@ -13,6 +13,7 @@ using System.Windows;
 
 namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
 {
+    using Helper = Jalnolin.EA20.Storage.USB.Transfer.Library.Database.Helper;
     /// <summary>
     /// Interaktionslogik für ReportTemplate.xaml
     /// </summary>

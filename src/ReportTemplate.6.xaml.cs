@@ -10,6 +10,7 @@ using System.Windows.Controls;
 
 namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
 {
+    using Helper = Jalnolin.EA20.Storage.USB.Transfer.Library.Database.Helper;
     /// <summary>
     /// Interaktionslogik für ReportTemplate.xaml
     /// </summary>

@@ -1,7 +1,7 @@
 #region Imports and Namespaces
 
 using Conversions;
-using Jalnolin.EA20.Storage.USB.Transfer.Library.Database.Tables.Customers;
+using static Jalnolin.EA20.Storage.USB.Transfer.Library.Database.Tables.Customers;
 using Jalnolin.EA20.Storage.USB.Transfer.Library.Helper;
 using Jalnolin.EA20.Storage.USB.Transfer.Library.Tools;
 using Jalnolin.EA20.Storage.USB.Transfer.Report.UC.Window;

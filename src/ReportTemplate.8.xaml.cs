@@ -12,11 +12,12 @@ using Client = Jalnolin.EA20.Storage.USB.Transfer.Library.Database.Tables.Client
 using Customer = Jalnolin.EA20.Storage.USB.Transfer.Library.Database.Tables.Customers.Customer;
 using Jalnolin.EA20.Storage.USB.Transfer.Library.Tools;
 using Jalnolin.EA20.Storage.USB.Transfer.Report.UC;
-using Jalnolin.EA20.Storage.USB.Transfer.Report.UC.Window.ReportTemplate;
+using static Jalnolin.EA20.Storage.USB.Transfer.Report.UC.Window.ReportTemplate;
 
 
 namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
 {
+    using Helper = Jalnolin.EA20.Storage.USB.Transfer.Library.Database.Helper;
 internal sealed partial class ReportTemplate : Window, System.Windows.Markup.IComponentConnector
 {
    #region ______________________ XAML ______________________

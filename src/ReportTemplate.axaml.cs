@@ -2,11 +2,11 @@ using Jalnolin.EA20.Storage.USB.Transfer.Library;
 using Jalnolin.EA20.Storage.USB.Transfer.Library.Database;
 using Jalnolin.EA20.Storage.USB.Transfer.Library.Database.Base;
 using Jalnolin.EA20.Storage.USB.Transfer.Library.Database.Tables;
-using Jalnolin.EA20.Storage.USB.Transfer.Library.Database.Tables.Customers;
+using static Jalnolin.EA20.Storage.USB.Transfer.Library.Database.Tables.Customers;
 using Jalnolin.EA20.Storage.USB.Transfer.Library.Database.Tables.MeasurementPoints;
 using Jalnolin.EA20.Storage.USB.Transfer.Library.Helper;
 using Jalnolin.EA20.Storage.USB.Transfer.Library.Helper.HelperWpf;
-using Jalnolin.EA20.Storage.USB.Transfer.Library.Helper.WavAnalyzer;
+using static Jalnolin.EA20.Storage.USB.Transfer.Library.Helper.WavAnalyzer;
 using Jalnolin.EA20.Storage.USB.Transfer.Report.UC;
 using Jalnolin.EA20.Storage.USB.Transfer.Report.UC.Window;
 using System;
@@ -20,6 +20,7 @@ using UC = Jalnolin.EA20.Storage.USB.Transfer.Report.UC;
 
 namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
 {
+    using Helper = Jalnolin.EA20.Storage.USB.Transfer.Library.Database.Helper;
 	internal sealed partial class ReportTemplate : Window
 	{
 		#region --- wav file entries ---

@@ -9,7 +9,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop {
     using System.Windows.Media;
     using System.Windows.Shapes;
 
-    using Jalnolin.EA20.Storage.USB.Transfer.Library.Report.EA20_Template;
+    using static Jalnolin.EA20.Storage.USB.Transfer.Library.Report.EA20_Template;
 
     using TYPE_OF_WAV = Jalnolin.EA20.Storage.USB.Transfer.Library.Helper.WavAnalyzer.WavStructure.TYPE_OF_WAV;
     using KIND_OF_MEAS_SYSTEM = Jalnolin.EA20.Storage.USB.Transfer.Report.UC.Window.ReportTemplate.KIND_OF_MEAS_SYSTEM;
