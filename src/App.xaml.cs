@@ -303,7 +303,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
       if (string.Compare(twoLetterISOLanguageNameFinal, "en", true) == 0) { twoLetterISOLanguageNameFinal = string.Empty; }//HACK: "en" will never be eliminated below!!!
       // The match is done in lower case against the list, so only codes in that list keep their
       // dictionaries. Anything else falls back to the same path as English.
-      if (!string.IsNullOrEmpty(twoLetterISOLanguageNameFinal) && !LIST_OF_VALID_TWO_LETTER_ISO_LANGUAGE.Contains(twoLetterISOLanguageNameFinal.ToLower())) { twoLetterISOLanguageNameFinal = string.Empty; }//HACK: invalid languages will never be eliminated below!!!
+      if (!string.IsNullOrEmpty(twoLetterISOLanguageNameFinal) && !LIST_OF_VALID_TWO_LETTER_ISO_LANGUAGE.Contains(twoLetterISOLanguageNameFinal.Split('-')[0].ToLower())) { twoLetterISOLanguageNameFinal = string.Empty; }//HACK: invalid languages will never be eliminated below!!!
       if (string.IsNullOrEmpty(twoLetterISOLanguageNameFinal) || string.Compare(twoLetterISOLanguageNameFinal, "auto", true) == 0)
       {
         // The merged dictionaries are copied first, because removing from the live collection
@@ -752,7 +752,9 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
 
         if (startAgain)
         {
-          Process.Start(Assembly.GetExecutingAssembly().Location, args);
+          // The mutex is given up first, so that the new process is not refused as a second instance.
+          Mutex.ReleaseMutex(); Mutex = null;
+          Process.Start(Environment.ProcessPath, args);
           Current.Shutdown();
           return true;
         }
