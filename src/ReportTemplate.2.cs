@@ -1,15 +1,9 @@
-using Jalnolin.EA20.Storage.USB.Transfer.Library.Communication.Protocol;
-using Jalnolin.EA20.Storage.USB.Transfer.Library.Communication.Protocol.Common;
 using Jalnolin.EA20.Storage.USB.Transfer.Library.Helper;
-using Jalnolin.EA20.Storage.USB.Transfer.Library.Host;
 using Jalnolin.EA20.Storage.USB.Transfer.Library.Report;
-using Jalnolin.EA20.Storage.USB.Transfer.Library.Storage.Database;
 using Jalnolin.EA20.Storage.USB.Transfer.Library.Tools;
-using Jalnolin.EA20.Storage.USB.Transfer.Library.Tools.Win32;
 using Jalnolin.EA20.Storage.USB.Transfer.Report.UC;
 using Jalnolin.EA20.Storage.USB.Transfer.Report.UC.Window;
 using Jalnolin.EA20.Storage.USB.Transfer.Report.UC.Window.Localization;
-using Jalnolin.EA20.Storage.USB.Transfer.Report.XSD;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

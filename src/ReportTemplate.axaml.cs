@@ -1,11 +1,8 @@
 using Jalnolin.EA20.Storage.USB.Transfer.Library;
 using Jalnolin.EA20.Storage.USB.Transfer.Library.Database;
-using Jalnolin.EA20.Storage.USB.Transfer.Library.Database.Base;
 using Jalnolin.EA20.Storage.USB.Transfer.Library.Database.Tables;
 using static Jalnolin.EA20.Storage.USB.Transfer.Library.Database.Tables.Customers;
-using Jalnolin.EA20.Storage.USB.Transfer.Library.Database.Tables.MeasurementPoints;
 using Jalnolin.EA20.Storage.USB.Transfer.Library.Helper;
-using Jalnolin.EA20.Storage.USB.Transfer.Library.Helper.HelperWpf;
 using static Jalnolin.EA20.Storage.USB.Transfer.Library.Helper.WavAnalyzer;
 using Jalnolin.EA20.Storage.USB.Transfer.Report.UC;
 using Jalnolin.EA20.Storage.USB.Transfer.Report.UC.Window;
