@@ -20,6 +20,15 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
         /// </summary>
         private string _ServiceModeKeys = string.Empty;
 
+        /// <summary>
+        /// The report content takes its labels and A200 value texts from the program's resources;
+        /// set before the first WavFileContent, which a field initializer already creates.
+        /// </summary>
+        static ReportTemplate()
+        {
+            UC.Window.ReportTemplate.WavFileContent.FindResource = key => Application.Current.TryFindResource(key) as string;
+        }
+
         #region Window events
 
         /// <summary>
