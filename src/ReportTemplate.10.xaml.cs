@@ -576,7 +576,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
             // and this variable are two separate failure channels and both must be checked.
             ProgressDialogResult resultOfUpload = ProgressDialog.Execute(this, "Uploading selected measurements ...", () =>
             {
-                // JalnolinUpload.UploadFiles reports problems by returning an exception, and that
+                // UploadJob reports problems by leaving an exception in errorOfUpload, and that
                 // value is kept for the check after the dialog closes.
                 UploadJob uploadJob = new UploadJob { dictOfUploadFiles = dictOfUploadFiles }; uploadJob.UploadFiles(); errorOfUpload = uploadJob.errorOfUpload;
 

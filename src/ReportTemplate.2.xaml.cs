@@ -18,7 +18,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
     internal sealed partial class ReportTemplate : Window
     {
         private Dictionary<string, System.Windows.Media.Brush> _DictOfShapesRectableFillBrushes = new Dictionary<string, System.Windows.Media.Brush>();
-        private List<string> _ListOfUrls = new List<string>() { "https://www.downloads.example/WaterCom/", "http://update.vendor.example/SEnt/WaterCom/" };
+        private List<string> _ListOfUrls = new List<string>(IniFile.ReadFromIni(App.IniFileValues.IniFile_Common, IniFile.INI_SECTION.UPDATE, "SetupXmlUrls", "https://www.downloads.example/WaterCom/;http://update.vendor.example/SEnt/WaterCom/").Split(';', StringSplitOptions.RemoveEmptyEntries));
         /// <summary>
         /// Maps device identifier strings to the names that look up the last firmware entry.
         /// </summary>

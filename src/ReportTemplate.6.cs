@@ -67,7 +67,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
 
           // The result is expected to have two elements: [0] the server reply and [1] an exception
           // or null. Each check below ends the whole batch at the first bad file.
-          object[] result = Upload.HttpUploadFile ( "https://www.upload-server.example/WaterCom/upload/upload.php",
+          object[] result = Upload.HttpUploadFile ( IniFile.ReadFromIni(App.IniFileValues.IniFile_Common, IniFile.INI_SECTION.UPDATE, "UploadUrl", "https://www.upload-server.example/WaterCom/upload/upload.php"),
                                                     pair.Key,
                                                     "image",
                                                     pair.Value );

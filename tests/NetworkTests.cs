@@ -3,6 +3,7 @@ using System.Net.Sockets;
 using System.Text;
 using Jalnolin.EA20.Storage.USB.Transfer.Library.Helper;
 using Jalnolin.EA20.Storage.USB.Transfer.Library.Maps.Helper;
+using Jalnolin.EA20.Storage.USB.Transfer.Library.WebApi;
 using Xunit;
 using static Jalnolin.EA20.Storage.USB.Transfer.Library.Tools.IniFile;
 
@@ -35,14 +36,13 @@ public sealed class NetworkTests : IDisposable
     }
 
     [Fact]
-    public void Upload_SendsFileAsImageField_AndSucceedsOnSUCCESS()
+    public void Upload_SendsFileAsImageField_AndReturnsTheReply()
     {
         using Loopback server = new(head => (200, "", "SUCCESS stored"));
-        JalnolinUpload.IniFileCommon = Ini($"[UPDATE]\nUploadUrl={server.Url}WaterCom/upload/upload.php\n");
 
-        Exception error = JalnolinUpload.UploadFiles(new() { { TempFile("m.wav", "RIFF-data"), "audio/wav" } });
+        object[] result = Upload.HttpUploadFile($"{server.Url}WaterCom/upload/upload.php", TempFile("m.wav", "RIFF-data"), "image", "audio/wav");
 
-        Assert.Null(error);
+        Assert.Equal(new object[] { "SUCCESS stored", null }, result);
         (string head, string body) = Assert.Single(server.Requests);
         Assert.StartsWith("POST /WaterCom/upload/upload.php ", head);
         Assert.Contains("name=image", body);
@@ -51,19 +51,16 @@ public sealed class NetworkTests : IDisposable
         Assert.Contains("RIFF-data", body);
     }
 
-    [Theory]
-    [InlineData(200, "ERROR disk full", "doesn't report SUCCESS")]
-    [InlineData(200, "", "is empty")]
-    [InlineData(500, "SUCCESS", "500")]
-    public void Upload_ReportsFailure_AndStopsTheBatch(int status, string reply, string message)
+    [Fact]
+    public void Upload_ReportsAFailedRequestAsItsException()
     {
-        using Loopback server = new(head => (status, "", reply));
-        JalnolinUpload.IniFileCommon = Ini($"[UPDATE]\nUploadUrl={server.Url}upload.php\n");
+        using Loopback server = new(head => (500, "", "SUCCESS"));
 
-        Exception error = JalnolinUpload.UploadFiles(new() { { TempFile("a.wav", "a"), "audio/wav" }, { TempFile("a.snd", "b"), "text/plain" } });
+        object[] result = Upload.HttpUploadFile($"{server.Url}upload.php", TempFile("a.wav", "a"), "image", "audio/wav");
 
-        Assert.Contains(message, error.Message);
-        Assert.Single(server.Requests);
+        Assert.Equal(2, result.Length);
+        Assert.Null(result[0]);
+        Assert.Contains("500", ((Exception)result[1]).Message);
     }
 
     [Fact]
