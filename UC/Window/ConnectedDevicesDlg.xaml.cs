@@ -61,12 +61,12 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.UC.Window
             string iniUser = AskForIniFileUserEvent?.Invoke();
             string mapProvider = AskForMapProviderEvent?.Invoke() ?? IniFile.MAP_PROVIDER.GOOGLE;
 
-            chkDeleteFiles.IsChecked = IsTrue(iniUser, "UsbDeleteFiles", false);
+            chkDeleteFiles.IsChecked = new IniFile.IniFileBoolean(iniUser, IniFile.INI_SECTION.DATA, "UsbDeleteFiles", false).Value;
 
             List<LvFileItem> items = new List<LvFileItem>();
             bool folderFound = false;
 
-            if (IsTrue(iniUser, "UsbAllowed", true))
+            if (new IniFile.IniFileBoolean(iniUser, IniFile.INI_SECTION.DATA, "UsbAllowed", true).Value)
             {
                 string[] folders =
                 {
@@ -114,11 +114,6 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.UC.Window
             }
 
             btnOk.IsEnabled = items.Count > 0;
-        }
-
-        private static bool IsTrue(string iniUser, string key, bool defaultValue)
-        {
-            return string.Compare(IniFile.ReadFromIni(iniUser, IniFile.INI_SECTION.DATA, key, defaultValue.ToString()), true.ToString(), true) == 0;
         }
 
         private static bool IgnoreMissingGps()

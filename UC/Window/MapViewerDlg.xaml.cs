@@ -149,7 +149,11 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.UC.Window
             }
 
             FileBmp = await _Map.CaptureBmpAsync(Path.GetFileNameWithoutExtension(_Wfc.FileOfWav));
-            DialogResult = true;
+            // Closed (Esc, close box) while the map was captured: DialogResult would throw now.
+            if (IsVisible)
+            {
+                DialogResult = true;
+            }
         }
 
         public void Dispose()

@@ -21,7 +21,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.UC.Window
             _IniFileCommon = iniFileCommon;
             txtPdf.Text = pathToStorePdf;
 
-            chkUseMediaPlayer.IsChecked = IsTrue(IniFile.ReadFromIni(iniFileCommon, IniFile.INI_SECTION.WAV, "UseMediaPlayer", bool.TrueString));
+            chkUseMediaPlayer.IsChecked = new IniFile.IniFileBoolean(iniFileCommon, IniFile.INI_SECTION.WAV, "UseMediaPlayer", true).Value;
 
             switch (IniFile.ReadFromIni(iniFileCommon, IniFile.INI_SECTION.MAPS, "X-UA-Compatible", string.Empty))
             {
@@ -32,17 +32,12 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.UC.Window
                 default: rbEdge.IsChecked = true; break;
             }
 
-            chkUseDefaultProxy.IsChecked = IsTrue(ReadProxy("UseDefaultProxy"));
-            chkUseProxy.IsChecked = IsTrue(ReadProxy("UseProxy"));
+            chkUseDefaultProxy.IsChecked = new IniFile.IniFileBoolean(iniFileCommon, IniFile.INI_SECTION.PROXY, "UseDefaultProxy").Value;
+            chkUseProxy.IsChecked = new IniFile.IniFileBoolean(iniFileCommon, IniFile.INI_SECTION.PROXY, "UseProxy").Value;
             txtProxyHost.Text = ReadProxy("Host");
             txtProxyPort.Text = ReadProxy("Port");
             txtProxyUser.Text = ReadProxy("User");
             pwdProxy.Password = ReadProxy("Pwd");
-        }
-
-        private static bool IsTrue(string value)
-        {
-            return string.Compare(value, bool.TrueString, true) == 0;
         }
 
         private string ReadProxy(string key)
