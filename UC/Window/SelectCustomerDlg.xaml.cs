@@ -81,7 +81,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.UC.Window
                 {
                     if (!_Customers.Exists(c => c.Id == id))
                     {
-                        table.Delete(null, string.Format("where {0} = {1}", Customers.Columns[Customers.COLUMNS.ID], id));
+                        table.ExecuteNonQuery(string.Format("delete from {0} where {1} = @id", Customers.TABLE_NAME, Customers.Columns[Customers.COLUMNS.ID]), new Dictionary<string, object>() { { "@id", id } });
                     }
                 }
                 foreach (Customer c in _Customers)

@@ -45,9 +45,9 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Library.Database.Tables
             return Connection.GetDataTable(sql).CreateDataReader();
         }
 
-        public int ExecuteNonQuery(string sql)
+        public int ExecuteNonQuery(string sql, Dictionary<string, object> parameters = null)
         {
-            return Connection.ExecuteNonQuery(sql);
+            return Connection.ExecuteNonQuery(sql, parameters);
         }
 
         public object ExecuteScalar(string sql)
