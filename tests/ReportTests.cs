@@ -50,7 +50,8 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Library.Tests
                 : WavAnalyzerTests.WriteC200(_Dir, "20240508101530.wav");
             var content = new WavFileContent(metric ? KIND_OF_MEAS_SYSTEM.METRIC : KIND_OF_MEAS_SYSTEM.INCH, "GOOGLE", wav);
             content.DictOfVariableContent["___CLIENT_ADDRESS_OF_SENDER___"] = "Sender Ltd, 1 Main Street";
-            content.DictOfVariableContent["___CLIENT_CUSTOMER_1___"] = "Water Works North";
+            // A narrow no-break space (some cultures' short time) has no glyph in the font: drawn as a space.
+            content.DictOfVariableContent["___CLIENT_CUSTOMER_1___"] = "Water Works\u202FNorth";
 
             var report = new EA20_Template(metric, true, false, new EA20_Template.PdfXmlTemplate(Template(template)), content.DictOfVariableContent, true);
             report.AskPipeMaterialEvent += (sectionUsed, value) => sectionUsed == 0 ? "" : "Material " + value;

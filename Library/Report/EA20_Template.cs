@@ -158,7 +158,8 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Library.Report
                     var pen = new XPen(XColors.DarkGray, 1);
                     for (int i = 0; i < 5; i++)
                     {
-                        var circle = new XRect(rect.Left + i * 15, rect.Top + (height - 15) / 2, 15, 15);
+                        // At the box's top left, as the preview's StackPanel sits in its Canvas.
+                        var circle = new XRect(rect.Left + i * 15, rect.Top, 15, 15);
                         if (i < quality)
                         {
                             gfx.DrawEllipse(pen, XBrushes.DarkGray, circle);
@@ -252,7 +253,8 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Library.Report
             }
             var xFont = new XFont(family, size, style);
 
-            string text = this.ReplaceVariables(element.ContainsKey("text") ? element["text"] : string.Empty);
+            // A narrow no-break space (the time of some cultures, e.g. "7:08\u202FAM") has no glyph in the Arial file.
+            string text = this.ReplaceVariables(element.ContainsKey("text") ? element["text"] : string.Empty).Replace('\u202F', ' ');
             if (text.IndexOf("<LineBreak />") > 0)
             {
                 text = text.Replace("<LineBreak />", "\n");
