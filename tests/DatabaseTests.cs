@@ -1,4 +1,5 @@
 using System.Data;
+using System.Globalization;
 using System.Xml;
 using Jalnolin.EA20.Storage.USB.Transfer.Library.Database;
 using Jalnolin.EA20.Storage.USB.Transfer.Library.Database.Tables;
@@ -137,6 +138,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Library.Tests
             {
                 Assert.Equal(0, Convert.ToInt32(t.ExecuteScalar(trans, $"select count(*) from pdfdatadevice where pdfid = {pdfId}")));
                 t.Insert(trans, new Dictionary<int, object> { { 1, pdfId }, { 2, "___CLIENT_CUSTOMER_1___" }, { 3, "String" }, { 4, "Line 1" } });
+                t.Insert(trans, new Dictionary<int, object> { { 1, pdfId }, { 2, "___DEVICE_DISTANCE_TRANSMITTER_A___" }, { 3, "String" }, { 4, 12.5f } });
                 graphId = t.Insert(trans, new Dictionary<int, object> { { 1, pdfId }, { 2, "___DEVICE_RECT_GRAPHIC___" }, { 3, "List`1" }, { 4, "array" } });
                 using PdfDataDeviceValues values = new();
                 foreach (ushort point in new ushort[] { 1, 2, 3 })
@@ -151,6 +153,11 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Library.Tests
                                          new Dictionary<int, string> { { (int)PdfDataDevice.COLUMNS.PLACEHOLDER, Database.Helper.GetStringValue("___CLIENT_CUSTOMER_1___") }, { (int)PdfDataDevice.COLUMNS.PDFID, pdfId.ToString() } }));
                 DataTable table = t.GetDataTable($"select fieldname, fieldtype, fieldvalue from pdfdatadevice where pdfid = {pdfId} order by id");
                 Assert.Equal("Customer", table.Rows[0]["fieldvalue"]);
+                // RT.6.xaml.cs reads the value back as text, the report parses it in the user's culture (RT.4.xaml.cs:267)
+                CultureInfo culture = CultureInfo.CurrentCulture;
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                try { Assert.Equal(12.5f, Convert.ToSingle(table.Rows[1]["fieldvalue"].ToString())); }
+                finally { CultureInfo.CurrentCulture = culture; }
                 Assert.Equal(3L, Count("pdfdatadevicevalues", $"where pdfdatadeviceid = {graphId}"));
             }
 

@@ -128,9 +128,11 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Library.Tests
         [Fact]
         public void FontResolver_FallsBackToArial()
         {
-            MyFontResolver.SetFontResolver(new Dictionary<string, string> { { "arial", "/usr/share/fonts/truetype/liberation/LiberationSans-Regular.ttf" } });
+            // App's map: the built-in "arial" first, then an ini font "Arial" (Font0_Name), which must not win.
+            MyFontResolver.SetFontResolver(new Dictionary<string, string> { { "arial", "/usr/share/fonts/truetype/liberation/LiberationSans-Regular.ttf" }, { "Arial", Path.Combine(_Dir, "none.ttf") } });
             var info = PdfSharp.Fonts.GlobalFontSettings.FontResolver.ResolveTypeface("Noto Sans CJK jp", true, false);
             Assert.Equal("arial", info.FaceName);
+            Assert.NotEmpty(PdfSharp.Fonts.GlobalFontSettings.FontResolver.GetFont(info.FaceName));
         }
     }
 }

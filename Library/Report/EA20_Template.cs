@@ -7,6 +7,7 @@ using System.Linq;
 using System.Xml.Linq;
 using PdfSharp.Drawing;
 using PdfSharp.Drawing.Layout;
+using PdfSharp.Fonts;
 using PdfSharp.Pdf;
 using TYPE_OF_WAV = Jalnolin.EA20.Storage.USB.Transfer.Library.Helper.WavAnalyzer.WavStructure.TYPE_OF_WAV;
 
@@ -59,6 +60,12 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Library.Report
         /// <summary>Writes the report to filePdf, with the logo if one is given, and opens it if asked.</summary>
         public void Generate(TYPE_OF_WAV typeOfWav, string filePdf, System.Drawing.Bitmap logo, bool openAfterCreate)
         {
+            // App hands its font files to MyFontResolver only for ja, ko and zh-CN unless [FONTS]
+            // SetAlways is on; without them Windows' own fonts serve.
+            if (GlobalFontSettings.FontResolver == null && OperatingSystem.IsWindows())
+            {
+                GlobalFontSettings.UseWindowsFontsUnderWindows = true;
+            }
             using (var document = new PdfDocument())
             {
                 var page = document.AddPage();

@@ -17,7 +17,14 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Library.Report
 
         public static void SetFontResolver(Dictionary<string, string> familyToFile)
         {
-            _Instance._FamilyToFile = new Dictionary<string, string>(familyToFile, StringComparer.OrdinalIgnoreCase);
+            // App's map is case-sensitive, so an ini font named "Arial" sits beside the built-in
+            // "arial"; as in App, the first mapping of a name is kept.
+            Dictionary<string, string> map = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+            foreach (KeyValuePair<string, string> pair in familyToFile)
+            {
+                map.TryAdd(pair.Key, pair.Value);
+            }
+            _Instance._FamilyToFile = map;
             if (GlobalFontSettings.FontResolver != _Instance)
             {
                 GlobalFontSettings.FontResolver = _Instance;
