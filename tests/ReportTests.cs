@@ -14,15 +14,18 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Library.Tests
 
         public void Dispose() => Directory.Delete(_Dir, true);
 
-        private static string Template(string name)
+        /// <summary>A file the program embeds, below src/Resources.</summary>
+        private static string Resource(params string[] path)
         {
             var dir = new DirectoryInfo(AppContext.BaseDirectory);
             while (!Directory.Exists(Path.Combine(dir.FullName, "src")))
             {
                 dir = dir.Parent;
             }
-            return File.ReadAllText(Path.Combine(dir.FullName, "src", "Resources", "Templates", "Printing", name));
+            return Path.Combine(dir.FullName, "src", "Resources", Path.Combine(path));
         }
+
+        private static string Template(string name) => File.ReadAllText(Resource("Templates", "Printing", name));
 
         /// <summary>The text of the page's content streams (PDFsharp writes Latin text as plain strings).</summary>
         private static string PdfText(string file, out int pages)
@@ -44,7 +47,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Library.Tests
         [InlineData("A200", "A200.xml", true, "(100 - 1500 Hz)")]
         public void Measurement_GivesOnePagePdfWithItsValues(string device, string template, bool metric, string deviceValue)
         {
-            MyFontResolver.SetFontResolver(new Dictionary<string, string> { { "arial", "/usr/share/fonts/truetype/liberation/LiberationSans-Regular.ttf" } });
+            MyFontResolver.SetFontResolver(new Dictionary<string, string> { { "arial", Resource("Fonts", "LiberationSans-Regular.ttf") } });
             string wav = device == "A200"
                 ? WavAnalyzerTests.WriteA200(_Dir, "2024_05_06_07_08_09.wav", WavAnalyzerTests.A200Snd())
                 : WavAnalyzerTests.WriteC200(_Dir, "20240508101530.wav");
@@ -130,7 +133,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Library.Tests
         public void FontResolver_FallsBackToArial()
         {
             // App's map: the built-in "arial" first, then an ini font "Arial" (Font0_Name), which must not win.
-            MyFontResolver.SetFontResolver(new Dictionary<string, string> { { "arial", "/usr/share/fonts/truetype/liberation/LiberationSans-Regular.ttf" }, { "Arial", Path.Combine(_Dir, "none.ttf") } });
+            MyFontResolver.SetFontResolver(new Dictionary<string, string> { { "arial", Resource("Fonts", "LiberationSans-Regular.ttf") }, { "Arial", Path.Combine(_Dir, "none.ttf") } });
             var info = PdfSharp.Fonts.GlobalFontSettings.FontResolver.ResolveTypeface("Noto Sans CJK jp", true, false);
             Assert.Equal("arial", info.FaceName);
             Assert.NotEmpty(PdfSharp.Fonts.GlobalFontSettings.FontResolver.GetFont(info.FaceName));
