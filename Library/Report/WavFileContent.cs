@@ -157,7 +157,9 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.UC.Window
                 d["___TRANSLATE_DEVICE_DISTANCE_TRANSMITTER_A___"] = Resource("PrintTemplate_C200_Translate_DISTANCE_TRANSMITTER_A" + inch);
                 d["___TRANSLATE_DEVICE_DISTANCE_TRANSMITTER_B___"] = Resource("PrintTemplate_C200_Translate_DISTANCE_TRANSMITTER_B" + inch);
                 foreach (var label in new[] { "DEVICE_DURATION_OF_MEAS", "DEVICE_NO_OF_CALCULATIONS", "REPORT_LEAK_POSITION", "DEVICE_PIPE_MATERIAL",
-                    "DEVICE_GROUND_SURFACE", "DEVICE_SENSOR", "DEVICE_VOLUMNE", "DEVICE_NOISE_LEVEL" })
+                    "DEVICE_GROUND_SURFACE", "DEVICE_SENSOR", "DEVICE_VOLUMNE", "DEVICE_NOISE_LEVEL", "REPORT_TITLE_A200", "REPORT_TITLE_C200",
+                    "DEVICE_SERIALNO", "DEVICE_DATETIME_OF_MEAS", "DEVICE_LOCATION", "DEVICE_COORDINATE", "DEVICE_FILTER_LIMITS",
+                    "DEVICE_LEAK_INDICATION", "DEVICE_METHOD", "DEVICE_TYPE", "DEVICE_COMMENT", "REPORT_NOTICE", "DEVICE_QUALITY" })
                 {
                     d[$"___TRANSLATE_{label}___"] = Resource("PrintTemplate_Translate_" + label);
                 }
