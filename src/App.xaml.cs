@@ -250,7 +250,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
       internal static IniFile.IniFileBoolean CheckNewVersion = new(IniFile_Common, IniFile.INI_SECTION.COMMON, "CheckNewVersion", true);
     }
 
-    protected override async void OnStartup(StartupEventArgs e)
+    protected override void OnStartup(StartupEventArgs e)
     {
       System.Version operatingSystemVersion = OS.GetCurrentVersion();
       // On Windows 10 1507 or older, an AeroLite theme set as the resource source is dropped
@@ -752,8 +752,8 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
 
         if (startAgain)
         {
-          // The mutex is given up first, so that the new process is not refused as a second instance.
-          Mutex.ReleaseMutex(); Mutex = null;
+          // The mutex is given up and closed first, so that the new process is not refused as a second instance.
+          Mutex.ReleaseMutex(); Mutex.Dispose(); Mutex = null;
           Process.Start(Environment.ProcessPath, args);
           Current.Shutdown();
           return true;

@@ -222,6 +222,8 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
 			using (UC.Window.FirstUseDlg firstUseDlg=new UC.Window.FirstUseDlg(App.IniFileValues.MapProvider.Value, App.IniFileValues.IniFile_Common, _DictOfCustomers, latitude, longitude, txtClientAddressOfSender.Text, _SignaturePlace, _SignatureDate, App.PathToStorePdf, imageLogoSource, (!string.IsNullOrEmpty(Library.Tools.IniFile.ReadFromIni(App.IniFileValues.IniFile_User, Library.Tools.IniFile.INI_SECTION.GEO, "CurLatitude", string.Empty)) && !string.IsNullOrEmpty(Library.Tools.IniFile.ReadFromIni(App.IniFileValues.IniFile_User, Library.Tools.IniFile.INI_SECTION.GEO, "CurLongitude", string.Empty)))))
 			{
 				firstUseDlg.Owner=this;
+				// The dialog keeps the current logo's file unless another is picked.
+				firstUseDlg.imageLogo.Tag=imageLogo.Tag;
 				// ShowDialog returns a nullable bool and .Value assumes it is set; each block
 				// below applies either on OK or when that one section was changed, so changes in a
 				// single section survive a cancel.
@@ -243,6 +245,9 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
 					{
 						// Die im AddressOfSender-Dialog eingegebenen Daten in das Hauptfenster kopieren
 						txtClientAddressOfSender.Text=firstUseDlg.txtAddressOfSender.Text;
+						// Stored as the sender dialog of the main window stores it, for the next start.
+						using (var clients=new Library.Database.Tables.Clients())
+						{ clients.ExecuteNonQuery("update clients set sender_address = @value", new System.Collections.Generic.Dictionary<string, object> { { "@value", txtClientAddressOfSender.Text } }); }
 						// The empty template and every loaded measurement get the same value, so
 						// reports built later or from any file use the new sender address.
 						_WavFileContentEmpty.DictOfVariableContent["___CLIENT_ADDRESS_OF_SENDER___"]=txtClientAddressOfSender.Text;
@@ -342,6 +347,8 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
 					// Die im Siganture-Dialog eingegebenen Daten in das Hauptfenster kopieren
 					_SignaturePlace=firstUseDlg.SignatureLocation;
 					_SignatureDate=firstUseDlg.SignatureDate;
+					using (var clients=new Library.Database.Tables.Clients())
+					{ clients.ExecuteNonQuery("update clients set location = @value", new System.Collections.Generic.Dictionary<string, object> { { "@value", _SignaturePlace } }); }
 					// The visible text joins place and short date with ", ", for example "Berlin,
 					// 01.02.2024".
 					txtClientSignatureLocationDate.Text=string.Format("{0}, {1}", _SignaturePlace, _SignatureDate.ToShortDateString());

@@ -23,7 +23,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.UC.Window
         private void btnBrowse_Click(object sender, RoutedEventArgs e)
         {
             OpenFileDialog dlg = new OpenFileDialog();
-            dlg.Filter = "*.png;*.jpg;*.jpeg;*.bmp;*.gif|*.png;*.jpg;*.jpeg;*.bmp;*.gif";
+            dlg.Filter = "*.png;*.jpg;*.jpeg;*.gif|*.png;*.jpg;*.jpeg;*.gif";
             if (dlg.ShowDialog(this) == true)
             {
                 try
