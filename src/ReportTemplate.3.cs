@@ -385,6 +385,8 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
 
                                 #endregion
 
+                                // The accepted address is the measurement's own: the page, the PDF and the stored report take it from here.
+                                wfc.DictOfVariableContent["___DEVICE_LOCATION___"] = wfc.WavAnalyzer.Location[0] = ((TextBlock)_DictOfCanvasPageObject["___DEVICE_LOCATION___"]).Text.Trim();
                                 wfc.DictOfVariableContent["___DEVICE_RECT_MAP___"] = dlgMapViewer.FileBmp;
                                 // The report is marked accepted only when the serial number and
                                 // GPS for transmitter 1 are valid. For C200 the GPS for

@@ -212,6 +212,11 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                             {
                                 wavFileContent.DictOfVariableContent[dr["fieldname"].ToString()] = dr["fieldvalue"].ToString();
                             }
+                            else if (String.Compare(dr["fieldname"].ToString(), "___DEVICE_LOCATION___", true) == 0)
+                            {
+                                // The address accepted on the map is the measurement's own again.
+                                wavFileContent.DictOfVariableContent[dr["fieldname"].ToString()] = wavFileContent.WavAnalyzer.Location[0] = dr["fieldvalue"].ToString().Trim();
+                            }
                             else
                             {
                                 // Wert des eigenen Verstärkers mit frischen Werten belegen...

@@ -57,7 +57,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Library.Helper
 
         /// <summary>
         /// The map provider is accepted for the callers; no address is looked up here (Location stays empty until
-        /// the map dialog sets the address).
+        /// the main window sets the address accepted on the map, or the one stored with the report).
         /// </summary>
         public WavAnalyzer(string mapProvider, string fileOfWav)
         {

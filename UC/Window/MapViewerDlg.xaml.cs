@@ -13,7 +13,8 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.UC.Window
     /// <summary>
     /// Checks one measurement on the map: the transmitters can be moved, the comment edited and,
     /// with -sn, a missing serial number chosen. Moves go to the live WavFileContent at once (the
-    /// caller restores them on Cancel) and redraw the preview. OK also saves the map as FileBmp.
+    /// caller restores them on Cancel) and redraw the preview. OK also saves the map as FileBmp
+    /// and shows it on the page.
     /// </summary>
     public partial class MapViewerDlg : System.Windows.Window, IDisposable
     {
@@ -152,6 +153,9 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.UC.Window
             // Closed (Esc, close box) while the map was captured: DialogResult would throw now.
             if (IsVisible)
             {
+                // The page shows the captured map at once, so that the PDF is made with it.
+                _Wfc.DictOfVariableContent["___DEVICE_RECT_MAP___"] = FileBmp;
+                ShowPreviewEvent?.Invoke(_Wfc);
                 DialogResult = true;
             }
         }
