@@ -1,4 +1,5 @@
 using System.Text;
+using System.Xml.Linq;
 using Jalnolin.EA20.Storage.USB.Transfer.Library.Report;
 using PdfSharp.Pdf;
 using PdfSharp.Pdf.IO;
@@ -27,6 +28,20 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Library.Tests
 
         private static string Template(string name) => File.ReadAllText(Resource("Templates", "Printing", name));
 
+        /// <summary>The texts App keeps for a chosen language: the English base, that language's file over it.</summary>
+        private static Func<string, string> Texts(string language)
+        {
+            var texts = new Dictionary<string, string>();
+            foreach (var file in new[] { "Languages.xaml", Path.Combine("PrintTemplate", "AC200.xaml"), $"Languages.{language}.xaml" })
+            {
+                foreach (var element in XDocument.Load(Resource("..", file)).Root.Elements())
+                {
+                    texts[element.Attribute(XName.Get("Key", "http://schemas.microsoft.com/winfx/2006/xaml")).Value] = element.Value;
+                }
+            }
+            return key => texts.GetValueOrDefault(key);
+        }
+
         /// <summary>The text of the page's content streams (PDFsharp writes Latin text as plain strings).</summary>
         private static string PdfText(string file, out int pages)
         {
@@ -48,6 +63,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Library.Tests
         public void Measurement_GivesOnePagePdfWithItsValues(string device, string template, bool metric, string deviceValue)
         {
             MyFontResolver.SetFontResolver(new Dictionary<string, string> { { "arial", Resource("Fonts", "LiberationSans-Regular.ttf") } });
+            WavFileContent.FindResource = Texts("de");
             string wav = device == "A200"
                 ? WavAnalyzerTests.WriteA200(_Dir, "2024_05_06_07_08_09.wav", WavAnalyzerTests.A200Snd())
                 : WavAnalyzerTests.WriteC200(_Dir, "20240508101530.wav");
@@ -67,6 +83,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Library.Tests
             Assert.Contains("(Sender Ltd, 1 Main Street)", text);
             Assert.Contains("(Water Works North)", text);
             Assert.Contains(deviceValue, text);
+            Assert.Contains("(Kommentar:)", text);
             if (device == "C200")
             {
                 Assert.Contains("(Material 2)", text);
