@@ -19,16 +19,16 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
         private void tbMeasurementReadFromDevice_Click(object sender, System.Windows.RoutedEventArgs e)
         {
             // A negative MAX_WAV_ANALYZER switches the limit off. Otherwise no device reading
-            // starts once the list already holds that many files.
-            if (Jalnolin.EA20.Storage.USB.Transfer.Library.Helper.WavAnalyzer.MAX_WAV_ANALYZER > -1 && lvFiles.Items.Count >= Jalnolin.EA20.Storage.USB.Transfer.Library.Helper.WavAnalyzer.MAX_WAV_ANALYZER)
+            // starts once that many measurements are open.
+            if (Jalnolin.EA20.Storage.USB.Transfer.Library.Helper.WavAnalyzer.MAX_WAV_ANALYZER > -1 && _DictOfWavFileContent.Count >= Jalnolin.EA20.Storage.USB.Transfer.Library.Helper.WavAnalyzer.MAX_WAV_ANALYZER)
             {
                 MessageBox.Show(this, (string)System.Windows.Application.Current.FindResource("MessageBox_Text_Hint_ToMuchMeasurements"), this.Title, MessageBoxButton.OK, MessageBoxImage.Exclamation);
                 return;
             }
 
-            // This keeps the file count from before the reading. The first-use hint further down
-            // appears only when the list was empty at this point.
-            int count = lvFiles.Items.Count;
+            // This keeps the count of open measurements from before the reading. The first-use hint
+            // further down appears only when none was open at this point.
+            int count = _DictOfWavFileContent.Count;
 
 
             Dictionary<string, string> dict_DownloadUrl = new Dictionary<string, string>();
@@ -166,7 +166,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
 
                                             Dispatcher.Invoke((System.Action)(delegate ()
                                             {
-                                                tbMeasurementOpenFile_Click_Generate(wavAnalyzer, dlgConnectedDevicesDlg, "___TO_BE_DEFINED___", false);
+                                                tbMeasurementOpenFile_Click_Generate(wavAnalyzer, dlgConnectedDevicesDlg, "___TO_BE_DEFINED___", false, deleteNotOpenExistingFiles);
                                             }));
                                         }
                                     }

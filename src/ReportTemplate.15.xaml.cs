@@ -165,15 +165,16 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
 
         /// <summary>
         /// Reopens a measurement already stored in the data folder: the checked device file the
-        /// analyzer was read from goes through DeviceReadingState as an already stored file.
+        /// analyzer was read from goes through DeviceReadingState as an already stored file, which
+        /// also deletes its original when the user asked for it.
         /// </summary>
-        private void tbMeasurementOpenFile_Click_Generate(WavAnalyzer wavAnalyzer, ConnectedDevicesDlg dlgConnectedDevicesDlg, string progressResult, bool isNew)
+        private void tbMeasurementOpenFile_Click_Generate(WavAnalyzer wavAnalyzer, ConnectedDevicesDlg dlgConnectedDevicesDlg, string progressResult, bool isNew, bool deleteNotOpenExistingFiles)
         {
             foreach (ConnectedDevicesDlg.LvFileItem item in (IEnumerable<ConnectedDevicesDlg.LvFileItem>)dlgConnectedDevicesDlg.lvFiles.ItemsSource)
             {
                 if (item.IsSelected && item.WavAnalyzer != null && string.Equals(item.FileFullPath, wavAnalyzer.FileOfWav, StringComparison.OrdinalIgnoreCase))
                 {
-                    this.ProcessDeviceFile(dlgConnectedDevicesDlg, item, true);
+                    this.ProcessDeviceFile(dlgConnectedDevicesDlg, item, true, deleteNotOpenExistingFiles);
                     return;
                 }
             }
@@ -181,22 +182,28 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
 
         /// <summary>
         /// A new device file the user confirmed in MeasurementDataDlg is copied into the data
-        /// folder, listed and given its database record by DeviceReadingState.
+        /// folder (the only place the dialog offers), listed and given its database record by
+        /// DeviceReadingState; with "close after download" ticked it is closed again at once.
         /// </summary>
         private void FileMoveOk(bool isOk, ComboBox comboBoxPathWhereToMoveFile, ConnectedDevicesDlg dlgConnectedDevicesDlg, ConnectedDevicesDlg.LvFileItem lvFileItem)
         {
             if (isOk)
             {
-                this.ProcessDeviceFile(dlgConnectedDevicesDlg, lvFileItem, false);
+                this.ProcessDeviceFile(dlgConnectedDevicesDlg, lvFileItem, false, false);
+                if (((MeasurementDataDlg)System.Windows.Window.GetWindow(comboBoxPathWhereToMoveFile)).checkBox_CloseAfterDownload.IsChecked == true)
+                {
+                    this.DoCloseOrDeleteFilesOfDevice(System.IO.Path.Combine(App.IniFileValues.PATH_USERS_PUBLIC_JALNOLIN_EA20_STORAGE_USB_DATA_FILES, lvFileItem.File), true, false, false);
+                }
             }
         }
 
-        private void ProcessDeviceFile(ConnectedDevicesDlg dlgConnectedDevicesDlg, ConnectedDevicesDlg.LvFileItem lvFileItem, bool isStored)
+        private void ProcessDeviceFile(ConnectedDevicesDlg dlgConnectedDevicesDlg, ConnectedDevicesDlg.LvFileItem lvFileItem, bool isStored, bool deleteNotOpenExistingFiles)
         {
             DeviceReadingState state = new DeviceReadingState();
             state.dlgConnectedDevicesDlg = dlgConnectedDevicesDlg;
             state.reportTemplate = this;
             state.openExistingFiles = isStored;
+            state.deleteNotOpenExistingFiles = deleteNotOpenExistingFiles;
             state.dictOfSelectedLvFileItems = new Dictionary<ConnectedDevicesDlg.LvFileItem, bool>() { { lvFileItem, isStored } };
             state.ProcessSelectedFiles();
         }

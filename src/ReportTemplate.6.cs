@@ -333,6 +333,18 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                 {
                 }
               }
+
+              // The .svm goes along, as for a file with a serial number below.
+              if(item.WavAnalyzer.TypeOfWav == WavAnalyzer.WavStructure.TYPE_OF_WAV.C200 && File.Exists(WavAnalyzer.GetC200SvmFromWavFileName(item.WavAnalyzer.FileOfWav)))
+              {
+                try
+                {
+                  File.Copy(WavAnalyzer.GetC200SvmFromWavFileName(item.WavAnalyzer.FileOfWav), WavAnalyzer.GetC200SvmFromWavFileName(fileJob.target));
+                }
+                catch(Exception)
+                {
+                }
+              }
             }
             else
             {
@@ -401,6 +413,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
             item.File        = fileJob.fileName;
             // From here on the item refers to the stored copy, not the device file.
             item.WavAnalyzer = new WavAnalyzer(App.IniFileValues.MapProvider ?? IniFile.MAP_PROVIDER.GOOGLE, fileJob.target);
+            item.WavAnalyzer.Analyze();
 
             reportTemplate.Dispatcher.Invoke(new Action(fileJob.AddFileEntryToUi));
 

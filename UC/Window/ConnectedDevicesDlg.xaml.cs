@@ -116,9 +116,9 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.UC.Window
             btnOk.IsEnabled = items.Count > 0;
         }
 
-        private static bool IgnoreMissingGps()
+        private static bool HasArg(params string[] names)
         {
-            return Environment.GetCommandLineArgs().Any(a => string.Compare(a.TrimStart('-', '/'), "ignoreMissingGPS", true) == 0 || string.Compare(a.TrimStart('-', '/'), "iGPS", true) == 0);
+            return Environment.GetCommandLineArgs().Any(a => names.Any(n => string.Compare(a.TrimStart('-', '/'), n, true) == 0));
         }
 
         /// <summary>
@@ -177,7 +177,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.UC.Window
                 else
                 {
                     // -ignoreMissingGPS / -iGPS report a missing position as OK.
-                    item.ProgressResult = IgnoreMissingGps() ? PROGRESS_RESULT.OK : PROGRESS_RESULT.GPS_NOT_SET;
+                    item.ProgressResult = HasArg("ignoreMissingGPS", "iGPS") ? PROGRESS_RESULT.OK : PROGRESS_RESULT.GPS_NOT_SET;
                 }
             }
 
@@ -185,6 +185,36 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.UC.Window
             item.IsIndeterminate = false;
             item.ProgressResultVisibility = Visibility.Visible;
             item.ProgressVisibility = Visibility.Hidden;
+        }
+
+        /// <summary>
+        /// Shows the row's file in WavViewerDlg with the settings the events hand in, as the main
+        /// window's file list does; a confirmed result puts serial number, positions and comment
+        /// into the row.
+        /// </summary>
+        private void btnPreview_Click(object sender, RoutedEventArgs e)
+        {
+            LvFileItem item = (LvFileItem)((FrameworkElement)sender).DataContext;
+            lvFiles.SelectedItem = item;
+            string iniUser = AskForIniFileUserEvent?.Invoke();
+            WavAnalyzer.WavStructure s = item.WavAnalyzer?.Structure;
+            using (WavViewerDlg dlg = new WavViewerDlg(Title, AskForIniFileCommonEvent?.Invoke(), iniUser, HasArg("gps"), HasArg("sn"),
+                AskToSetHtmlFileToLocalEvent?.Invoke() == true, AskForMapProviderEvent?.Invoke() ?? IniFile.MAP_PROVIDER.GOOGLE,
+                new IniFile.IniFileBoolean(iniUser, IniFile.INI_SECTION.GRAPHICS, "Filled", false).Value,
+                s?.WavStructure_C200_PCI0_Chunk != null && (s.WavStructure_C200_PCI0_Chunk.Properties & 1) == 1,
+                new Dictionary<string, JalnolinBus.EA20Device>(), item.FileFullPath))
+            {
+                dlg.Owner = this;
+                dlg.ShowDialog();
+                if (dlg.IsOk_SerialNo && dlg.IsOk_GpsTransmitter1 && dlg.IsOk_GpsTransmitter2)
+                {
+                    item.ProgressResult = PROGRESS_RESULT.OK;
+                    item.SerialNr = dlg.SerialNr;
+                    item.LatLon_SenderA = dlg.LatLon_Transmitter1;
+                    item.LatLon_SenderB = dlg.LatLon_Transmitter2;
+                    item.Comment = dlg.Comment;
+                }
+            }
         }
 
         private void btnOk_Click(object sender, RoutedEventArgs e)

@@ -8,8 +8,8 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.UC.Window
 {
     /// <summary>
     /// Shows the data of one read measurement and where to move it. comboBox_PathWhereToMoveFile
-    /// carries the measurement in its Tag and the target folder the user typed in its Text (empty
-    /// means the data folder).
+    /// carries the measurement in its Tag and stays empty: the data folder, the only place where
+    /// the program finds stored measurements.
     /// </summary>
     public partial class MeasurementDataDlg : System.Windows.Window, IDisposable
     {
