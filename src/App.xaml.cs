@@ -570,9 +570,9 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
         if (tmpItem.StartsWith("-") || tmpItem.StartsWith("/")) { tmpItem = tmpItem.Substring(1); }
         // A leading "-" or "/" is stripped, and the text is split at the first "=". For example,
         // "-Lang=de" gives key "Lang" and value "de", and "/Demo" gives key and value "Demo". An
-        // "=" in first position is kept as part of the key.
-        if (tmpItem.IndexOf("=") > 0) { StartUpArguments.Add(tmpItem.Substring(0, tmpItem.IndexOf("=")), tmpItem.Substring(tmpItem.IndexOf("=") + "=".Length)); }
-        else { StartUpArguments.Add(tmpItem.Substring(0), tmpItem.Substring(0)); }
+        // "=" in first position is kept as part of the key. A repeated key keeps its first value.
+        if (tmpItem.IndexOf("=") > 0) { StartUpArguments.TryAdd(tmpItem.Substring(0, tmpItem.IndexOf("=")), tmpItem.Substring(tmpItem.IndexOf("=") + "=".Length)); }
+        else { StartUpArguments.TryAdd(tmpItem.Substring(0), tmpItem.Substring(0)); }
       }
 
       Boolean forceWriteFont = true;
@@ -720,7 +720,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
         // The leading backslash is needed because the name is appended directly to the desktop
         // folder string.
         String nameOfLink = $"\\{ExeNameWithoutExtension} [PUBLIC].lnk";
-        if (!File.Exists(Path.Combine(pathForLink, nameOfLink)))
+        if (!File.Exists(pathForLink + nameOfLink))
         {
           Object shortcutLocation = "Desktop";
 
@@ -741,13 +741,13 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
       if (e.Args != null && e.Args.Length > 0)
       {
         Boolean startAgain = false;
-        String args = string.Empty;
+        List<String> args = new();
         foreach (String item in e.Args)
         {
-          // The flag is matched case-insensitively and dropped. The other arguments are rejoined
-          // with single spaces.
+          // The flag is matched case-insensitively and dropped. The other arguments are passed on
+          // one by one, as they came.
           if (item.ToLower().Equals("-RestartFromCmd".ToLower())) { startAgain = true; continue; }
-          args = $"{args}{item} ";
+          args.Add(item);
         }
 
         if (startAgain)

@@ -114,7 +114,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                                 // longer matches the null, empty or client-address condition.
                                 if (_Last_UC_FileWavEntry != null && _DictOfWavFileContent.ContainsKey(_Last_UC_FileWavEntry.FileOfWav_FileName))
                                 {
-                                    sWhere = String.Format(" ({0} = {1} or {0}"
+                                    sWhere = String.Format(" {0} = {1} or ({0}"
                                         , Database.Tables.PdfDataCommon.Columns[Database.Tables.PdfDataCommon.COLUMNS.PDFID]
                                         , _DictOfWavFileContent[_Last_UC_FileWavEntry.FileOfWav_FileName].PdfId.ToString());
                                 }
@@ -123,9 +123,11 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                                 {
                                     #region Client Sender Address
                                     // sWhere opens a parenthesis and this format closes it with
-                                    // "))". For example " (pdfid = 7 or pdfid" becomes "where
-                                    // (pdfid = 7 or pdfid in (select ...))". Both places must
-                                    // change together, or the statement breaks.
+                                    // "))". For example " pdfid = 7 or (pdfid" becomes "where
+                                    // pdfid = 7 or (pdfid in (select ...)) and (...)", and "and"
+                                    // binds before "or", so the sender condition does not limit
+                                    // the current report. Both places must change together, or
+                                    // the statement breaks.
                                     string sSql = String.Format(
                                             "update {0} set {1} = {2} where{3} in (select {4} from {5} where {6} is null)) and ({1} is null or {1} = {7} or {1} in (select {8} from {9}))"
                                             , new object[] {
@@ -142,8 +144,8 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                                     });
                                     
                                     // The condition also takes reports whose sender is null or
-                                    // empty, so new reports receive the address. Reports that hold
-                                    // an individually typed sender are left alone.
+                                    // empty, so new reports receive the address. Other reports that
+                                    // hold an individually typed sender are left alone.
                                     dbPdfDataCommon.ExecuteScalar(sSql);
                                     #endregion
                                 }

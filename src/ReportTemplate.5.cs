@@ -417,22 +417,21 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                 }
             }
 
-            // All three keys are always added together above, so in practice the constructor with
-            // name and version is the one used. A serial number that is already known is not
+            // All three keys are always added together above; without a version the constructor
+            // with the serial number alone is used. A serial number that is already known is not
             // replaced.
             if (_SewBusParameter.ContainsKey("SN"))
             {
                 if (!_DictOfSerialNrs.ContainsKey(_SewBusParameter["SN"]))
                 {
-                    if (!_SewBusParameter.ContainsKey("DN") || !_SewBusParameter.ContainsKey("V"))
+                    if (!_SewBusParameter.ContainsKey("DN") || !_SewBusParameter.ContainsKey("V") || string.IsNullOrEmpty(_SewBusParameter["V"]))
                     {
                         _DictOfSerialNrs.Add(_SewBusParameter["SN"], new JalnolinBus.EA20Device(_SewBusParameter["SN"]));
                     }
                     else
                     {
                         // The version text has its dots and commas removed before it is parsed.
-                        // For example, "1.2.3" becomes 123. An empty or non-numeric version
-                        // throws.
+                        // For example, "1.2.3" becomes 123. A non-numeric version throws.
                         _DictOfSerialNrs.Add(_SewBusParameter["SN"], new JalnolinBus.EA20Device(_SewBusParameter["SN"],
                             _SewBusParameter["DN"], Convert.ToUInt16(_SewBusParameter["V"].Replace(".", string.Empty).Replace(",", string.Empty))));
                     }

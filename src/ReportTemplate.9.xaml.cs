@@ -442,7 +442,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
 						{
 							// Each PDF is started through the shell, so it opens in whatever
 							// viewer is registered for the file type.
-							System.Diagnostics.Process process=new System.Diagnostics.Process { StartInfo={ FileName=storedPdf.PdfFile, UseShellExecute=true, WindowStyle=System.Diagnostics.ProcessWindowStyle.Maximized } };
+							using (System.Diagnostics.Process process=new System.Diagnostics.Process { StartInfo={ FileName=storedPdf.PdfFile, UseShellExecute=true, WindowStyle=System.Diagnostics.ProcessWindowStyle.Maximized } })
 							{
 								process.Start();
 							}
