@@ -211,6 +211,9 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                     catch (Exception ex)
                     {
                         MessageBox.Show(this, ex.Message, this.Title, MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                        // The rollback below keeps every record, so no entry is closed and no
+                        // file is deleted.
+                        doClose = false;
                     }
                     finally
                     {
@@ -598,7 +601,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                                     doPdf = false;
                                     if (MessageBox.Show(this, (string)Application.Current.FindResource("MessageBox_Text_AskOpenAlreadyExistingPdf"), this.Title, MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
                                     {
-                                        System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(pathToStorePdf) { UseShellExecute = true });
+                                        System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(pathToStorePdf) { UseShellExecute = true })?.Dispose();
                                     }
                                 }
                             }
@@ -675,7 +678,10 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                     {
                         if (imageLogo.Tag != null)
                         {
-                            ea20Template.Generate(wavFileContent.TypeOfWav, pdfFilePath, new System.Drawing.Bitmap(imageLogo.Tag.ToString()), true);
+                            using (System.Drawing.Bitmap logo = new System.Drawing.Bitmap(imageLogo.Tag.ToString()))
+                            {
+                                ea20Template.Generate(wavFileContent.TypeOfWav, pdfFilePath, logo, true);
+                            }
                         }
                         else
                         {
@@ -686,7 +692,10 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                     {
                         if (File.Exists(wavFileContent.DictOfVariableContent["___REPORT_RECT_LOGO___"].ToString()))
                         {
-                            ea20Template.Generate(wavFileContent.TypeOfWav, pdfFilePath, new System.Drawing.Bitmap(wavFileContent.DictOfVariableContent["___REPORT_RECT_LOGO___"].ToString()), true);
+                            using (System.Drawing.Bitmap logo = new System.Drawing.Bitmap(wavFileContent.DictOfVariableContent["___REPORT_RECT_LOGO___"].ToString()))
+                            {
+                                ea20Template.Generate(wavFileContent.TypeOfWav, pdfFilePath, logo, true);
+                            }
                         }
                         else
                         {

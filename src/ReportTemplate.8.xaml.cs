@@ -479,7 +479,10 @@ internal sealed partial class ReportTemplate : Window, System.Windows.Markup.ICo
       // items.
       if (_IsServiceMode)
       {
-         this.Title                                         = String.Concat(this.Title, " [Service mode]");
+         if (!this.Title.EndsWith(" [Service mode]"))
+         {
+            this.Title                                      = String.Concat(this.Title, " [Service mode]");
+         }
 
          // The separator goes in at index 1 before the grid-lines entry goes in at index 2, so the
          // separator ends up directly above it.

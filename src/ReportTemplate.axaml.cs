@@ -73,14 +73,17 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
 				// so existence is checked before starting the viewer.
 				if (!string.IsNullOrEmpty(filePdf) && File.Exists(filePdf))
 				{
-					new Process
+					using (Process process = new Process
 					{
 						StartInfo = new ProcessStartInfo()
 						{
 							FileName = filePdf, UseShellExecute = true,
 							WindowStyle = ProcessWindowStyle.Maximized
 						}
-					}.Start();
+					})
+					{
+						process.Start();
+					}
 				}
 				else
 				{
@@ -187,7 +190,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
 		/// <summary>
 		/// Closes the selected recording: detaches its event handlers, drops it from both
 		/// dictionaries and the file list, and with doDeleteFile deletes every file in its folder
-		/// whose name starts with the WAV's base name. Returns false when nothing is selected or an
+		/// with the WAV's base name and any extension. Returns false when nothing is selected or an
 		/// exception occurs.
 		/// </summary>
 		private bool RemoveFileUI(bool doDeleteFile)
@@ -242,9 +245,9 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
 							{
 								if (File.Exists(_Last_UC_FileWavEntry.FileOfWav))
 								{
-									// The pattern "name*.*" also matches other recordings whose
-									// names begin with the same text.
-									IEnumerable<string> files = Directory.EnumerateFiles(Path.GetDirectoryName(_Last_UC_FileWavEntry.FileOfWav), $"{Path.GetFileNameWithoutExtension(_Last_UC_FileWavEntry.FileOfWav)}*.*");
+									// The pattern "name.*" takes the WAV and its .snd/.svm side
+									// file, not other recordings whose names begin with the same text.
+									IEnumerable<string> files = Directory.EnumerateFiles(Path.GetDirectoryName(_Last_UC_FileWavEntry.FileOfWav), $"{Path.GetFileNameWithoutExtension(_Last_UC_FileWavEntry.FileOfWav)}.*");
 									foreach (string fileChild in files)
 									{
 										if (File.Exists(fileChild))

@@ -32,9 +32,8 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop {
                     return;
                 }
             } else if(typeOfWav == TYPE_OF_WAV.C200) {
-                // The C200 check looks at the metric template only, even when the inch template is
-                // chosen further down.
-                if(string.IsNullOrEmpty(this._TemplatePrintingSeCorrC200MetricXml)) {
+                // The C200 check looks at the template chosen further down: inch or metric.
+                if(string.IsNullOrEmpty(this._KindOfMeasSystem == KIND_OF_MEAS_SYSTEM.INCH ? this._TemplatePrintingSeCorrC200InchXml : this._TemplatePrintingSeCorrC200MetricXml)) {
                     return;
                 }
             } else {
@@ -148,6 +147,8 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop {
                                     if(!this.canvasPage.Children.Contains((this._DictOfCanvasPageObject["___DEVICE_RECT_GRAPHIC___"] as Border))) {
                                         this.canvasPage.Children.Add((this._DictOfCanvasPageObject["___DEVICE_RECT_GRAPHIC___"] as Border));
                                     }
+                                    (this._DictOfCanvasPageObject["___DEVICE_RECT_GRAPHIC___"] as Border).MouseEnter -= this.CanvasPageRectGraphicBorder_MouseEnter;
+                                    (this._DictOfCanvasPageObject["___DEVICE_RECT_GRAPHIC___"] as Border).MouseLeave -= this.CanvasPageRectGraphicBorder_MouseLeave;
                                     (this._DictOfCanvasPageObject["___DEVICE_RECT_GRAPHIC___"] as Border).MouseEnter += this.CanvasPageRectGraphicBorder_MouseEnter;
                                     (this._DictOfCanvasPageObject["___DEVICE_RECT_GRAPHIC___"] as Border).MouseLeave += this.CanvasPageRectGraphicBorder_MouseLeave;
                                     // The inner canvas gets the same hover handlers as the border,
@@ -506,6 +507,8 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop {
                                     if(!this.canvasPage.Children.Contains((this._DictOfCanvasPageObject["___DEVICE_RECT_GRAPHIC___"] as Border))) {
                                         this.canvasPage.Children.Add((this._DictOfCanvasPageObject["___DEVICE_RECT_GRAPHIC___"] as Border));
                                     }
+                                    (this._DictOfCanvasPageObject["___DEVICE_RECT_GRAPHIC___"] as Border).MouseEnter -= this.CanvasPageRectGraphicBorder_MouseEnter;
+                                    (this._DictOfCanvasPageObject["___DEVICE_RECT_GRAPHIC___"] as Border).MouseLeave -= this.CanvasPageRectGraphicBorder_MouseLeave;
                                     (this._DictOfCanvasPageObject["___DEVICE_RECT_GRAPHIC___"] as Border).MouseEnter += this.CanvasPageRectGraphicBorder_MouseEnter;
                                     (this._DictOfCanvasPageObject["___DEVICE_RECT_GRAPHIC___"] as Border).MouseLeave += this.CanvasPageRectGraphicBorder_MouseLeave;
                                     _CanvasInner.MouseEnter += this.CanvasPageRectGraphicBorder_MouseEnter;
@@ -573,6 +576,8 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop {
                                     if(!this.canvasPage.Children.Contains((this._DictOfCanvasPageObject["___DEVICE_RECT_QUALITY___"] as Border))) {
                                         this.canvasPage.Children.Add((this._DictOfCanvasPageObject["___DEVICE_RECT_QUALITY___"] as Border));
                                     }
+                                    (this._DictOfCanvasPageObject["___DEVICE_RECT_QUALITY___"] as Border).MouseEnter -= this.CanvasPageRectQualityBorder_MouseEnter;
+                                    (this._DictOfCanvasPageObject["___DEVICE_RECT_QUALITY___"] as Border).MouseLeave -= this.CanvasPageRectQualityBorder_MouseLeave;
                                     (this._DictOfCanvasPageObject["___DEVICE_RECT_QUALITY___"] as Border).MouseEnter += this.CanvasPageRectQualityBorder_MouseEnter;
                                     (this._DictOfCanvasPageObject["___DEVICE_RECT_QUALITY___"] as Border).MouseLeave += this.CanvasPageRectQualityBorder_MouseLeave;
                                     _CanvasInner.MouseEnter += this.CanvasPageRectQualityBorder_MouseEnter;
