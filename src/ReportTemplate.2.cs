@@ -195,9 +195,9 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
       if (_DictOfUcFileWavEntry.ContainsKey(fileOfWav_FileName) == false) {
         SORT_FIELD sortField = ReadSortingFieldFromIni();
 
-        // Equals is called on progressResult, so that value must not be null here; the checks
-        // above always set it or the caller passes it in.
-        if (progressResult.Equals(FileWavEntry.PROGRESS_RESULT.OK)) {
+        // progressResult stays null when the caller passed none and every check above passed;
+        // the entry then takes it as OK.
+        if (FileWavEntry.PROGRESS_RESULT.OK.Equals(progressResult)) {
           _DictOfUcFileWavEntry.Add
           (
             fileOfWav_FileName,
@@ -352,9 +352,10 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                 );
           }
 
-          // The A200 tooltip reads the A200 data structure directly, so that structure must be
-          // present for every A200 recording that gets here.
-          if (wavFileContent.TypeOfWav == WavAnalyzer.WavStructure.TYPE_OF_WAV.A200) {
+          // The A200 tooltip reads the A200 data structure directly, so an A200 recording whose
+          // structure or data could not be read gets no tooltip.
+          if (wavFileContent.TypeOfWav == WavAnalyzer.WavStructure.TYPE_OF_WAV.A200
+                && wavFileContent.WavAnalyzer.Structure?.WavStructure_A200?.Data != null) {
             uc_FileWavEntry.SetToolTip
             (
               string.Format

@@ -179,8 +179,8 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                             });
 
                             // The recording is copied only if it is not already in the data
-                            // folder, so an existing copy is never overwritten. A failed copy is
-                            // swallowed and does not stop the commit.
+                            // folder, so an existing copy is never overwritten. A failed copy
+                            // rolls the new records back and is shown like any other error.
                             if (File.Exists(toFile) == false)
                             {
                                 try
@@ -190,6 +190,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                                 catch (Exception ex)
                                 {
                                     string tmp = ex.Message;
+                                    throw;
                                 }
                             }
 
@@ -367,9 +368,9 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                     using (PdfDataCommon t = new PdfDataCommon())
                     {
                         // The comment read from the device is the default. A template value
-                        // overrides it whenever the key is present.
+                        // overrides it whenever the key is present and not null.
                         string sComment = wfc.WavAnalyzer.Comment;
-                        if (wfc.DictOfVariableContent != null && wfc.DictOfVariableContent.ContainsKey("___DEVICE_COMMENT___"))
+                        if (wfc.DictOfVariableContent != null && wfc.DictOfVariableContent.ContainsKey("___DEVICE_COMMENT___") && wfc.DictOfVariableContent["___DEVICE_COMMENT___"] != null)
                         {
                             sComment = wfc.DictOfVariableContent["___DEVICE_COMMENT___"].ToString();
                         }

@@ -293,6 +293,8 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                 }
                 catch(Exception)
                 {
+                  // Not stored in full: the originals stay and no entry is shown.
+                  continue;
                 }
               }
               else
@@ -331,6 +333,8 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                 }
                 catch(Exception)
                 {
+                  // Not stored in full: the originals stay and no entry is shown.
+                  continue;
                 }
               }
 
@@ -343,6 +347,8 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                 }
                 catch(Exception)
                 {
+                  // Not stored in full: the originals stay and no entry is shown.
+                  continue;
                 }
               }
             }
@@ -374,6 +380,8 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
               }
               catch(Exception)
               {
+                // Not stored in full: the originals stay and no entry is shown.
+                continue;
               }
             }
 
