@@ -603,7 +603,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                                     {
                                         t.Insert(trans, new Dictionary<int, object> { { 1, wfc.PdfId }, 
                                                                                       { 2, kwp.Key }, 
-                                                                                      { 3, kwp.Key.GetType().Name }, 
+                                                                                      { 3, kwp.Value?.GetType().Name }, 
                                                                                       { 4, kwp.Value } });
                                     }
                                 }
@@ -612,7 +612,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                             {
                                 t.Insert(trans, new Dictionary<int, object> { { 1, wfc.PdfId }, 
                                                                               { 2, kwp.Key }, 
-                                                                              { 3, kwp.Key.GetType().Name }, 
+                                                                              { 3, kwp.Value?.GetType().Name }, 
                                                                               { 4, kwp.Value } });
                             }
                         }
