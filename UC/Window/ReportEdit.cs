@@ -1,7 +1,7 @@
 namespace Jalnolin.EA20.Storage.USB.Transfer.Report.UC.Window
 {
     /// <summary>
-    /// Only the target of the alias WindowReportEdit in ReportTemplate.2.cs; nothing uses it.
+    /// Only the target of the alias WindowReportEdit in ReportTemplate.FileEntryEvents.cs; nothing uses it.
     /// </summary>
     public static class ReportEdit
     {
