@@ -63,7 +63,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                 // These lookups index the dictionary directly. A missing key throws, and a null
                 // value throws on ToString; either case ends in the catch block and the method
                 // returns false.
-                string sPlaceOfIssue = wfc.DictOfVariableContent["___CLIENT_ADDRESS_OF_SENDER___"].ToString();
+                string sSenderAddress = wfc.DictOfVariableContent["___CLIENT_ADDRESS_OF_SENDER___"].ToString();
                 string sIssuePlace = wfc.DictOfVariableContent["___REPORT_SIGNATURE_PLACE___"].ToString();
                 string sIssueDate = wfc.DictOfVariableContent["___REPORT_SIGNATURE_DATE___"].ToString();
 
@@ -165,7 +165,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                                 { 5  , sIssuePlace },
                                 { 4  , sIssueDate },
                                 { 2  , sSender },
-                                { 3  , sPlaceOfIssue },
+                                { 3  , sSenderAddress },
                                 { 18 , sComment },
                                 { 7  , sCusto },
                                 { 8  , sCustomer_1 },
@@ -266,7 +266,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                 }
 
 
-                string sCuStATE = string.Empty;
+                string sCusto = string.Empty;
                 foreach (KeyValuePair<long, Customer> t in _DictOfCustomers)
                 {
                     // The comparison is made against the raw dictionary objects, so a customer
@@ -277,7 +277,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                         t.Value.Value3.Equals(wfc.DictOfVariableContent["___CLIENT_CUSTOMER_4___"]) &&
                         t.Value.Value4.Equals(wfc.DictOfVariableContent["___CLIENT_CUSTOMER_5___"]))
                     {
-                        sCuStATE = t.Value.Name;
+                        sCusto = t.Value.Name;
                         break;
                     }
                 }
@@ -395,27 +395,27 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                     {
                         if (wfc.TypeOfWav == WavStructure.TYPE_OF_WAV.A200)
                         {
-                            Library.Maps.Helper.LatLon zLatLon_pos_1 = new Library.Maps.Helper.LatLon(wfc.WavAnalyzer.Transmitter1_Latitude, wfc.WavAnalyzer.Transmitter1_Longitude);
+                            Library.Maps.Helper.LatLon latLon1 = new Library.Maps.Helper.LatLon(wfc.WavAnalyzer.Transmitter1_Latitude, wfc.WavAnalyzer.Transmitter1_Longitude);
                             t.Update(trans,
                                             new Dictionary<int, object> 
 																	{  
-																		{ 19,             zLatLon_pos_1.LatitudeAsStringWithComma },
-																		{ 20,             zLatLon_pos_1.LongitudeAsStringWithComma },
+																		{ 19,             latLon1.LatitudeAsStringWithComma },
+																		{ 20,             latLon1.LongitudeAsStringWithComma },
 																	},
                                             new Dictionary<int, string> { { 1, wfc.PdfId.ToString() } });
                         }
                         else if (wfc.TypeOfWav == WavStructure.TYPE_OF_WAV.EA05)
                         {
-                            Library.Maps.Helper.LatLon zLatLon_pos_1 = new Library.Maps.Helper.LatLon(wfc.WavAnalyzer.Transmitter1_Latitude, wfc.WavAnalyzer.Transmitter1_Longitude);
-                            Library.Maps.Helper.LatLon zLatLon_pos_2 = new Library.Maps.Helper.LatLon(wfc.WavAnalyzer.Transmitter2_Latitude, wfc.WavAnalyzer.Transmitter2_Longitude);
+                            Library.Maps.Helper.LatLon latLon1 = new Library.Maps.Helper.LatLon(wfc.WavAnalyzer.Transmitter1_Latitude, wfc.WavAnalyzer.Transmitter1_Longitude);
+                            Library.Maps.Helper.LatLon latLon2 = new Library.Maps.Helper.LatLon(wfc.WavAnalyzer.Transmitter2_Latitude, wfc.WavAnalyzer.Transmitter2_Longitude);
 
                             t.Update(trans,
                                             new Dictionary<int, object> 
 																	{  
-																		{ 19,             zLatLon_pos_1.LatitudeAsStringWithComma },
-																		{ 20,             zLatLon_pos_1.LongitudeAsStringWithComma },
-																		{ 21,             zLatLon_pos_2.LatitudeAsStringWithComma },
-																		{ 22,             zLatLon_pos_2.LongitudeAsStringWithComma }
+																		{ 19,             latLon1.LatitudeAsStringWithComma },
+																		{ 20,             latLon1.LongitudeAsStringWithComma },
+																		{ 21,             latLon2.LatitudeAsStringWithComma },
+																		{ 22,             latLon2.LongitudeAsStringWithComma }
 																	},
                                             new Dictionary<int, string> { { 1, wfc.PdfId.ToString() } });
                         }
@@ -431,17 +431,17 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                     object o = t.ExecuteScalar(trans, string.Format("select count(*) from {0} where {1} = {2}", PdfDataDevice.TABLE_NAME, PdfDataDevice.Columns[PdfDataDevice.COLUMNS.PDFID], wfc.PdfId.ToString()));
                     if (o != null && Convert.ToInt32(o) > 0)
                     {
-                        foreach (KeyValuePair<string, object> kwp in wfc.DictOfVariableContent)
+                        foreach (KeyValuePair<string, object> pair in wfc.DictOfVariableContent)
                         {
                             // The logo field is never written. The map field is written only when
                             // its value points into the temp folder, meaning a new image has been
                             // rendered.
-                            if (string.Compare(kwp.Key, "___DEVICE_RECT_MAP___", true) == 0 ||
-                                string.Compare(kwp.Key, "___REPORT_RECT_LOGO___", true) == 0)
+                            if (string.Compare(pair.Key, "___DEVICE_RECT_MAP___", true) == 0 ||
+                                string.Compare(pair.Key, "___REPORT_RECT_LOGO___", true) == 0)
                             {
-                                if (string.Compare(kwp.Key, "___DEVICE_RECT_MAP___", true) == 0)
+                                if (string.Compare(pair.Key, "___DEVICE_RECT_MAP___", true) == 0)
                                 {
-                                    if (kwp.Value.ToString().StartsWith(System.IO.Path.GetTempPath()))
+                                    if (pair.Value.ToString().StartsWith(System.IO.Path.GetTempPath()))
                                     {
                                         // The previously stored map image is deleted before it is
                                         // replaced. A failed delete is ignored.
@@ -463,17 +463,17 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                                         // name unique. The loop waits 1 ms and rebuilds the name
                                         // until no file with that name exists, so an older image
                                         // is never overwritten.
-                                        string zMapImageFile = System.IO.Path.Combine(App.IniFileValues.PATH_USERS_PUBLIC_JALNOLIN_EA20_STORAGE_USB_DATA_FILES,
+                                        string mapImageFile = System.IO.Path.Combine(App.IniFileValues.PATH_USERS_PUBLIC_JALNOLIN_EA20_STORAGE_USB_DATA_FILES,
                                                                                        string.Format("{0}_{1}.bmp", System.IO.Path.GetFileNameWithoutExtension(wfc.FileOfWav), DateTime.Now.ToString("yyyyMMddHHmmssfffff")));
-                                        while (File.Exists(zMapImageFile))
+                                        while (File.Exists(mapImageFile))
                                         {
                                             Thread.Sleep(1);
-                                            zMapImageFile = System.IO.Path.Combine(App.IniFileValues.PATH_USERS_PUBLIC_JALNOLIN_EA20_STORAGE_USB_DATA_FILES,
+                                            mapImageFile = System.IO.Path.Combine(App.IniFileValues.PATH_USERS_PUBLIC_JALNOLIN_EA20_STORAGE_USB_DATA_FILES,
                                                                                     string.Format("{0}_{1}.bmp", System.IO.Path.GetFileNameWithoutExtension(wfc.FileOfWav), DateTime.Now.ToString("yyyyMMddHHmmssfffff")));
                                         }
                                         try
                                         {
-                                            File.Copy(kwp.Value.ToString(), zMapImageFile);
+                                            File.Copy(pair.Value.ToString(), mapImageFile);
                                         }
                                         catch (Exception ex)
                                         {
@@ -481,24 +481,24 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                                         }
                                         // The row path is updated even if the copy failed, so the
                                         // stored path can point to a file that does not exist.
-                                        t.Update(trans, new Dictionary<int, object> { { 4, zMapImageFile } },
-                                                        new Dictionary<int, string> { { 1, wfc.PdfId.ToString() }, { 2, Helper.GetStringValue(kwp.Key.ToString()) } });
+                                        t.Update(trans, new Dictionary<int, object> { { 4, mapImageFile } },
+                                                        new Dictionary<int, string> { { 1, wfc.PdfId.ToString() }, { 2, Helper.GetStringValue(pair.Key.ToString()) } });
                                     }
                                 }
                             }
-                            else if (string.Compare(kwp.Key, "___DEVICE_RECT_QUALITY___", true) == 0)
+                            else if (string.Compare(pair.Key, "___DEVICE_RECT_QUALITY___", true) == 0)
                             {
                                 // Quality values are stored only for recordings that are not A200.
                                 if (wfc.TypeOfWav != WavStructure.TYPE_OF_WAV.A200)
                                 {
-                                    t.Update(trans, new Dictionary<int, object> { { 4, kwp.Value } },
-                                                    new Dictionary<int, string> { { 1, wfc.PdfId.ToString() }, { 2, Helper.GetStringValue(kwp.Key) } });
+                                    t.Update(trans, new Dictionary<int, object> { { 4, pair.Value } },
+                                                    new Dictionary<int, string> { { 1, wfc.PdfId.ToString() }, { 2, Helper.GetStringValue(pair.Key) } });
                                 }
                             }
-                            else if (string.Compare(kwp.Key, "___DEVICE_RECT_GRAPHIC___", true) != 0 || kwp.Value == null)
+                            else if (string.Compare(pair.Key, "___DEVICE_RECT_GRAPHIC___", true) != 0 || pair.Value == null)
                             {
-                                t.Update(trans, new Dictionary<int, object> { { 4, kwp.Value } },
-                                                new Dictionary<int, string> { { 1, wfc.PdfId.ToString() }, { 2, Helper.GetStringValue(kwp.Key) } });
+                                t.Update(trans, new Dictionary<int, object> { { 4, pair.Value } },
+                                                new Dictionary<int, string> { { 1, wfc.PdfId.ToString() }, { 2, Helper.GetStringValue(pair.Key) } });
                             }
                         }
                         // Clearing trans after the commit keeps the finally block from rolling it
@@ -514,26 +514,26 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                     else
                     {
                         #region we need to create entries in Datadevice, datadevicevalues
-                        foreach (KeyValuePair<string, object> kwp in wfc.DictOfVariableContent)
+                        foreach (KeyValuePair<string, object> pair in wfc.DictOfVariableContent)
                         {
-                            if (string.Compare(kwp.Key, "___DEVICE_RECT_MAP___", true) == 0 ||
-                                string.Compare(kwp.Key, "___REPORT_RECT_LOGO___", true) == 0)
+                            if (string.Compare(pair.Key, "___DEVICE_RECT_MAP___", true) == 0 ||
+                                string.Compare(pair.Key, "___REPORT_RECT_LOGO___", true) == 0)
                             {
-                                if (string.Compare(kwp.Key, "___DEVICE_RECT_MAP___", true) == 0)
+                                if (string.Compare(pair.Key, "___DEVICE_RECT_MAP___", true) == 0)
                                 {
-                                    if (kwp.Value.ToString().StartsWith(System.IO.Path.GetTempPath()))
+                                    if (pair.Value.ToString().StartsWith(System.IO.Path.GetTempPath()))
                                     {
-                                        string zMapImageFile = System.IO.Path.Combine(App.IniFileValues.PATH_USERS_PUBLIC_JALNOLIN_EA20_STORAGE_USB_DATA_FILES,
+                                        string mapImageFile = System.IO.Path.Combine(App.IniFileValues.PATH_USERS_PUBLIC_JALNOLIN_EA20_STORAGE_USB_DATA_FILES,
                                                                                        string.Format("{0}_{1}.bmp", System.IO.Path.GetFileNameWithoutExtension(wfc.GenerateNewFileName(wfc.SerialNr)), DateTime.Now.ToString("yyyyMMddHHmmssfffff")));
-                                        while (File.Exists(zMapImageFile))
+                                        while (File.Exists(mapImageFile))
                                         {
                                             Thread.Sleep(1);
-                                            zMapImageFile = System.IO.Path.Combine(App.IniFileValues.PATH_USERS_PUBLIC_JALNOLIN_EA20_STORAGE_USB_DATA_FILES,
+                                            mapImageFile = System.IO.Path.Combine(App.IniFileValues.PATH_USERS_PUBLIC_JALNOLIN_EA20_STORAGE_USB_DATA_FILES,
                                                                                     string.Format("{0}_{1}.bmp", System.IO.Path.GetFileNameWithoutExtension(wfc.GenerateNewFileName(wfc.SerialNr)), DateTime.Now.ToString("yyyyMMddHHmmssfffff")));
                                         }
                                         try
                                         {
-                                            File.Copy(kwp.Value.ToString(), zMapImageFile);
+                                            File.Copy(pair.Value.ToString(), mapImageFile);
                                         }
                                         catch (Exception ex)
                                         {
@@ -543,14 +543,14 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                                         // String, not the type of the value.
                                         t.Insert(trans, new Dictionary<int, object> 
                                                         {   { 1, wfc.PdfId }, 
-                                                            { 2, kwp.Key }, 
-                                                            { 3, kwp.Key.GetType().Name }, 
-                                                            { 4, zMapImageFile } 
+                                                            { 2, pair.Key }, 
+                                                            { 3, pair.Key.GetType().Name }, 
+                                                            { 4, mapImageFile } 
                                                         });
                                     }
                                 }
                             }
-                            else if (string.Compare(kwp.Key, "___DEVICE_RECT_GRAPHIC___", true) == 0 && kwp.Value != null)
+                            else if (string.Compare(pair.Key, "___DEVICE_RECT_GRAPHIC___", true) == 0 && pair.Value != null)
                             {
                                 using (PdfDataDeviceValues ts = new PdfDataDeviceValues())
                                 {
@@ -558,12 +558,12 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                                     // Each element of the graph array becomes its own row marked
                                     // "array". Its points are then stored as child rows linked by
                                     // the new row id.
-                                    object[] aGraphics = (object[])kwp.Value;
+                                    object[] aGraphics = (object[])pair.Value;
 
                                     foreach (object oGraphic in aGraphics)
                                     {
                                         lValueID = t.Insert(trans, new Dictionary<int, object> { { 1, wfc.PdfId }, 
-                                                                                                 { 2, kwp.Key }, 
+                                                                                                 { 2, pair.Key }, 
                                                                                                  { 3, oGraphic.GetType().Name }, 
                                                                                                  { 4, "array" } });
                                         if (lValueID > 0)
@@ -573,19 +573,19 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                                                 // A200 graphs must be List<ushort> and EA05 graphs
                                                 // must be sequences of short. Any other element type
                                                 // throws, and the whole transaction is rolled back.
-                                                foreach (ushort lP in (List<ushort>)oGraphic)
+                                                foreach (ushort point in (List<ushort>)oGraphic)
                                                 {
                                                     ts.Insert(trans, new Dictionary<int, object> { { 1,     lValueID }, 
-                                                                                                   { 2,     lP } 
+                                                                                                   { 2,     point } 
                                                                                                  });
                                                 }
                                             }
                                             else if (wfc.TypeOfWav == WavStructure.TYPE_OF_WAV.EA05)
                                             {
-                                                foreach (short lP in (IEnumerable<short>)oGraphic)
+                                                foreach (short point in (IEnumerable<short>)oGraphic)
                                                 {
                                                     ts.Insert(trans, new Dictionary<int, object> { { 1,     lValueID }, 
-                                                                                                   { 2,     lP } 
+                                                                                                   { 2,     point } 
                                                                                                  });
                                                 }
                                             }
@@ -593,7 +593,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                                     }
                                 }
                             }
-                            else if (string.Compare(kwp.Key, "___DEVICE_RECT_QUALITY___", true) == 0)
+                            else if (string.Compare(pair.Key, "___DEVICE_RECT_QUALITY___", true) == 0)
                             {
                                 if (wfc.TypeOfWav != WavStructure.TYPE_OF_WAV.A200)
                                 {
@@ -602,18 +602,18 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                                     if (wfc.TypeOfWav == WavStructure.TYPE_OF_WAV.EA05)
                                     {
                                         t.Insert(trans, new Dictionary<int, object> { { 1, wfc.PdfId }, 
-                                                                                      { 2, kwp.Key }, 
-                                                                                      { 3, kwp.Value?.GetType().Name }, 
-                                                                                      { 4, kwp.Value } });
+                                                                                      { 2, pair.Key }, 
+                                                                                      { 3, pair.Value?.GetType().Name }, 
+                                                                                      { 4, pair.Value } });
                                     }
                                 }
                             }
                             else
                             {
                                 t.Insert(trans, new Dictionary<int, object> { { 1, wfc.PdfId }, 
-                                                                              { 2, kwp.Key }, 
-                                                                              { 3, kwp.Value?.GetType().Name }, 
-                                                                              { 4, kwp.Value } });
+                                                                              { 2, pair.Key }, 
+                                                                              { 3, pair.Value?.GetType().Name }, 
+                                                                              { 4, pair.Value } });
                             }
                         }
                         if (trans != null)
