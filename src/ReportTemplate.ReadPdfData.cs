@@ -60,17 +60,16 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                         // break, so duplicate rows for the same file are ignored.
                         foreach (DataRow dataRow in dataTable.Rows)
                         {
-                            String pTmp = dataRow[PdfDataCommon.Columns[PdfDataCommon.COLUMNS.CLIENT_SIGNATURE_DATE]].ToString();
+                            String signatureDate = dataRow[PdfDataCommon.Columns[PdfDataCommon.COLUMNS.CLIENT_SIGNATURE_DATE]].ToString();
                             // Only strings containing a dash are parsed and reformatted as a short
                             // date in the current culture; any other non-empty text, such as an
                             // already formatted date, is passed through unchanged.
-                            if (pTmp.Length > 0 && pTmp.IndexOf("-") > -1)
+                            if (signatureDate.Length > 0 && signatureDate.IndexOf("-") > -1)
                             {
-                                pTmp = Convert.ToDateTime(pTmp).ToShortDateString();
+                                signatureDate = Convert.ToDateTime(signatureDate).ToShortDateString();
                             }
-                            wavFileContent.DictOfVariableContent["___REPORT_SIGNATURE_DATE___"] = pTmp;
-                            pTmp = dataRow[PdfDataCommon.Columns[PdfDataCommon.COLUMNS.CLIENT_SIGNATURE_PLACE]].ToString();
-                            wavFileContent.DictOfVariableContent["___REPORT_SIGNATURE_PLACE___"] = pTmp;
+                            wavFileContent.DictOfVariableContent["___REPORT_SIGNATURE_DATE___"] = signatureDate;
+                            wavFileContent.DictOfVariableContent["___REPORT_SIGNATURE_PLACE___"] = dataRow[PdfDataCommon.Columns[PdfDataCommon.COLUMNS.CLIENT_SIGNATURE_PLACE]].ToString();
                             wavFileContent.DictOfVariableContent["___CLIENT_ADDRESS_OF_SENDER___"] = dataRow[PdfDataCommon.Columns[PdfDataCommon.COLUMNS.CLIENT_SENDER_ADDRESS]].ToString();
                             wavFileContent.DictOfVariableContent["___CLIENT_CUSTOMER_1___"] = dataRow[PdfDataCommon.Columns[PdfDataCommon.COLUMNS.CUSTOMER_VALUE1]].ToString();
                             wavFileContent.DictOfVariableContent["___CLIENT_CUSTOMER_2___"] = dataRow[PdfDataCommon.Columns[PdfDataCommon.COLUMNS.CUSTOMER_VALUE2]].ToString();
