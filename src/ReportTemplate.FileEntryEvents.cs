@@ -242,7 +242,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
       // each call adds them again.
       if (_DictOfUcFileWavEntry.ContainsKey(fileOfWav_FileName)) {
         _DictOfUcFileWavEntry[fileOfWav_FileName].Visibility = Visibility.Visible;
-        _DictOfUcFileWavEntry[fileOfWav_FileName].UC_Ask_Selected += new FileWavEntry.UC_Ask_Selected_EventHandler(ucFileWav_UC_UC_Ask_Selected);
+        _DictOfUcFileWavEntry[fileOfWav_FileName].UC_Ask_Selected += new FileWavEntry.UC_Ask_Selected_EventHandler(ucFileWavEntry_UC_Ask_Selected);
         _DictOfUcFileWavEntry[fileOfWav_FileName].UC_CloseFile += new FileWavEntry.UC_CloseFile_EventHandler(ucFileWavEntry_UC_CloseFile);
         _DictOfUcFileWavEntry[fileOfWav_FileName].UC_Map += new FileWavEntry.UC_Map_EventHandler(ucFileWavEntry_UC_Map);
         _DictOfUcFileWavEntry[fileOfWav_FileName].UC_MouseEnter += new FileWavEntry.UC_MouseEnter_EventHandler(ucFileWavEntry_UC_MouseEnter);
@@ -276,7 +276,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
     /// The list entries ask the window which entry is selected, and the answer is the last entry
     /// remembered.
     /// </summary>
-    private FileWavEntry ucFileWav_UC_UC_Ask_Selected()
+    private FileWavEntry ucFileWavEntry_UC_Ask_Selected()
       => _Last_UC_FileWavEntry;
 
 

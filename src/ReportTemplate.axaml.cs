@@ -214,7 +214,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
 				{
 					// Each handler is detached before the entry is dropped, so the removed control
 					// can no longer raise events into this window.
-					_DictOfUcFileWavEntry[_Last_UC_FileWavEntry.FileOfWav_FileName].UC_Ask_Selected -= new FileWavEntry.UC_Ask_Selected_EventHandler(ucFileWav_UC_UC_Ask_Selected);
+					_DictOfUcFileWavEntry[_Last_UC_FileWavEntry.FileOfWav_FileName].UC_Ask_Selected -= new FileWavEntry.UC_Ask_Selected_EventHandler(ucFileWavEntry_UC_Ask_Selected);
 					_DictOfUcFileWavEntry[_Last_UC_FileWavEntry.FileOfWav_FileName].UC_CloseFile -= new FileWavEntry.UC_CloseFile_EventHandler(ucFileWavEntry_UC_CloseFile);
 					_DictOfUcFileWavEntry[_Last_UC_FileWavEntry.FileOfWav_FileName].UC_Map -= new FileWavEntry.UC_Map_EventHandler(ucFileWavEntry_UC_Map);
 					_DictOfUcFileWavEntry[_Last_UC_FileWavEntry.FileOfWav_FileName].UC_MouseEnter -= new FileWavEntry.UC_MouseEnter_EventHandler(ucFileWavEntry_UC_MouseEnter);
