@@ -206,7 +206,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
               fileOfWav,
               _DictOfWavFileContent[fileOfWav_FileName].WavAnalyzer.StartDateTime,
               _DictOfWavFileContent[fileOfWav_FileName].WavAnalyzer.Location[0],
-              _DictOfWavFileContent[(fileOfWav_FileName)].WavAnalyzer.Comment,
+              _DictOfWavFileContent[fileOfWav_FileName].WavAnalyzer.Comment,
               _DictOfWavFileContent[fileOfWav_FileName].WavAnalyzer.HasPlayableWav,
               (sortField == SORT_FIELD.FILENAME
                 ? FileWavEntry.SORTFIELD.Filename
@@ -224,7 +224,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
               fileOfWav,
               _DictOfWavFileContent[fileOfWav_FileName].WavAnalyzer.StartDateTime,
               _DictOfWavFileContent[fileOfWav_FileName].WavAnalyzer.Location[0],
-              _DictOfWavFileContent[(fileOfWav_FileName)].WavAnalyzer.Comment,
+              _DictOfWavFileContent[fileOfWav_FileName].WavAnalyzer.Comment,
               _DictOfWavFileContent[fileOfWav_FileName].WavAnalyzer.HasPlayableWav,
               (sortField == SORT_FIELD.FILENAME
                 ? FileWavEntry.SORTFIELD.Filename
