@@ -305,7 +305,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
     }
 
 
-    private void ucNoFilesFoundEntry_UC_MouseEnter(NoFilesFoundEntry fileWavEntry)
+    private void ucNoFilesFoundEntry_UC_MouseEnter(NoFilesFoundEntry noFilesFoundEntry)
     {
       do_ucFileWavEntry_UC_MouseEnter();
     }
@@ -528,7 +528,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
       }
     }
 
-    private void ucNoFilesFoundEntry_UC_MouseLeave(NoFilesFoundEntry fileWavEntry)
+    private void ucNoFilesFoundEntry_UC_MouseLeave(NoFilesFoundEntry noFilesFoundEntry)
     {
       do_ucFileWavEntry_UC_MouseLeave();
     }
