@@ -131,7 +131,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                         {
                             pdfId = pdfTbl.Insert(trans, new Dictionary<int, object> 
                             { 
-                                { 1, DateTime.Now }
+                                { (int)Pdf.COLUMNS.CREATED, DateTime.Now }
                             });
                         }
 
@@ -161,21 +161,21 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                             // the file name to 24.
                             t.Insert(trans, new Dictionary<int, object> 
                             { 
-                                { 1  , pdfId },
-                                { 5  , sIssuePlace },
-                                { 4  , sIssueDate },
-                                { 2  , sSender },
-                                { 3  , sSenderAddress },
-                                { 18 , sComment },
-                                { 7  , sCusto },
-                                { 8  , sCustomer_1 },
-                                { 9  , sCustomer_2 },
-                                { 10 , sCustomer_3 },
-                                { 11 , sCustomer_4 },
-                                { 12 , sCustomer_5 },
-                                { 23 , serialNr },
-                                { 17 , recordedOn },
-                                { 24 , fname }
+                                { (int)PdfDataCommon.COLUMNS.PDFID, pdfId },
+                                { (int)PdfDataCommon.COLUMNS.CLIENT_SIGNATURE_PLACE, sIssuePlace },
+                                { (int)PdfDataCommon.COLUMNS.CLIENT_SIGNATURE_DATE, sIssueDate },
+                                { (int)PdfDataCommon.COLUMNS.CLIENT_SENDER, sSender },
+                                { (int)PdfDataCommon.COLUMNS.CLIENT_SENDER_ADDRESS, sSenderAddress },
+                                { (int)PdfDataCommon.COLUMNS.NOTICE, sComment },
+                                { (int)PdfDataCommon.COLUMNS.CLIENTNAME, sCusto },
+                                { (int)PdfDataCommon.COLUMNS.CUSTOMER_VALUE1, sCustomer_1 },
+                                { (int)PdfDataCommon.COLUMNS.CUSTOMER_VALUE2, sCustomer_2 },
+                                { (int)PdfDataCommon.COLUMNS.CUSTOMER_VALUE3, sCustomer_3 },
+                                { (int)PdfDataCommon.COLUMNS.CUSTOMER_VALUE4, sCustomer_4 },
+                                { (int)PdfDataCommon.COLUMNS.CUSTOMER_VALUE5, sCustomer_5 },
+                                { (int)PdfDataCommon.COLUMNS.SERIALNO, serialNr },
+                                { (int)PdfDataCommon.COLUMNS.RECORDED_ON, recordedOn },
+                                { (int)PdfDataCommon.COLUMNS.WAVFILE, fname }
                             });
 
                             // The recording is copied only if it is not already in the data
@@ -287,35 +287,35 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                 {
                     Dictionary<int, object> values = new Dictionary<int, object>
                     {
-                        { 2  , sSender },
-                        { 16 , wfc.MapCurrentZoom }
+                        { (int)PdfDataCommon.COLUMNS.CLIENT_SENDER, sSender },
+                        { (int)PdfDataCommon.COLUMNS.MAP_ZOOM, wfc.MapCurrentZoom }
                     };
                     // A template value that is null is left out, so the stored column keeps its
                     // previous content instead of being cleared.
                     if (wfc.DictOfVariableContent["___CLIENT_ADDRESS_OF_SENDER___"] != null)
                     {
-                        values.Add(3, wfc.DictOfVariableContent["___CLIENT_ADDRESS_OF_SENDER___"]);
+                        values.Add((int)PdfDataCommon.COLUMNS.CLIENT_SENDER_ADDRESS, wfc.DictOfVariableContent["___CLIENT_ADDRESS_OF_SENDER___"]);
                     }
                     if (wfc.DictOfVariableContent["___REPORT_SIGNATURE_DATE___"] != null)
                     {
-                        values.Add(4, wfc.DictOfVariableContent["___REPORT_SIGNATURE_DATE___"]);
+                        values.Add((int)PdfDataCommon.COLUMNS.CLIENT_SIGNATURE_DATE, wfc.DictOfVariableContent["___REPORT_SIGNATURE_DATE___"]);
                     }
                     if (wfc.DictOfVariableContent["___REPORT_SIGNATURE_PLACE___"] != null)
                     {
-                        values.Add(5, wfc.DictOfVariableContent["___REPORT_SIGNATURE_PLACE___"]);
+                        values.Add((int)PdfDataCommon.COLUMNS.CLIENT_SIGNATURE_PLACE, wfc.DictOfVariableContent["___REPORT_SIGNATURE_PLACE___"]);
                     }
                     if (wfc.DictOfVariableContent["___REPORT_NOTICE___"] != null)
                     {
-                        values.Add(18, wfc.DictOfVariableContent["___REPORT_NOTICE___"]);
+                        values.Add((int)PdfDataCommon.COLUMNS.NOTICE, wfc.DictOfVariableContent["___REPORT_NOTICE___"]);
                     }
                     if (wfc.DictOfVariableContent["___DEVICE_COMMENT___"] != null)
                     {
-                        values.Add(6, wfc.DictOfVariableContent["___DEVICE_COMMENT___"]);
+                        values.Add((int)PdfDataCommon.COLUMNS.COMMENT, wfc.DictOfVariableContent["___DEVICE_COMMENT___"]);
                     }
                     if (wfc.MapCurrentCenter != null)
                     {
-                        values.Add(14, wfc.MapCurrentCenter.LatitudeAsStringWithComma);
-                        values.Add(15, wfc.MapCurrentCenter.LongitudeAsStringWithComma);
+                        values.Add((int)PdfDataCommon.COLUMNS.MAP_CENTER_LAT, wfc.MapCurrentCenter.LatitudeAsStringWithComma);
+                        values.Add((int)PdfDataCommon.COLUMNS.MAP_CENTER_LON, wfc.MapCurrentCenter.LongitudeAsStringWithComma);
                     }
                     // A transmitter position is written only when both its latitude and longitude
                     // are non-zero. A position lying exactly on the equator or the prime meridian
@@ -323,17 +323,17 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                     if (wfc.WavAnalyzer.Transmitter1_Latitude != 0 && wfc.WavAnalyzer.Transmitter1_Longitude != 0)
                     {
                         Library.Maps.Helper.LatLon latlon = new Library.Maps.Helper.LatLon(wfc.WavAnalyzer.Transmitter1_Latitude, wfc.WavAnalyzer.Transmitter1_Longitude);
-                        values.Add(19, latlon.LatitudeAsStringWithComma);
-                        values.Add(20, latlon.LongitudeAsStringWithComma);
+                        values.Add((int)PdfDataCommon.COLUMNS.SENDER1_LAT, latlon.LatitudeAsStringWithComma);
+                        values.Add((int)PdfDataCommon.COLUMNS.SENDER1_LON, latlon.LongitudeAsStringWithComma);
                     }
                     if (wfc.WavAnalyzer.Transmitter2_Latitude != 0 && wfc.WavAnalyzer.Transmitter2_Longitude != 0)
                     {
                         Library.Maps.Helper.LatLon latlon = new Library.Maps.Helper.LatLon(wfc.WavAnalyzer.Transmitter2_Latitude, wfc.WavAnalyzer.Transmitter2_Longitude);
-                        values.Add(21, latlon.LatitudeAsStringWithComma);
-                        values.Add(22, latlon.LongitudeAsStringWithComma);
+                        values.Add((int)PdfDataCommon.COLUMNS.SENDER2_LAT, latlon.LatitudeAsStringWithComma);
+                        values.Add((int)PdfDataCommon.COLUMNS.SENDER2_LON, latlon.LongitudeAsStringWithComma);
                     }
                     // Success means at least one row changed.
-                    ok = t.Update(values, new Dictionary<int, string> { { 1, wfc.PdfId.ToString() } }) > 0;
+                    ok = t.Update(values, new Dictionary<int, string> { { (int)PdfDataCommon.COLUMNS.PDFID, wfc.PdfId.ToString() } }) > 0;
                 }
             }
             catch (Exception ex)
@@ -377,12 +377,12 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                         t.Update(trans,
                                     new Dictionary<int, object> 
 																{ 
-																	{ 6,      sComment },
-																	{ 14,     wfc.MapCurrentCenter.LatitudeAsStringWithComma },
-																	{ 15,     wfc.MapCurrentCenter.LongitudeAsStringWithComma },
-																	{ 16,     wfc.MapCurrentZoom },
+																	{ (int)PdfDataCommon.COLUMNS.COMMENT, sComment },
+																	{ (int)PdfDataCommon.COLUMNS.MAP_CENTER_LAT, wfc.MapCurrentCenter.LatitudeAsStringWithComma },
+																	{ (int)PdfDataCommon.COLUMNS.MAP_CENTER_LON, wfc.MapCurrentCenter.LongitudeAsStringWithComma },
+																	{ (int)PdfDataCommon.COLUMNS.MAP_ZOOM, wfc.MapCurrentZoom },
 																},
-                                    new Dictionary<int, string> { { 1, wfc.PdfId.ToString() } });
+                                    new Dictionary<int, string> { { (int)PdfDataCommon.COLUMNS.PDFID, wfc.PdfId.ToString() } });
                     }
                 }
 
@@ -399,10 +399,10 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                             t.Update(trans,
                                             new Dictionary<int, object> 
 																	{  
-																		{ 19,             latLon1.LatitudeAsStringWithComma },
-																		{ 20,             latLon1.LongitudeAsStringWithComma },
+																		{ (int)PdfDataCommon.COLUMNS.SENDER1_LAT, latLon1.LatitudeAsStringWithComma },
+																		{ (int)PdfDataCommon.COLUMNS.SENDER1_LON, latLon1.LongitudeAsStringWithComma },
 																	},
-                                            new Dictionary<int, string> { { 1, wfc.PdfId.ToString() } });
+                                            new Dictionary<int, string> { { (int)PdfDataCommon.COLUMNS.PDFID, wfc.PdfId.ToString() } });
                         }
                         else if (wfc.TypeOfWav == WavStructure.TYPE_OF_WAV.EA05)
                         {
@@ -412,12 +412,12 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                             t.Update(trans,
                                             new Dictionary<int, object> 
 																	{  
-																		{ 19,             latLon1.LatitudeAsStringWithComma },
-																		{ 20,             latLon1.LongitudeAsStringWithComma },
-																		{ 21,             latLon2.LatitudeAsStringWithComma },
-																		{ 22,             latLon2.LongitudeAsStringWithComma }
+																		{ (int)PdfDataCommon.COLUMNS.SENDER1_LAT, latLon1.LatitudeAsStringWithComma },
+																		{ (int)PdfDataCommon.COLUMNS.SENDER1_LON, latLon1.LongitudeAsStringWithComma },
+																		{ (int)PdfDataCommon.COLUMNS.SENDER2_LAT, latLon2.LatitudeAsStringWithComma },
+																		{ (int)PdfDataCommon.COLUMNS.SENDER2_LON, latLon2.LongitudeAsStringWithComma }
 																	},
-                                            new Dictionary<int, string> { { 1, wfc.PdfId.ToString() } });
+                                            new Dictionary<int, string> { { (int)PdfDataCommon.COLUMNS.PDFID, wfc.PdfId.ToString() } });
                         }
                     }
                 }
@@ -481,8 +481,8 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                                         }
                                         // The row path is updated even if the copy failed, so the
                                         // stored path can point to a file that does not exist.
-                                        t.Update(trans, new Dictionary<int, object> { { 4, mapImageFile } },
-                                                        new Dictionary<int, string> { { 1, wfc.PdfId.ToString() }, { 2, Helper.GetStringValue(pair.Key.ToString()) } });
+                                        t.Update(trans, new Dictionary<int, object> { { (int)PdfDataDevice.COLUMNS.FIELDVALUE, mapImageFile } },
+                                                        new Dictionary<int, string> { { (int)PdfDataDevice.COLUMNS.PDFID, wfc.PdfId.ToString() }, { (int)PdfDataDevice.COLUMNS.FIELDNAME, Helper.GetStringValue(pair.Key.ToString()) } });
                                     }
                                 }
                             }
@@ -491,14 +491,14 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                                 // Quality values are stored only for recordings that are not A200.
                                 if (wfc.TypeOfWav != WavStructure.TYPE_OF_WAV.A200)
                                 {
-                                    t.Update(trans, new Dictionary<int, object> { { 4, pair.Value } },
-                                                    new Dictionary<int, string> { { 1, wfc.PdfId.ToString() }, { 2, Helper.GetStringValue(pair.Key) } });
+                                    t.Update(trans, new Dictionary<int, object> { { (int)PdfDataDevice.COLUMNS.FIELDVALUE, pair.Value } },
+                                                    new Dictionary<int, string> { { (int)PdfDataDevice.COLUMNS.PDFID, wfc.PdfId.ToString() }, { (int)PdfDataDevice.COLUMNS.FIELDNAME, Helper.GetStringValue(pair.Key) } });
                                 }
                             }
                             else if (string.Compare(pair.Key, "___DEVICE_RECT_GRAPHIC___", true) != 0 || pair.Value == null)
                             {
-                                t.Update(trans, new Dictionary<int, object> { { 4, pair.Value } },
-                                                new Dictionary<int, string> { { 1, wfc.PdfId.ToString() }, { 2, Helper.GetStringValue(pair.Key) } });
+                                t.Update(trans, new Dictionary<int, object> { { (int)PdfDataDevice.COLUMNS.FIELDVALUE, pair.Value } },
+                                                new Dictionary<int, string> { { (int)PdfDataDevice.COLUMNS.PDFID, wfc.PdfId.ToString() }, { (int)PdfDataDevice.COLUMNS.FIELDNAME, Helper.GetStringValue(pair.Key) } });
                             }
                         }
                         // Clearing trans after the commit keeps the finally block from rolling it
@@ -542,10 +542,10 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                                         // Column 3 holds the type name of the key, which is always
                                         // String, not the type of the value.
                                         t.Insert(trans, new Dictionary<int, object> 
-                                                        {   { 1, wfc.PdfId }, 
-                                                            { 2, pair.Key }, 
-                                                            { 3, pair.Key.GetType().Name }, 
-                                                            { 4, mapImageFile } 
+                                                        {   { (int)PdfDataDevice.COLUMNS.PDFID, wfc.PdfId }, 
+                                                            { (int)PdfDataDevice.COLUMNS.FIELDNAME, pair.Key }, 
+                                                            { (int)PdfDataDevice.COLUMNS.FIELDTYPE, pair.Key.GetType().Name }, 
+                                                            { (int)PdfDataDevice.COLUMNS.FIELDVALUE, mapImageFile } 
                                                         });
                                     }
                                 }
@@ -562,10 +562,10 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
 
                                     foreach (object oGraphic in aGraphics)
                                     {
-                                        lValueID = t.Insert(trans, new Dictionary<int, object> { { 1, wfc.PdfId }, 
-                                                                                                 { 2, pair.Key }, 
-                                                                                                 { 3, oGraphic.GetType().Name }, 
-                                                                                                 { 4, "array" } });
+                                        lValueID = t.Insert(trans, new Dictionary<int, object> { { (int)PdfDataDevice.COLUMNS.PDFID, wfc.PdfId }, 
+                                                                                                 { (int)PdfDataDevice.COLUMNS.FIELDNAME, pair.Key }, 
+                                                                                                 { (int)PdfDataDevice.COLUMNS.FIELDTYPE, oGraphic.GetType().Name }, 
+                                                                                                 { (int)PdfDataDevice.COLUMNS.FIELDVALUE, "array" } });
                                         if (lValueID > 0)
                                         {
                                             if (wfc.TypeOfWav == WavStructure.TYPE_OF_WAV.A200)
@@ -575,8 +575,8 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                                                 // throws, and the whole transaction is rolled back.
                                                 foreach (ushort point in (List<ushort>)oGraphic)
                                                 {
-                                                    ts.Insert(trans, new Dictionary<int, object> { { 1,     lValueID }, 
-                                                                                                   { 2,     point } 
+                                                    ts.Insert(trans, new Dictionary<int, object> { { (int)PdfDataDeviceValues.COLUMNS.PDFDATADEVICEID, lValueID }, 
+                                                                                                   { (int)PdfDataDeviceValues.COLUMNS.VALUE, point } 
                                                                                                  });
                                                 }
                                             }
@@ -584,8 +584,8 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                                             {
                                                 foreach (short point in (IEnumerable<short>)oGraphic)
                                                 {
-                                                    ts.Insert(trans, new Dictionary<int, object> { { 1,     lValueID }, 
-                                                                                                   { 2,     point } 
+                                                    ts.Insert(trans, new Dictionary<int, object> { { (int)PdfDataDeviceValues.COLUMNS.PDFDATADEVICEID, lValueID }, 
+                                                                                                   { (int)PdfDataDeviceValues.COLUMNS.VALUE, point } 
                                                                                                  });
                                                 }
                                             }
@@ -601,19 +601,19 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                                     // the update path stores them for every type except A200.
                                     if (wfc.TypeOfWav == WavStructure.TYPE_OF_WAV.EA05)
                                     {
-                                        t.Insert(trans, new Dictionary<int, object> { { 1, wfc.PdfId }, 
-                                                                                      { 2, pair.Key }, 
-                                                                                      { 3, pair.Value?.GetType().Name }, 
-                                                                                      { 4, pair.Value } });
+                                        t.Insert(trans, new Dictionary<int, object> { { (int)PdfDataDevice.COLUMNS.PDFID, wfc.PdfId }, 
+                                                                                      { (int)PdfDataDevice.COLUMNS.FIELDNAME, pair.Key }, 
+                                                                                      { (int)PdfDataDevice.COLUMNS.FIELDTYPE, pair.Value?.GetType().Name }, 
+                                                                                      { (int)PdfDataDevice.COLUMNS.FIELDVALUE, pair.Value } });
                                     }
                                 }
                             }
                             else
                             {
-                                t.Insert(trans, new Dictionary<int, object> { { 1, wfc.PdfId }, 
-                                                                              { 2, pair.Key }, 
-                                                                              { 3, pair.Value?.GetType().Name }, 
-                                                                              { 4, pair.Value } });
+                                t.Insert(trans, new Dictionary<int, object> { { (int)PdfDataDevice.COLUMNS.PDFID, wfc.PdfId }, 
+                                                                              { (int)PdfDataDevice.COLUMNS.FIELDNAME, pair.Key }, 
+                                                                              { (int)PdfDataDevice.COLUMNS.FIELDTYPE, pair.Value?.GetType().Name }, 
+                                                                              { (int)PdfDataDevice.COLUMNS.FIELDVALUE, pair.Value } });
                             }
                         }
                         if (trans != null)
