@@ -63,7 +63,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                 // These lookups index the dictionary directly. A missing key throws, and a null
                 // value throws on ToString; either case ends in the catch block and the method
                 // returns false.
-                string sPlaceOfIssue = wfc.DictOfVariableContent["___CLIENT_ADDRESS_OF_SENDER___"].ToString();
+                string sSenderAddress = wfc.DictOfVariableContent["___CLIENT_ADDRESS_OF_SENDER___"].ToString();
                 string sIssuePlace = wfc.DictOfVariableContent["___REPORT_SIGNATURE_PLACE___"].ToString();
                 string sIssueDate = wfc.DictOfVariableContent["___REPORT_SIGNATURE_DATE___"].ToString();
 
@@ -131,7 +131,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                         {
                             pdfId = pdfTbl.Insert(trans, new Dictionary<int, object> 
                             { 
-                                { 1, DateTime.Now }
+                                { (int)Pdf.COLUMNS.CREATED, DateTime.Now }
                             });
                         }
 
@@ -161,21 +161,21 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                             // the file name to 24.
                             t.Insert(trans, new Dictionary<int, object> 
                             { 
-                                { 1  , pdfId },
-                                { 5  , sIssuePlace },
-                                { 4  , sIssueDate },
-                                { 2  , sSender },
-                                { 3  , sPlaceOfIssue },
-                                { 18 , sComment },
-                                { 7  , sCusto },
-                                { 8  , sCustomer_1 },
-                                { 9  , sCustomer_2 },
-                                { 10 , sCustomer_3 },
-                                { 11 , sCustomer_4 },
-                                { 12 , sCustomer_5 },
-                                { 23 , serialNr },
-                                { 17 , recordedOn },
-                                { 24 , fname }
+                                { (int)PdfDataCommon.COLUMNS.PDFID, pdfId },
+                                { (int)PdfDataCommon.COLUMNS.CLIENT_SIGNATURE_PLACE, sIssuePlace },
+                                { (int)PdfDataCommon.COLUMNS.CLIENT_SIGNATURE_DATE, sIssueDate },
+                                { (int)PdfDataCommon.COLUMNS.CLIENT_SENDER, sSender },
+                                { (int)PdfDataCommon.COLUMNS.CLIENT_SENDER_ADDRESS, sSenderAddress },
+                                { (int)PdfDataCommon.COLUMNS.NOTICE, sComment },
+                                { (int)PdfDataCommon.COLUMNS.CLIENTNAME, sCusto },
+                                { (int)PdfDataCommon.COLUMNS.CUSTOMER_VALUE1, sCustomer_1 },
+                                { (int)PdfDataCommon.COLUMNS.CUSTOMER_VALUE2, sCustomer_2 },
+                                { (int)PdfDataCommon.COLUMNS.CUSTOMER_VALUE3, sCustomer_3 },
+                                { (int)PdfDataCommon.COLUMNS.CUSTOMER_VALUE4, sCustomer_4 },
+                                { (int)PdfDataCommon.COLUMNS.CUSTOMER_VALUE5, sCustomer_5 },
+                                { (int)PdfDataCommon.COLUMNS.SERIALNO, serialNr },
+                                { (int)PdfDataCommon.COLUMNS.RECORDED_ON, recordedOn },
+                                { (int)PdfDataCommon.COLUMNS.WAVFILE, fname }
                             });
 
                             // The recording is copied only if it is not already in the data
@@ -266,7 +266,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                 }
 
 
-                string sCuStATE = string.Empty;
+                string sCusto = string.Empty;
                 foreach (KeyValuePair<long, Customer> t in _DictOfCustomers)
                 {
                     // The comparison is made against the raw dictionary objects, so a customer
@@ -277,7 +277,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                         t.Value.Value3.Equals(wfc.DictOfVariableContent["___CLIENT_CUSTOMER_4___"]) &&
                         t.Value.Value4.Equals(wfc.DictOfVariableContent["___CLIENT_CUSTOMER_5___"]))
                     {
-                        sCuStATE = t.Value.Name;
+                        sCusto = t.Value.Name;
                         break;
                     }
                 }
@@ -287,35 +287,35 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                 {
                     Dictionary<int, object> values = new Dictionary<int, object>
                     {
-                        { 2  , sSender },
-                        { 16 , wfc.MapCurrentZoom }
+                        { (int)PdfDataCommon.COLUMNS.CLIENT_SENDER, sSender },
+                        { (int)PdfDataCommon.COLUMNS.MAP_ZOOM, wfc.MapCurrentZoom }
                     };
                     // A template value that is null is left out, so the stored column keeps its
                     // previous content instead of being cleared.
                     if (wfc.DictOfVariableContent["___CLIENT_ADDRESS_OF_SENDER___"] != null)
                     {
-                        values.Add(3, wfc.DictOfVariableContent["___CLIENT_ADDRESS_OF_SENDER___"]);
+                        values.Add((int)PdfDataCommon.COLUMNS.CLIENT_SENDER_ADDRESS, wfc.DictOfVariableContent["___CLIENT_ADDRESS_OF_SENDER___"]);
                     }
                     if (wfc.DictOfVariableContent["___REPORT_SIGNATURE_DATE___"] != null)
                     {
-                        values.Add(4, wfc.DictOfVariableContent["___REPORT_SIGNATURE_DATE___"]);
+                        values.Add((int)PdfDataCommon.COLUMNS.CLIENT_SIGNATURE_DATE, wfc.DictOfVariableContent["___REPORT_SIGNATURE_DATE___"]);
                     }
                     if (wfc.DictOfVariableContent["___REPORT_SIGNATURE_PLACE___"] != null)
                     {
-                        values.Add(5, wfc.DictOfVariableContent["___REPORT_SIGNATURE_PLACE___"]);
+                        values.Add((int)PdfDataCommon.COLUMNS.CLIENT_SIGNATURE_PLACE, wfc.DictOfVariableContent["___REPORT_SIGNATURE_PLACE___"]);
                     }
                     if (wfc.DictOfVariableContent["___REPORT_NOTICE___"] != null)
                     {
-                        values.Add(18, wfc.DictOfVariableContent["___REPORT_NOTICE___"]);
+                        values.Add((int)PdfDataCommon.COLUMNS.NOTICE, wfc.DictOfVariableContent["___REPORT_NOTICE___"]);
                     }
                     if (wfc.DictOfVariableContent["___DEVICE_COMMENT___"] != null)
                     {
-                        values.Add(6, wfc.DictOfVariableContent["___DEVICE_COMMENT___"]);
+                        values.Add((int)PdfDataCommon.COLUMNS.COMMENT, wfc.DictOfVariableContent["___DEVICE_COMMENT___"]);
                     }
                     if (wfc.MapCurrentCenter != null)
                     {
-                        values.Add(14, wfc.MapCurrentCenter.LatitudeAsStringWithComma);
-                        values.Add(15, wfc.MapCurrentCenter.LongitudeAsStringWithComma);
+                        values.Add((int)PdfDataCommon.COLUMNS.MAP_CENTER_LAT, wfc.MapCurrentCenter.LatitudeAsStringWithComma);
+                        values.Add((int)PdfDataCommon.COLUMNS.MAP_CENTER_LON, wfc.MapCurrentCenter.LongitudeAsStringWithComma);
                     }
                     // A transmitter position is written only when both its latitude and longitude
                     // are non-zero. A position lying exactly on the equator or the prime meridian
@@ -323,17 +323,17 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                     if (wfc.WavAnalyzer.Transmitter1_Latitude != 0 && wfc.WavAnalyzer.Transmitter1_Longitude != 0)
                     {
                         Library.Maps.Helper.LatLon latlon = new Library.Maps.Helper.LatLon(wfc.WavAnalyzer.Transmitter1_Latitude, wfc.WavAnalyzer.Transmitter1_Longitude);
-                        values.Add(19, latlon.LatitudeAsStringWithComma);
-                        values.Add(20, latlon.LongitudeAsStringWithComma);
+                        values.Add((int)PdfDataCommon.COLUMNS.SENDER1_LAT, latlon.LatitudeAsStringWithComma);
+                        values.Add((int)PdfDataCommon.COLUMNS.SENDER1_LON, latlon.LongitudeAsStringWithComma);
                     }
                     if (wfc.WavAnalyzer.Transmitter2_Latitude != 0 && wfc.WavAnalyzer.Transmitter2_Longitude != 0)
                     {
                         Library.Maps.Helper.LatLon latlon = new Library.Maps.Helper.LatLon(wfc.WavAnalyzer.Transmitter2_Latitude, wfc.WavAnalyzer.Transmitter2_Longitude);
-                        values.Add(21, latlon.LatitudeAsStringWithComma);
-                        values.Add(22, latlon.LongitudeAsStringWithComma);
+                        values.Add((int)PdfDataCommon.COLUMNS.SENDER2_LAT, latlon.LatitudeAsStringWithComma);
+                        values.Add((int)PdfDataCommon.COLUMNS.SENDER2_LON, latlon.LongitudeAsStringWithComma);
                     }
                     // Success means at least one row changed.
-                    ok = t.Update(values, new Dictionary<int, string> { { 1, wfc.PdfId.ToString() } }) > 0;
+                    ok = t.Update(values, new Dictionary<int, string> { { (int)PdfDataCommon.COLUMNS.PDFID, wfc.PdfId.ToString() } }) > 0;
                 }
             }
             catch (Exception ex)
@@ -377,12 +377,12 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                         t.Update(trans,
                                     new Dictionary<int, object> 
 																{ 
-																	{ 6,      sComment },
-																	{ 14,     wfc.MapCurrentCenter.LatitudeAsStringWithComma },
-																	{ 15,     wfc.MapCurrentCenter.LongitudeAsStringWithComma },
-																	{ 16,     wfc.MapCurrentZoom },
+																	{ (int)PdfDataCommon.COLUMNS.COMMENT, sComment },
+																	{ (int)PdfDataCommon.COLUMNS.MAP_CENTER_LAT, wfc.MapCurrentCenter.LatitudeAsStringWithComma },
+																	{ (int)PdfDataCommon.COLUMNS.MAP_CENTER_LON, wfc.MapCurrentCenter.LongitudeAsStringWithComma },
+																	{ (int)PdfDataCommon.COLUMNS.MAP_ZOOM, wfc.MapCurrentZoom },
 																},
-                                    new Dictionary<int, string> { { 1, wfc.PdfId.ToString() } });
+                                    new Dictionary<int, string> { { (int)PdfDataCommon.COLUMNS.PDFID, wfc.PdfId.ToString() } });
                     }
                 }
 
@@ -395,29 +395,29 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                     {
                         if (wfc.TypeOfWav == WavStructure.TYPE_OF_WAV.A200)
                         {
-                            Library.Maps.Helper.LatLon zLatLon_pos_1 = new Library.Maps.Helper.LatLon(wfc.WavAnalyzer.Transmitter1_Latitude, wfc.WavAnalyzer.Transmitter1_Longitude);
+                            Library.Maps.Helper.LatLon latLon1 = new Library.Maps.Helper.LatLon(wfc.WavAnalyzer.Transmitter1_Latitude, wfc.WavAnalyzer.Transmitter1_Longitude);
                             t.Update(trans,
                                             new Dictionary<int, object> 
 																	{  
-																		{ 19,             zLatLon_pos_1.LatitudeAsStringWithComma },
-																		{ 20,             zLatLon_pos_1.LongitudeAsStringWithComma },
+																		{ (int)PdfDataCommon.COLUMNS.SENDER1_LAT, latLon1.LatitudeAsStringWithComma },
+																		{ (int)PdfDataCommon.COLUMNS.SENDER1_LON, latLon1.LongitudeAsStringWithComma },
 																	},
-                                            new Dictionary<int, string> { { 1, wfc.PdfId.ToString() } });
+                                            new Dictionary<int, string> { { (int)PdfDataCommon.COLUMNS.PDFID, wfc.PdfId.ToString() } });
                         }
                         else if (wfc.TypeOfWav == WavStructure.TYPE_OF_WAV.EA05)
                         {
-                            Library.Maps.Helper.LatLon zLatLon_pos_1 = new Library.Maps.Helper.LatLon(wfc.WavAnalyzer.Transmitter1_Latitude, wfc.WavAnalyzer.Transmitter1_Longitude);
-                            Library.Maps.Helper.LatLon zLatLon_pos_2 = new Library.Maps.Helper.LatLon(wfc.WavAnalyzer.Transmitter2_Latitude, wfc.WavAnalyzer.Transmitter2_Longitude);
+                            Library.Maps.Helper.LatLon latLon1 = new Library.Maps.Helper.LatLon(wfc.WavAnalyzer.Transmitter1_Latitude, wfc.WavAnalyzer.Transmitter1_Longitude);
+                            Library.Maps.Helper.LatLon latLon2 = new Library.Maps.Helper.LatLon(wfc.WavAnalyzer.Transmitter2_Latitude, wfc.WavAnalyzer.Transmitter2_Longitude);
 
                             t.Update(trans,
                                             new Dictionary<int, object> 
 																	{  
-																		{ 19,             zLatLon_pos_1.LatitudeAsStringWithComma },
-																		{ 20,             zLatLon_pos_1.LongitudeAsStringWithComma },
-																		{ 21,             zLatLon_pos_2.LatitudeAsStringWithComma },
-																		{ 22,             zLatLon_pos_2.LongitudeAsStringWithComma }
+																		{ (int)PdfDataCommon.COLUMNS.SENDER1_LAT, latLon1.LatitudeAsStringWithComma },
+																		{ (int)PdfDataCommon.COLUMNS.SENDER1_LON, latLon1.LongitudeAsStringWithComma },
+																		{ (int)PdfDataCommon.COLUMNS.SENDER2_LAT, latLon2.LatitudeAsStringWithComma },
+																		{ (int)PdfDataCommon.COLUMNS.SENDER2_LON, latLon2.LongitudeAsStringWithComma }
 																	},
-                                            new Dictionary<int, string> { { 1, wfc.PdfId.ToString() } });
+                                            new Dictionary<int, string> { { (int)PdfDataCommon.COLUMNS.PDFID, wfc.PdfId.ToString() } });
                         }
                     }
                 }
@@ -431,17 +431,17 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                     object o = t.ExecuteScalar(trans, string.Format("select count(*) from {0} where {1} = {2}", PdfDataDevice.TABLE_NAME, PdfDataDevice.Columns[PdfDataDevice.COLUMNS.PDFID], wfc.PdfId.ToString()));
                     if (o != null && Convert.ToInt32(o) > 0)
                     {
-                        foreach (KeyValuePair<string, object> kwp in wfc.DictOfVariableContent)
+                        foreach (KeyValuePair<string, object> pair in wfc.DictOfVariableContent)
                         {
                             // The logo field is never written. The map field is written only when
                             // its value points into the temp folder, meaning a new image has been
                             // rendered.
-                            if (string.Compare(kwp.Key, "___DEVICE_RECT_MAP___", true) == 0 ||
-                                string.Compare(kwp.Key, "___REPORT_RECT_LOGO___", true) == 0)
+                            if (string.Compare(pair.Key, "___DEVICE_RECT_MAP___", true) == 0 ||
+                                string.Compare(pair.Key, "___REPORT_RECT_LOGO___", true) == 0)
                             {
-                                if (string.Compare(kwp.Key, "___DEVICE_RECT_MAP___", true) == 0)
+                                if (string.Compare(pair.Key, "___DEVICE_RECT_MAP___", true) == 0)
                                 {
-                                    if (kwp.Value.ToString().StartsWith(System.IO.Path.GetTempPath()))
+                                    if (pair.Value.ToString().StartsWith(System.IO.Path.GetTempPath()))
                                     {
                                         // The previously stored map image is deleted before it is
                                         // replaced. A failed delete is ignored.
@@ -463,17 +463,17 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                                         // name unique. The loop waits 1 ms and rebuilds the name
                                         // until no file with that name exists, so an older image
                                         // is never overwritten.
-                                        string zMapImageFile = System.IO.Path.Combine(App.IniFileValues.PATH_USERS_PUBLIC_JALNOLIN_EA20_STORAGE_USB_DATA_FILES,
+                                        string mapImageFile = System.IO.Path.Combine(App.IniFileValues.PATH_USERS_PUBLIC_JALNOLIN_EA20_STORAGE_USB_DATA_FILES,
                                                                                        string.Format("{0}_{1}.bmp", System.IO.Path.GetFileNameWithoutExtension(wfc.FileOfWav), DateTime.Now.ToString("yyyyMMddHHmmssfffff")));
-                                        while (File.Exists(zMapImageFile))
+                                        while (File.Exists(mapImageFile))
                                         {
                                             Thread.Sleep(1);
-                                            zMapImageFile = System.IO.Path.Combine(App.IniFileValues.PATH_USERS_PUBLIC_JALNOLIN_EA20_STORAGE_USB_DATA_FILES,
+                                            mapImageFile = System.IO.Path.Combine(App.IniFileValues.PATH_USERS_PUBLIC_JALNOLIN_EA20_STORAGE_USB_DATA_FILES,
                                                                                     string.Format("{0}_{1}.bmp", System.IO.Path.GetFileNameWithoutExtension(wfc.FileOfWav), DateTime.Now.ToString("yyyyMMddHHmmssfffff")));
                                         }
                                         try
                                         {
-                                            File.Copy(kwp.Value.ToString(), zMapImageFile);
+                                            File.Copy(pair.Value.ToString(), mapImageFile);
                                         }
                                         catch (Exception ex)
                                         {
@@ -481,24 +481,24 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                                         }
                                         // The row path is updated even if the copy failed, so the
                                         // stored path can point to a file that does not exist.
-                                        t.Update(trans, new Dictionary<int, object> { { 4, zMapImageFile } },
-                                                        new Dictionary<int, string> { { 1, wfc.PdfId.ToString() }, { 2, Helper.GetStringValue(kwp.Key.ToString()) } });
+                                        t.Update(trans, new Dictionary<int, object> { { (int)PdfDataDevice.COLUMNS.FIELDVALUE, mapImageFile } },
+                                                        new Dictionary<int, string> { { (int)PdfDataDevice.COLUMNS.PDFID, wfc.PdfId.ToString() }, { (int)PdfDataDevice.COLUMNS.FIELDNAME, Helper.GetStringValue(pair.Key.ToString()) } });
                                     }
                                 }
                             }
-                            else if (string.Compare(kwp.Key, "___DEVICE_RECT_QUALITY___", true) == 0)
+                            else if (string.Compare(pair.Key, "___DEVICE_RECT_QUALITY___", true) == 0)
                             {
                                 // Quality values are stored only for recordings that are not A200.
                                 if (wfc.TypeOfWav != WavStructure.TYPE_OF_WAV.A200)
                                 {
-                                    t.Update(trans, new Dictionary<int, object> { { 4, kwp.Value } },
-                                                    new Dictionary<int, string> { { 1, wfc.PdfId.ToString() }, { 2, Helper.GetStringValue(kwp.Key) } });
+                                    t.Update(trans, new Dictionary<int, object> { { (int)PdfDataDevice.COLUMNS.FIELDVALUE, pair.Value } },
+                                                    new Dictionary<int, string> { { (int)PdfDataDevice.COLUMNS.PDFID, wfc.PdfId.ToString() }, { (int)PdfDataDevice.COLUMNS.FIELDNAME, Helper.GetStringValue(pair.Key) } });
                                 }
                             }
-                            else if (string.Compare(kwp.Key, "___DEVICE_RECT_GRAPHIC___", true) != 0 || kwp.Value == null)
+                            else if (string.Compare(pair.Key, "___DEVICE_RECT_GRAPHIC___", true) != 0 || pair.Value == null)
                             {
-                                t.Update(trans, new Dictionary<int, object> { { 4, kwp.Value } },
-                                                new Dictionary<int, string> { { 1, wfc.PdfId.ToString() }, { 2, Helper.GetStringValue(kwp.Key) } });
+                                t.Update(trans, new Dictionary<int, object> { { (int)PdfDataDevice.COLUMNS.FIELDVALUE, pair.Value } },
+                                                new Dictionary<int, string> { { (int)PdfDataDevice.COLUMNS.PDFID, wfc.PdfId.ToString() }, { (int)PdfDataDevice.COLUMNS.FIELDNAME, Helper.GetStringValue(pair.Key) } });
                             }
                         }
                         // Clearing trans after the commit keeps the finally block from rolling it
@@ -514,26 +514,26 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                     else
                     {
                         #region we need to create entries in Datadevice, datadevicevalues
-                        foreach (KeyValuePair<string, object> kwp in wfc.DictOfVariableContent)
+                        foreach (KeyValuePair<string, object> pair in wfc.DictOfVariableContent)
                         {
-                            if (string.Compare(kwp.Key, "___DEVICE_RECT_MAP___", true) == 0 ||
-                                string.Compare(kwp.Key, "___REPORT_RECT_LOGO___", true) == 0)
+                            if (string.Compare(pair.Key, "___DEVICE_RECT_MAP___", true) == 0 ||
+                                string.Compare(pair.Key, "___REPORT_RECT_LOGO___", true) == 0)
                             {
-                                if (string.Compare(kwp.Key, "___DEVICE_RECT_MAP___", true) == 0)
+                                if (string.Compare(pair.Key, "___DEVICE_RECT_MAP___", true) == 0)
                                 {
-                                    if (kwp.Value.ToString().StartsWith(System.IO.Path.GetTempPath()))
+                                    if (pair.Value.ToString().StartsWith(System.IO.Path.GetTempPath()))
                                     {
-                                        string zMapImageFile = System.IO.Path.Combine(App.IniFileValues.PATH_USERS_PUBLIC_JALNOLIN_EA20_STORAGE_USB_DATA_FILES,
+                                        string mapImageFile = System.IO.Path.Combine(App.IniFileValues.PATH_USERS_PUBLIC_JALNOLIN_EA20_STORAGE_USB_DATA_FILES,
                                                                                        string.Format("{0}_{1}.bmp", System.IO.Path.GetFileNameWithoutExtension(wfc.GenerateNewFileName(wfc.SerialNr)), DateTime.Now.ToString("yyyyMMddHHmmssfffff")));
-                                        while (File.Exists(zMapImageFile))
+                                        while (File.Exists(mapImageFile))
                                         {
                                             Thread.Sleep(1);
-                                            zMapImageFile = System.IO.Path.Combine(App.IniFileValues.PATH_USERS_PUBLIC_JALNOLIN_EA20_STORAGE_USB_DATA_FILES,
+                                            mapImageFile = System.IO.Path.Combine(App.IniFileValues.PATH_USERS_PUBLIC_JALNOLIN_EA20_STORAGE_USB_DATA_FILES,
                                                                                     string.Format("{0}_{1}.bmp", System.IO.Path.GetFileNameWithoutExtension(wfc.GenerateNewFileName(wfc.SerialNr)), DateTime.Now.ToString("yyyyMMddHHmmssfffff")));
                                         }
                                         try
                                         {
-                                            File.Copy(kwp.Value.ToString(), zMapImageFile);
+                                            File.Copy(pair.Value.ToString(), mapImageFile);
                                         }
                                         catch (Exception ex)
                                         {
@@ -542,15 +542,15 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                                         // Column 3 holds the type name of the key, which is always
                                         // String, not the type of the value.
                                         t.Insert(trans, new Dictionary<int, object> 
-                                                        {   { 1, wfc.PdfId }, 
-                                                            { 2, kwp.Key }, 
-                                                            { 3, kwp.Key.GetType().Name }, 
-                                                            { 4, zMapImageFile } 
+                                                        {   { (int)PdfDataDevice.COLUMNS.PDFID, wfc.PdfId }, 
+                                                            { (int)PdfDataDevice.COLUMNS.FIELDNAME, pair.Key }, 
+                                                            { (int)PdfDataDevice.COLUMNS.FIELDTYPE, pair.Key.GetType().Name }, 
+                                                            { (int)PdfDataDevice.COLUMNS.FIELDVALUE, mapImageFile } 
                                                         });
                                     }
                                 }
                             }
-                            else if (string.Compare(kwp.Key, "___DEVICE_RECT_GRAPHIC___", true) == 0 && kwp.Value != null)
+                            else if (string.Compare(pair.Key, "___DEVICE_RECT_GRAPHIC___", true) == 0 && pair.Value != null)
                             {
                                 using (PdfDataDeviceValues ts = new PdfDataDeviceValues())
                                 {
@@ -558,14 +558,14 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                                     // Each element of the graph array becomes its own row marked
                                     // "array". Its points are then stored as child rows linked by
                                     // the new row id.
-                                    object[] aGraphics = (object[])kwp.Value;
+                                    object[] aGraphics = (object[])pair.Value;
 
                                     foreach (object oGraphic in aGraphics)
                                     {
-                                        lValueID = t.Insert(trans, new Dictionary<int, object> { { 1, wfc.PdfId }, 
-                                                                                                 { 2, kwp.Key }, 
-                                                                                                 { 3, oGraphic.GetType().Name }, 
-                                                                                                 { 4, "array" } });
+                                        lValueID = t.Insert(trans, new Dictionary<int, object> { { (int)PdfDataDevice.COLUMNS.PDFID, wfc.PdfId }, 
+                                                                                                 { (int)PdfDataDevice.COLUMNS.FIELDNAME, pair.Key }, 
+                                                                                                 { (int)PdfDataDevice.COLUMNS.FIELDTYPE, oGraphic.GetType().Name }, 
+                                                                                                 { (int)PdfDataDevice.COLUMNS.FIELDVALUE, "array" } });
                                         if (lValueID > 0)
                                         {
                                             if (wfc.TypeOfWav == WavStructure.TYPE_OF_WAV.A200)
@@ -573,19 +573,19 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                                                 // A200 graphs must be List<ushort> and EA05 graphs
                                                 // must be sequences of short. Any other element type
                                                 // throws, and the whole transaction is rolled back.
-                                                foreach (ushort lP in (List<ushort>)oGraphic)
+                                                foreach (ushort point in (List<ushort>)oGraphic)
                                                 {
-                                                    ts.Insert(trans, new Dictionary<int, object> { { 1,     lValueID }, 
-                                                                                                   { 2,     lP } 
+                                                    ts.Insert(trans, new Dictionary<int, object> { { (int)PdfDataDeviceValues.COLUMNS.PDFDATADEVICEID, lValueID }, 
+                                                                                                   { (int)PdfDataDeviceValues.COLUMNS.VALUE, point } 
                                                                                                  });
                                                 }
                                             }
                                             else if (wfc.TypeOfWav == WavStructure.TYPE_OF_WAV.EA05)
                                             {
-                                                foreach (short lP in (IEnumerable<short>)oGraphic)
+                                                foreach (short point in (IEnumerable<short>)oGraphic)
                                                 {
-                                                    ts.Insert(trans, new Dictionary<int, object> { { 1,     lValueID }, 
-                                                                                                   { 2,     lP } 
+                                                    ts.Insert(trans, new Dictionary<int, object> { { (int)PdfDataDeviceValues.COLUMNS.PDFDATADEVICEID, lValueID }, 
+                                                                                                   { (int)PdfDataDeviceValues.COLUMNS.VALUE, point } 
                                                                                                  });
                                                 }
                                             }
@@ -593,7 +593,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                                     }
                                 }
                             }
-                            else if (string.Compare(kwp.Key, "___DEVICE_RECT_QUALITY___", true) == 0)
+                            else if (string.Compare(pair.Key, "___DEVICE_RECT_QUALITY___", true) == 0)
                             {
                                 if (wfc.TypeOfWav != WavStructure.TYPE_OF_WAV.A200)
                                 {
@@ -601,19 +601,19 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                                     // the update path stores them for every type except A200.
                                     if (wfc.TypeOfWav == WavStructure.TYPE_OF_WAV.EA05)
                                     {
-                                        t.Insert(trans, new Dictionary<int, object> { { 1, wfc.PdfId }, 
-                                                                                      { 2, kwp.Key }, 
-                                                                                      { 3, kwp.Value?.GetType().Name }, 
-                                                                                      { 4, kwp.Value } });
+                                        t.Insert(trans, new Dictionary<int, object> { { (int)PdfDataDevice.COLUMNS.PDFID, wfc.PdfId }, 
+                                                                                      { (int)PdfDataDevice.COLUMNS.FIELDNAME, pair.Key }, 
+                                                                                      { (int)PdfDataDevice.COLUMNS.FIELDTYPE, pair.Value?.GetType().Name }, 
+                                                                                      { (int)PdfDataDevice.COLUMNS.FIELDVALUE, pair.Value } });
                                     }
                                 }
                             }
                             else
                             {
-                                t.Insert(trans, new Dictionary<int, object> { { 1, wfc.PdfId }, 
-                                                                              { 2, kwp.Key }, 
-                                                                              { 3, kwp.Value?.GetType().Name }, 
-                                                                              { 4, kwp.Value } });
+                                t.Insert(trans, new Dictionary<int, object> { { (int)PdfDataDevice.COLUMNS.PDFID, wfc.PdfId }, 
+                                                                              { (int)PdfDataDevice.COLUMNS.FIELDNAME, pair.Key }, 
+                                                                              { (int)PdfDataDevice.COLUMNS.FIELDTYPE, pair.Value?.GetType().Name }, 
+                                                                              { (int)PdfDataDevice.COLUMNS.FIELDVALUE, pair.Value } });
                             }
                         }
                         if (trans != null)
