@@ -18,7 +18,7 @@ using H = Jalnolin.EA20.Storage.USB.Transfer.Report.UC.Window;
 using I = Jalnolin.EA20.Storage.USB.Transfer.Report.UC.Window.Localization;
 using J = Jalnolin.EA20.Storage.USB.Transfer.Library;
 
-using MMF_WavFileContent = Jalnolin.EA20.Storage.USB.Transfer.Report.UC.Window.ReportTemplate.WavFileContent;
+using WavFileContent = Jalnolin.EA20.Storage.USB.Transfer.Report.UC.Window.ReportTemplate.WavFileContent;
 
 namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
 {
@@ -39,7 +39,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                 !string.IsNullOrEmpty(_Last_UC_FileWavEntry.FileOfWav_FileName) &&
                 _DictOfWavFileContent.ContainsKey(_Last_UC_FileWavEntry.FileOfWav_FileName))
             {
-                MMF_WavFileContent wfc = _DictOfWavFileContent[_Last_UC_FileWavEntry.FileOfWav_FileName];
+                WavFileContent wfc = _DictOfWavFileContent[_Last_UC_FileWavEntry.FileOfWav_FileName];
 
                 // The structure is analyzed lazily on first use, because C200 Properties and the
                 // transmitter coordinates below depend on it.
@@ -408,14 +408,14 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                                         // The Tag is expected to be an object[] whose first
                                         // element is the List of PipeData. The cast throws if that
                                         // shape differs.
-                                        List<MMF_WavFileContent.PipeData> l_Temp = (List<MMF_WavFileContent.PipeData>)((object[])dlgMapViewer.lvData.Tag)[0];
+                                        List<WavFileContent.PipeData> pipeDataList = (List<WavFileContent.PipeData>)((object[])dlgMapViewer.lvData.Tag)[0];
 
                                         dictOfPipedataInPreview = new Dictionary<string, string>();
                                         // Row 1 holds the template's header row, so data starts at
                                         // row 2. Section is zero-based and shown one-based:
                                         // Section "0" goes into R2C1 as "1".
                                         int i_PipeRow = 2;
-                                        foreach (MMF_WavFileContent.PipeData pipeDataTemp in l_Temp)
+                                        foreach (WavFileContent.PipeData pipeDataTemp in pipeDataList)
                                         {
                                             dictOfPipedataInPreview.Add(string.Format("___DEVICE_PIPEDATA_R{0}C1___", i_PipeRow), (Convert.ToInt32(pipeDataTemp.Section) + 1).ToString());
                                             dictOfPipedataInPreview.Add(string.Format("___DEVICE_PIPEDATA_R{0}C2___", i_PipeRow), pipeDataTemp.Length);
@@ -580,11 +580,11 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
         /// <summary>
         /// This overload fills the pipe table from the data already stored on wfc.
         /// </summary>
-        private void SetPipeDataInPreview(MMF_WavFileContent wfc)
+        private void SetPipeDataInPreview(WavFileContent wfc)
         {
             SetPipeDataInPreview(wfc, wfc.DataPdf);
         }
-        private void SetPipeDataInPreview(MMF_WavFileContent wfc, Dictionary<string, string> data)
+        private void SetPipeDataInPreview(WavFileContent wfc, Dictionary<string, string> data)
         {
             // Templates without a pipe table have no R1C1 field, so nothing is done.
             if (!_DictOfCanvasPageObject.ContainsKey("___DEVICE_PIPEDATA_R1C1___"))
@@ -694,7 +694,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
 
         // [Reportpreview]
         // Datengrundlage in dlgMapViewer immer, sobald der Anwender eine aussagekräftige Änderung durchgeführt hat.
-        private void dlgMapViewer_ShowPreviewEvent(MMF_WavFileContent wfc)
+        private void dlgMapViewer_ShowPreviewEvent(WavFileContent wfc)
         {
             DisplayWavFileContent(wfc);
         }
@@ -703,7 +703,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
         /// The dialog switched to another recording. The content and the list entry are re-keyed
         /// from the old file name to the new one.
         /// </summary>
-        private void dlgMapViewer_WavFileChangedEvent(MMF_WavFileContent wfc, string serialNr)
+        private void dlgMapViewer_WavFileChangedEvent(WavFileContent wfc, string serialNr)
         {
             if (_Last_UC_FileWavEntry != null && !_Last_UC_FileWavEntry.FileOfWav.Equals(wfc.FileOfWav))
             {
@@ -711,7 +711,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                 {
                     _DictOfWavFileContent.Remove(_Last_UC_FileWavEntry.FileOfWav_FileName);
                 }
-                _DictOfWavFileContent.Add(Path.GetFileName(wfc.FileOfWav), new MMF_WavFileContent(_KindOfMeasSystem, App.IniFileValues.MapProvider.Value, wfc.FileOfWav));
+                _DictOfWavFileContent.Add(Path.GetFileName(wfc.FileOfWav), new WavFileContent(_KindOfMeasSystem, App.IniFileValues.MapProvider.Value, wfc.FileOfWav));
                 _DictOfWavFileContent[Path.GetFileName(wfc.FileOfWav)].WavAnalyzer.Analyze();
 
                 string s_OldFileOfWav = _Last_UC_FileWavEntry.FileOfWav;

@@ -153,7 +153,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Library.Tests
                                          new Dictionary<int, string> { { (int)PdfDataDevice.COLUMNS.PLACEHOLDER, Database.Helper.GetStringValue("___CLIENT_CUSTOMER_1___") }, { (int)PdfDataDevice.COLUMNS.PDFID, pdfId.ToString() } }));
                 DataTable table = t.GetDataTable($"select fieldname, fieldtype, fieldvalue from pdfdatadevice where pdfid = {pdfId} order by id");
                 Assert.Equal("Customer", table.Rows[0]["fieldvalue"]);
-                // RT.6.xaml.cs reads the value back as text, the report parses it in the user's culture (RT.4.xaml.cs:267)
+                // RT.6.xaml.cs reads the value back as text, the report parses it in the user's culture (RT.CanvasPage.cs:267)
                 CultureInfo culture = CultureInfo.CurrentCulture;
                 CultureInfo.CurrentCulture = new CultureInfo("de-DE");
                 try { Assert.Equal(12.5f, Convert.ToSingle(table.Rows[1]["fieldvalue"].ToString())); }
@@ -161,7 +161,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Library.Tests
                 Assert.Equal(3L, Count("pdfdatadevicevalues", $"where pdfdatadeviceid = {graphId}"));
             }
 
-            // The file list's join (RT.6.cs) and the PDF written (RT.11.xaml.cs)
+            // The file list's join (RT.6.cs) and the PDF written (RT.ToolbarAndPdf.cs)
             using (Pdf pdf = new())
             {
                 string join = "select p.id, p.pdffile from pdf p, pdfdatacommon pdc where p.id = pdc.pdfid and pdc.wavfile = 'A200_1234_20260102030405.wav'";
@@ -208,7 +208,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Library.Tests
             }
             new Pdf().Update(new Dictionary<int, object> { { 2, "keep.pdf" }, { 3, DateTime.Now } }, new Dictionary<int, string> { { 0, keep.ToString() } });
 
-            // RT.11.xaml.cs: a printed report is kept, the other one goes with its rows
+            // RT.ToolbarAndPdf.cs: a printed report is kept, the other one goes with its rows
             object transaction = BaseTable.DbConnection.BeginTransaction();
             foreach (long pdfId in new[] { keep, drop })
             {

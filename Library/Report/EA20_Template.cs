@@ -15,7 +15,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Library.Report
 {
     /// <summary>
     /// Writes the one-page report of a measurement as a PDF: the print template's elements, in
-    /// their order, placed and read the way the page preview does (ReportTemplate.cs), filled with
+    /// their order, placed and read the way the page preview does (ReportTemplate.PagePreview.cs), filled with
     /// the measurement's values.
     /// </summary>
     public class EA20_Template
