@@ -7,16 +7,11 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 
-using A = Jalnolin.EA20.Storage.USB.Transfer.Library.Tools;
-using B = Jalnolin.EA20.Storage.USB.Transfer.Library;
-using C = Jalnolin.EA20.Storage.USB.Transfer.Library.Database.Tables;
-using CC = Jalnolin.EA20.Storage.USB.Transfer.Library.Database;
-using D = Jalnolin.EA20.Storage.USB.Transfer.Library.Helper.WavAnalyzer;
-using F = Jalnolin.EA20.Storage.USB.Transfer.Library.Helper;
-using G = Jalnolin.EA20.Storage.USB.Transfer.Report.UC;
-using H = Jalnolin.EA20.Storage.USB.Transfer.Report.UC.Window;
-using I = Jalnolin.EA20.Storage.USB.Transfer.Report.UC.Window.Localization;
-using J = Jalnolin.EA20.Storage.USB.Transfer.Library;
+using Tables = Jalnolin.EA20.Storage.USB.Transfer.Library.Database.Tables;
+using Database = Jalnolin.EA20.Storage.USB.Transfer.Library.Database;
+using WavAnalyzer = Jalnolin.EA20.Storage.USB.Transfer.Library.Helper.WavAnalyzer;
+using UC = Jalnolin.EA20.Storage.USB.Transfer.Report.UC;
+using Localization = Jalnolin.EA20.Storage.USB.Transfer.Report.UC.Window.Localization;
 
 using WavFileContent = Jalnolin.EA20.Storage.USB.Transfer.Report.UC.Window.ReportTemplate.WavFileContent;
 
@@ -109,12 +104,12 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                         bool b_IsPulsing = false;
                         bool b_IsCheck110Hz = false;
 
-                        if (wfc.TypeOfWav == D.WavStructure.TYPE_OF_WAV.C200)
+                        if (wfc.TypeOfWav == WavAnalyzer.WavStructure.TYPE_OF_WAV.C200)
                         {
                             try
                             {
                                 // Pulsing?
-                                b_IsPulsing = string.Compare(true.ToString(), J.Tools.IniFile.ReadFromIni(App.IniFileValues.IniFile_User, J.Tools.IniFile.INI_SECTION.GRAPHICS, "Filled", false.ToString()), true).Equals(0);
+                                b_IsPulsing = string.Compare(true.ToString(), Library.Tools.IniFile.ReadFromIni(App.IniFileValues.IniFile_User, Library.Tools.IniFile.INI_SECTION.GRAPHICS, "Filled", false.ToString()), true).Equals(0);
 
                                 // Check 110 Hz?
                                 if ((wfc.WavAnalyzer.Structure.WavStructure_C200_PCI0_Chunk.Properties & 1).Equals(1))       // 110 Hz enabled?
@@ -130,14 +125,14 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                         #region Show Dialog
 
                         // String-Werte für die Ini-File
-                        string s_Latitude = J.Tools.IniFile.ReadFromIni(App.IniFileValues.IniFile_User, J.Tools.IniFile.INI_SECTION.GEO, "CurLatitude", J.Maps.Location.LOCATION_JALNOLIN_GMBH.LatLon.LatitudeAsStringWithComma).Replace(".", ",");
+                        string s_Latitude = Library.Tools.IniFile.ReadFromIni(App.IniFileValues.IniFile_User, Library.Tools.IniFile.INI_SECTION.GEO, "CurLatitude", Library.Maps.Location.LOCATION_JALNOLIN_GMBH.LatLon.LatitudeAsStringWithComma).Replace(".", ",");
                         // The INI may hold a dot as the decimal separator. It is turned into a
                         // comma before converting.
-                        string s_Longitude = J.Tools.IniFile.ReadFromIni(App.IniFileValues.IniFile_User, J.Tools.IniFile.INI_SECTION.GEO, "CurLongitude", J.Maps.Location.LOCATION_JALNOLIN_GMBH.LatLon.LongitudeAsStringWithComma).Replace(".", ",");
+                        string s_Longitude = Library.Tools.IniFile.ReadFromIni(App.IniFileValues.IniFile_User, Library.Tools.IniFile.INI_SECTION.GEO, "CurLongitude", Library.Maps.Location.LOCATION_JALNOLIN_GMBH.LatLon.LongitudeAsStringWithComma).Replace(".", ",");
 
                         // Decimal-Werte für die Ini-File
-                        d_Latitude = A.Helper.ConvertToDecimal(s_Latitude);
-                        d_Longitude = A.Helper.ConvertToDecimal(s_Longitude);
+                        d_Latitude = Library.Tools.Helper.ConvertToDecimal(s_Latitude);
+                        d_Longitude = Library.Tools.Helper.ConvertToDecimal(s_Longitude);
 
                         // The default zoom is 12. A stored zoom greater than 0 replaces it, and a
                         // stored center also takes its zoom, even if that zoom is 0.
@@ -173,7 +168,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                         {
                             if (!_DictOfSerialNrs.ContainsKey(wfc.SerialNr))
                             {
-                                _DictOfSerialNrs.Add(wfc.SerialNr, new B.Helper.JalnolinBus.EA20Device(wfc.SerialNr));
+                                _DictOfSerialNrs.Add(wfc.SerialNr, new Library.Helper.JalnolinBus.EA20Device(wfc.SerialNr));
                             }
                         }
                         else
@@ -184,7 +179,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                             // longer than the plain timestamp pattern. A200 names use the
                             // underscore form and other types the compact form. A name of exactly
                             // the pattern length carries no serial prefix and is skipped.
-                            if (wfc.TypeOfWav == D.WavStructure.TYPE_OF_WAV.A200 ? Path.GetFileName(wfc.FileOfWav).Length > "yyyy_MM_dd_HH_mm_ss.wav".Length : Path.GetFileName(wfc.FileOfWav).Length > "yyyyMMddHHmmss.wav".Length)
+                            if (wfc.TypeOfWav == WavAnalyzer.WavStructure.TYPE_OF_WAV.A200 ? Path.GetFileName(wfc.FileOfWav).Length > "yyyy_MM_dd_HH_mm_ss.wav".Length : Path.GetFileName(wfc.FileOfWav).Length > "yyyyMMddHHmmss.wav".Length)
                             {
                                 string s_FileOfWav = Path.GetFileName(wfc.FileOfWav);
                                 // This takes the first 11 characters and splits them 3/2/6 into
@@ -196,7 +191,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
 
                                 if (!_DictOfSerialNrs.ContainsKey(s_FileOfWav))
                                 {
-                                    _DictOfSerialNrs.Add(s_FileOfWav, new B.Helper.JalnolinBus.EA20Device(s_FileOfWav));
+                                    _DictOfSerialNrs.Add(s_FileOfWav, new Library.Helper.JalnolinBus.EA20Device(s_FileOfWav));
                                 }
                             }
 
@@ -205,7 +200,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
 
                         // This clone keeps only the serial prefixes listed below. Note that the
                         // dialog below is given _DictOfSerialNrs, not this clone.
-                        Dictionary<string, B.Helper.JalnolinBus.EA20Device> dictOfSerialNrs_Clone = new Dictionary<string, B.Helper.JalnolinBus.EA20Device>();
+                        Dictionary<string, Library.Helper.JalnolinBus.EA20Device> dictOfSerialNrs_Clone = new Dictionary<string, Library.Helper.JalnolinBus.EA20Device>();
                         foreach (string s_SiteSerialNo in _DictOfSerialNrs.Keys)
                         {
                             if (_DictOfSerialNrs[s_SiteSerialNo].SerialNr.StartsWith("103 01"))
@@ -238,8 +233,8 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                         // These are the transmitter positions as they were before the dialog. On
                         // Cancel they are written back, because the dialog may have moved the
                         // transmitters on the live wfc.
-                        J.Maps.Helper.LatLon l1_Ursprungswert = new J.Maps.Helper.LatLon(wfc.WavAnalyzer.Transmitter1_Latitude, wfc.WavAnalyzer.Transmitter1_Longitude);
-                        J.Maps.Helper.LatLon l2_Ursprungswert = new J.Maps.Helper.LatLon(wfc.WavAnalyzer.Transmitter2_Latitude, wfc.WavAnalyzer.Transmitter2_Longitude);
+                        Library.Maps.Helper.LatLon l1_Ursprungswert = new Library.Maps.Helper.LatLon(wfc.WavAnalyzer.Transmitter1_Latitude, wfc.WavAnalyzer.Transmitter1_Longitude);
+                        Library.Maps.Helper.LatLon l2_Ursprungswert = new Library.Maps.Helper.LatLon(wfc.WavAnalyzer.Transmitter2_Latitude, wfc.WavAnalyzer.Transmitter2_Longitude);
 
                         #endregion
 
@@ -255,13 +250,13 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                             d_Longitude = Convert.ToDecimal(Convert.ToDouble(wfc.WavAnalyzer.Transmitter1_Longitude + wfc.WavAnalyzer.Transmitter2_Longitude) / 2d);
                         }
 
-                        using (G.Window.MapViewerDlg dlgMapViewer = new G.Window.MapViewerDlg(_KindOfMeasSystem, App.IniFileValues.MapProvider == null ? J.Tools.IniFile.MAP_PROVIDER.GOOGLE : App.IniFileValues.MapProvider.Value,
+                        using (UC.Window.MapViewerDlg dlgMapViewer = new UC.Window.MapViewerDlg(_KindOfMeasSystem, App.IniFileValues.MapProvider == null ? Library.Tools.IniFile.MAP_PROVIDER.GOOGLE : App.IniFileValues.MapProvider.Value,
                                                                         Title, App.IniFileValues.IniFile_Common, App.IniFileValues.IniFile_User,
                                                                         App.ArgsContains("-gps"), App.ArgsContains("-sn"), App.IniFileValues.SetHtmlFileToLocal.Value, d_Latitude, d_Longitude, i_CurZoom, b_IsPulsing, b_IsCheck110Hz, _DictOfSerialNrs,
                                                                         wfc))
                         {
-                            dlgMapViewer.ShowPreviewEvent += new G.Window.MapViewerDlg.ShowPreviewHandler(dlgMapViewer_ShowPreviewEvent);
-                            dlgMapViewer.WavFileChangedEvent += new G.Window.MapViewerDlg.WavFileChangedHandler(dlgMapViewer_WavFileChangedEvent);
+                            dlgMapViewer.ShowPreviewEvent += new UC.Window.MapViewerDlg.ShowPreviewHandler(dlgMapViewer_ShowPreviewEvent);
+                            dlgMapViewer.WavFileChangedEvent += new UC.Window.MapViewerDlg.WavFileChangedHandler(dlgMapViewer_WavFileChangedEvent);
                             dlgMapViewer.Owner = this;
 
                             if (dlgMapViewer.ShowDialog().Value)
@@ -279,16 +274,16 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                                 // after the database update reports at least one affected row.
                                 if (!_Last_UC_FileWavEntry.Comment.Equals(dlgMapViewer.Comment) && wfc.PdfId > 0)
                                 {
-                                    using (C.PdfDataCommon pdfDataCommon = new C.PdfDataCommon())
+                                    using (Tables.PdfDataCommon pdfDataCommon = new Tables.PdfDataCommon())
                                     {
-                                        if (pdfDataCommon.Update(new Dictionary<int, string>() { { 6, CC.Helper.GetStringValue(dlgMapViewer.Comment) } },
+                                        if (pdfDataCommon.Update(new Dictionary<int, string>() { { 6, Database.Helper.GetStringValue(dlgMapViewer.Comment) } },
                                                                  new Dictionary<int, string>() { { 1, wfc.PdfId.ToString() } }) > 0)
                                         {
-                                            if (wfc.TypeOfWav == D.WavStructure.TYPE_OF_WAV.A200)
+                                            if (wfc.TypeOfWav == WavAnalyzer.WavStructure.TYPE_OF_WAV.A200)
                                             {
                                                 wfc.WavAnalyzer.ChangeCommentInSnd(dlgMapViewer.Comment);
                                             }
-                                            else if (wfc.TypeOfWav == D.WavStructure.TYPE_OF_WAV.C200)
+                                            else if (wfc.TypeOfWav == WavAnalyzer.WavStructure.TYPE_OF_WAV.C200)
                                             {
                                                 wfc.WavAnalyzer.ChangeCommentInWav(dlgMapViewer.Comment);
                                             }
@@ -305,7 +300,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                                 // A200 has only transmitter 1. Its coordinate field is refreshed
                                 // from the analyzer after ChangeLocation1, so it shows the value
                                 // as the analyzer formats it.
-                                if (wfc.TypeOfWav == D.WavStructure.TYPE_OF_WAV.A200)
+                                if (wfc.TypeOfWav == WavAnalyzer.WavStructure.TYPE_OF_WAV.A200)
                                 {
                                     wfc.WavAnalyzer.ChangeLocation1(dlgMapViewer.LatLon_Transmitter1);
                                     wfc.DictOfVariableContent["___DEVICE_COORDINATE___"] = ((TextBlock)_DictOfCanvasPageObject["___DEVICE_COORDINATE___"]).Text = string.Format("{0} / {1}", wfc.WavAnalyzer.Transmitter1_Latitude_AsString, wfc.WavAnalyzer.Transmitter1_Longitude_AsString);
@@ -330,19 +325,19 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
 
                                 try
                                 {
-                                    F.Proxy proxy = F.Proxy.Get(App.IniFileValues.IniFile_Common);
+                                    Library.Helper.Proxy proxy = Library.Helper.Proxy.Get(App.IniFileValues.IniFile_Common);
 
                                     // Geocoding uses transmitter 1 only. Any exception is shown to
                                     // the user and does not stop the accept path below.
-                                    string s_Adress = F.Internet.GetAddressFromGeoCoding(App.IniFileValues.MapProvider == null ? J.Tools.IniFile.MAP_PROVIDER.GOOGLE : App.IniFileValues.MapProvider.Value, dlgMapViewer.LatLon_Transmitter1, proxy);
+                                    string s_Adress = Library.Helper.Internet.GetAddressFromGeoCoding(App.IniFileValues.MapProvider == null ? Library.Tools.IniFile.MAP_PROVIDER.GOOGLE : App.IniFileValues.MapProvider.Value, dlgMapViewer.LatLon_Transmitter1, proxy);
                                     if (!string.IsNullOrEmpty(s_Adress))
                                     {
                                         // OPENSTREETMAP returns JSON. The short "name" is
                                         // preferred, and "display_name" is the fallback. Other
                                         // providers return the address text as it is.
-                                        if (App.IniFileValues.MapProvider.Value.Equals(J.Tools.IniFile.MAP_PROVIDER.OPENSTREETMAP))
+                                        if (App.IniFileValues.MapProvider.Value.Equals(Library.Tools.IniFile.MAP_PROVIDER.OPENSTREETMAP))
                                         {
-                                            string s_AdressJson = F.Internet.GetValueFromJson(s_Adress, "name");
+                                            string s_AdressJson = Library.Helper.Internet.GetValueFromJson(s_Adress, "name");
 
                                             if (!string.IsNullOrEmpty(s_AdressJson))
                                             {
@@ -355,7 +350,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                                             }
                                             else
                                             {
-                                                s_AdressJson = F.Internet.GetValueFromJson(s_Adress, "display_name");
+                                                s_AdressJson = Library.Helper.Internet.GetValueFromJson(s_Adress, "display_name");
                                                 if (!string.IsNullOrEmpty(s_AdressJson))
                                                 {
                                                     if (_Last_UC_FileWavEntry != null)
@@ -393,7 +388,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                                 // transmitter 2 must also be valid. Otherwise the dialog result is
                                 // kept, but the entry is not marked ready.
                                 if (dlgMapViewer.IsOk_SerialNo && dlgMapViewer.IsOk_GpsTransmitter1 &&
-                                   (wfc.TypeOfWav == D.WavStructure.TYPE_OF_WAV.C200 ? dlgMapViewer.IsOk_GpsTransmitter2 : true))
+                                   (wfc.TypeOfWav == WavAnalyzer.WavStructure.TYPE_OF_WAV.C200 ? dlgMapViewer.IsOk_GpsTransmitter2 : true))
                                 {
                                     #region Alles OK
 
@@ -469,11 +464,11 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                                     // The hint is shown once. The flag is written false before the
                                     // dialog opens, so it will not show again even if this dialog
                                     // is closed abnormally.
-                                    if (J.Tools.IniFile.ReadFromIni(App.IniFileValues.IniFile_User, J.Tools.IniFile.INI_SECTION.GUI, "ShowHints401", true.ToString()).Equals(true.ToString()))
+                                    if (Library.Tools.IniFile.ReadFromIni(App.IniFileValues.IniFile_User, Library.Tools.IniFile.INI_SECTION.GUI, "ShowHints401", true.ToString()).Equals(true.ToString()))
                                     {
-                                        J.Tools.IniFile.WriteToIni(App.IniFileValues.IniFile_User, J.Tools.IniFile.INI_SECTION.GUI, "ShowHints401", false.ToString());
+                                        Library.Tools.IniFile.WriteToIni(App.IniFileValues.IniFile_User, Library.Tools.IniFile.INI_SECTION.GUI, "ShowHints401", false.ToString());
 
-                                        using (H.HintDialogs.HintDlg401 dlgHint = new H.HintDialogs.HintDlg401())
+                                        using (UC.Window.HintDialogs.HintDlg401 dlgHint = new UC.Window.HintDialogs.HintDlg401())
                                         {
                                             dlgHint.Owner = this;
 
@@ -483,7 +478,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                                             // toolbar moves it 10 px lower.
                                             dlgHint.Left = this.Left + colDefGridMainTopLeft1.Width.Value + colDefGridMainTopLeft2.Width.Value + gridSplitterMainTopLeft.Width + (4 * 2 * tbGeneratePdf.Width);
                                             dlgHint.Top = this.Top + 60D;
-                                            if (J.Tools.IniFile.ReadFromIni(App.IniFileValues.IniFile_User, J.Tools.IniFile.INI_SECTION.GUI, "ToolbarSize", TOOLBAR_SIZE.LARGE.ToString()).Equals(TOOLBAR_SIZE.LARGE.ToString()))
+                                            if (Library.Tools.IniFile.ReadFromIni(App.IniFileValues.IniFile_User, Library.Tools.IniFile.INI_SECTION.GUI, "ToolbarSize", TOOLBAR_SIZE.LARGE.ToString()).Equals(TOOLBAR_SIZE.LARGE.ToString()))
                                             {
                                                 dlgHint.Top = this.Top + 70D;
                                             }
@@ -507,7 +502,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
 
                                 // Only C200 has a second transmitter, so location 2 is restored
                                 // only for that type.
-                                if (wfc.TypeOfWav == D.WavStructure.TYPE_OF_WAV.C200)
+                                if (wfc.TypeOfWav == WavAnalyzer.WavStructure.TYPE_OF_WAV.C200)
                                 {
                                     wfc.WavAnalyzer.ChangeLocation2(l2_Ursprungswert);
                                 }
@@ -531,9 +526,9 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                                     {
                                         if (s_Map.Equals(imageMapCanvasPageHidden.Tag))
                                         {
-                                            using (C.PdfDataDevice pdd = new C.PdfDataDevice())
+                                            using (Tables.PdfDataDevice pdd = new Tables.PdfDataDevice())
                                             {
-                                                object o_FileBmp = pdd.ExecuteScalar(string.Format("select fieldvalue from {0} where pdfid = {1} and fieldname = {2}", C.PdfDataDevice.TABLE_NAME, wfc.PdfId, CC.Helper.GetStringValue("___DEVICE_RECT_MAP___")));
+                                                object o_FileBmp = pdd.ExecuteScalar(string.Format("select fieldvalue from {0} where pdfid = {1} and fieldname = {2}", Tables.PdfDataDevice.TABLE_NAME, wfc.PdfId, Database.Helper.GetStringValue("___DEVICE_RECT_MAP___")));
                                                 if (o_FileBmp != null)
                                                 {
                                                     if (File.Exists(o_FileBmp.ToString()))
@@ -561,8 +556,8 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                             // The cursor is reset on both accept and cancel. The handlers are
                             // detached before the dialog is disposed.
                             Mouse.OverrideCursor = Cursors.Arrow;
-                            dlgMapViewer.ShowPreviewEvent -= new G.Window.MapViewerDlg.ShowPreviewHandler(dlgMapViewer_ShowPreviewEvent);
-                            dlgMapViewer.WavFileChangedEvent -= new G.Window.MapViewerDlg.WavFileChangedHandler(dlgMapViewer_WavFileChangedEvent);
+                            dlgMapViewer.ShowPreviewEvent -= new UC.Window.MapViewerDlg.ShowPreviewHandler(dlgMapViewer_ShowPreviewEvent);
+                            dlgMapViewer.WavFileChangedEvent -= new UC.Window.MapViewerDlg.WavFileChangedHandler(dlgMapViewer_WavFileChangedEvent);
                         }
 
                         #endregion
@@ -637,35 +632,35 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                         // requires the C2, C4 and C5 keys of the row to be present in data.
                         if (s_Field.Equals("___DEVICE_PIPEDATA_R2C3___"))
                         {
-                            ((TextBlock)_DictOfCanvasPageObject[s_Field]).Text = I.Helper.C200.GetPipeMaterial(data["___DEVICE_PIPEDATA_R2C2___"].Equals("0") &&
+                            ((TextBlock)_DictOfCanvasPageObject[s_Field]).Text = Localization.Helper.C200.GetPipeMaterial(data["___DEVICE_PIPEDATA_R2C2___"].Equals("0") &&
                                                                                                                 data["___DEVICE_PIPEDATA_R2C4___"].Equals("0") &&
                                                                                                                 data["___DEVICE_PIPEDATA_R2C5___"].Equals("0") ? 0 : 1, data[s_Key]);
                             break;
                         }
                         else if (s_Field.Equals("___DEVICE_PIPEDATA_R3C3___"))
                         {
-                            ((TextBlock)_DictOfCanvasPageObject[s_Field]).Text = I.Helper.C200.GetPipeMaterial(data["___DEVICE_PIPEDATA_R3C2___"].Equals("0") &&
+                            ((TextBlock)_DictOfCanvasPageObject[s_Field]).Text = Localization.Helper.C200.GetPipeMaterial(data["___DEVICE_PIPEDATA_R3C2___"].Equals("0") &&
                                                                                                                 data["___DEVICE_PIPEDATA_R3C4___"].Equals("0") &&
                                                                                                                 data["___DEVICE_PIPEDATA_R3C5___"].Equals("0") ? 0 : 1, data[s_Key]);
                             break;
                         }
                         else if (s_Field.Equals("___DEVICE_PIPEDATA_R4C3___"))
                         {
-                            ((TextBlock)_DictOfCanvasPageObject[s_Field]).Text = I.Helper.C200.GetPipeMaterial(data["___DEVICE_PIPEDATA_R4C2___"].Equals("0") &&
+                            ((TextBlock)_DictOfCanvasPageObject[s_Field]).Text = Localization.Helper.C200.GetPipeMaterial(data["___DEVICE_PIPEDATA_R4C2___"].Equals("0") &&
                                                                                                                 data["___DEVICE_PIPEDATA_R4C4___"].Equals("0") &&
                                                                                                                 data["___DEVICE_PIPEDATA_R4C5___"].Equals("0") ? 0 : 1, data[s_Key]);
                             break;
                         }
                         else if (s_Field.Equals("___DEVICE_PIPEDATA_R5C3___"))
                         {
-                            ((TextBlock)_DictOfCanvasPageObject[s_Field]).Text = I.Helper.C200.GetPipeMaterial(data["___DEVICE_PIPEDATA_R5C2___"].Equals("0") &&
+                            ((TextBlock)_DictOfCanvasPageObject[s_Field]).Text = Localization.Helper.C200.GetPipeMaterial(data["___DEVICE_PIPEDATA_R5C2___"].Equals("0") &&
                                                                                                                 data["___DEVICE_PIPEDATA_R5C4___"].Equals("0") &&
                                                                                                                 data["___DEVICE_PIPEDATA_R5C5___"].Equals("0") ? 0 : 1, data[s_Key]);
                             break;
                         }
                         else if (s_Field.Equals("___DEVICE_PIPEDATA_R6C3___"))
                         {
-                            ((TextBlock)_DictOfCanvasPageObject[s_Field]).Text = I.Helper.C200.GetPipeMaterial(data["___DEVICE_PIPEDATA_R6C2___"].Equals("0") &&
+                            ((TextBlock)_DictOfCanvasPageObject[s_Field]).Text = Localization.Helper.C200.GetPipeMaterial(data["___DEVICE_PIPEDATA_R6C2___"].Equals("0") &&
                                                                                                                 data["___DEVICE_PIPEDATA_R6C4___"].Equals("0") &&
                                                                                                                 data["___DEVICE_PIPEDATA_R6C5___"].Equals("0") ? 0 : 1, data[s_Key]);
                             break;
