@@ -167,12 +167,12 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                     || 0 == string.Compare(iniUnitSystem, "metric", true))
                 {
                     this._KindOfMeasSystem = UcWindow.ReportTemplate.KIND_OF_MEAS_SYSTEM.METRIC;
-                    this.statusBarItemTextBlockUnitSystem.Text = CastToString.CastToString2(Application.Current.FindResource("OptionsDlg_rbUnitsMetric_Content"));
+                    this.statusBarItemTextBlockUnitSystem.Text = CastToString.FromObject(Application.Current.FindResource("OptionsDlg_rbUnitsMetric_Content"));
                 }
                 else if (0 == string.Compare(iniUnitSystem, "inch", true))
                 {
                     this._KindOfMeasSystem = UcWindow.ReportTemplate.KIND_OF_MEAS_SYSTEM.INCH;
-                    this.statusBarItemTextBlockUnitSystem.Text = CastToString.CastToString2(Application.Current.FindResource("OptionsDlg_rbUnitsInch_Content"));
+                    this.statusBarItemTextBlockUnitSystem.Text = CastToString.FromObject(Application.Current.FindResource("OptionsDlg_rbUnitsInch_Content"));
                 }
                 else this._KindOfMeasSystem = UcWindow.ReportTemplate.KIND_OF_MEAS_SYSTEM.AUTO;
             }
@@ -180,7 +180,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
 
             if (this._KindOfMeasSystem == UcWindow.ReportTemplate.KIND_OF_MEAS_SYSTEM.AUTO)
             {
-                this.statusBarItemTextBlockUnitSystem.Text = CastToString.CastToString2(Application.Current.FindResource("OptionsDlg_rbUnitsAutomatic_Content_Short"));
+                this.statusBarItemTextBlockUnitSystem.Text = CastToString.FromObject(Application.Current.FindResource("OptionsDlg_rbUnitsAutomatic_Content_Short"));
             }
 
             string iniGraphicsFilled = IniFile.ReadFromIni(App.IniFileValues.IniFile_User, IniFile.INI_SECTION.GRAPHICS, "Filled", bool.FalseString);
@@ -188,11 +188,11 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
             // including an empty one, shows not filled.
             if (!string.IsNullOrEmpty(iniGraphicsFilled) && 0 == string.Compare(iniGraphicsFilled, bool.TrueString, true))
             {
-                this.statusBarItemTextBlockGraphicsFilled.Text = CastToString.CastToString2(Application.Current.FindResource("OptionsDlg_rbGraphicsFilled_Content"));
+                this.statusBarItemTextBlockGraphicsFilled.Text = CastToString.FromObject(Application.Current.FindResource("OptionsDlg_rbGraphicsFilled_Content"));
             }
             else
             {
-                this.statusBarItemTextBlockGraphicsFilled.Text = CastToString.CastToString2(Application.Current.FindResource("OptionsDlg_rbGraphicsNotFilled_Content"));
+                this.statusBarItemTextBlockGraphicsFilled.Text = CastToString.FromObject(Application.Current.FindResource("OptionsDlg_rbGraphicsNotFilled_Content"));
             }
 
             string iniLanguage = IniFile.ReadFromIni(App.IniFileValues.IniFile_User, IniFile.INI_SECTION.GUI, "Language", string.Empty);

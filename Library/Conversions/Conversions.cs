@@ -5,7 +5,7 @@ namespace Conversions
     public static class CastToString
     {
         /// <summary>Text of a resource object; null gives "".</summary>
-        public static string CastToString2(object value)
+        public static string FromObject(object value)
         {
             return value == null ? string.Empty : value.ToString();
         }
