@@ -508,9 +508,9 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                         }
                         // A change to the local HTML setting made in the viewer is saved only when
                         // it differs from the current value.
-                        if (dlg.App_IniFileValues_SetHtmlFileToLocal_Value != App.IniFileValues.SetHtmlFileToLocal.Value)
+                        if (dlg.SetHtmlFileToLocal != App.IniFileValues.SetHtmlFileToLocal.Value)
                         {
-                            App.IniFileValues.SetHtmlFileToLocal.Value = dlg.App_IniFileValues_SetHtmlFileToLocal_Value;
+                            App.IniFileValues.SetHtmlFileToLocal.Value = dlg.SetHtmlFileToLocal;
                             IniFile.WriteToIni(App.IniFileValues.IniFile_User, IniFile.INI_SECTION.DATA, "SetHtmlFileToLocal", App.IniFileValues.SetHtmlFileToLocal.Value.ToString());
                         }
                     }

@@ -74,11 +74,11 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.UC.Window
         public bool IsOk_SerialNo { get { return _Accepted && MapHost.IsSerialNrSet(SerialNr); } }
         public bool IsOk_GpsTransmitter1 { get { return _Accepted && MapHost.IsSet(LatLon_Transmitter1); } }
         public bool IsOk_GpsTransmitter2 { get { return _Accepted && (_IsA200 || MapHost.IsSet(LatLon_Transmitter2)); } }
-        public bool App_IniFileValues_SetHtmlFileToLocal_Value { get { return chkHtmlFileToLocal.IsChecked == true; } }
+        public bool SetHtmlFileToLocal { get { return chkHtmlFileToLocal.IsChecked == true; } }
 
         private async void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            await _Map.ShowAsync(_MapProvider, _IniFileCommon, App_IniFileValues_SetHtmlFileToLocal_Value, _IsA200 ? 1 : 2, _ArgGps);
+            await _Map.ShowAsync(_MapProvider, _IniFileCommon, SetHtmlFileToLocal, _IsA200 ? 1 : 2, _ArgGps);
         }
 
         private void ShowTransmitters()
