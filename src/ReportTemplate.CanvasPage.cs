@@ -264,7 +264,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                            result = BLANK_DEVICE_DATA_FOR_MARKER;
                            if (!keyValue.Value.ToString().Equals(BLANK_DEVICE_DATA_FOR_MARKER))
                            {
-                              result = $"{((float)Convert.ToSingle(keyValue.Value)):f1}";
+                              result = $"{Convert.ToSingle(keyValue.Value):f1}";
                            }
                         }
                      }
@@ -277,10 +277,10 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                            if (!keyValue.Value.ToString().Equals(BLANK_DEVICE_DATA_FOR_MARKER))
                            {
                               int tmpSeconds = Convert.ToInt32(keyValue.Value) % 3600;
-                              int minutes = (int)(tmpSeconds / 60);
-                              int seconds = (int)(tmpSeconds % 60);
+                              int minutes = tmpSeconds / 60;
+                              int seconds = tmpSeconds % 60;
 
-                              result = $"{((int)minutes):d2}:{((int)seconds):d2}";
+                              result = $"{minutes:d2}:{seconds:d2}";
                            }
                         }
                      }

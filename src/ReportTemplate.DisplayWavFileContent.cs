@@ -31,7 +31,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
 		{
 			// Nothing is filled when the content or its variable dictionary is missing, so the
 			// page keeps whatever it showed before.
-			if ((object)wfc == null || wfc.DictOfVariableContent == null)
+			if (wfc == null || wfc.DictOfVariableContent == null)
 				return;
 
 			#region Logo
@@ -52,7 +52,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
 				objBitmapImageNew.CacheOption = System.Windows.Media.Imaging.BitmapCacheOption.OnLoad;
 				objBitmapImageNew.UriSource = new Uri(wfc.DictOfVariableContent["___REPORT_RECT_LOGO___"].ToString());
 				objBitmapImageNew.EndInit();
-				(_DictOfCanvasPageObject["___REPORT_RECT_LOGO___"] as System.Windows.Controls.Image).Source = (ImageSource)objBitmapImageNew;
+				(_DictOfCanvasPageObject["___REPORT_RECT_LOGO___"] as System.Windows.Controls.Image).Source = objBitmapImageNew;
 			}
 
 			#endregion // Logo
@@ -386,7 +386,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
 					objBitmapImageNew.CacheOption = System.Windows.Media.Imaging.BitmapCacheOption.OnLoad;
 					objBitmapImageNew.UriSource = new Uri(strPath, UriKind.Absolute);
 					objBitmapImageNew.EndInit();
-					this.imageMapCanvasPageHidden.Source = (ImageSource)objBitmapImageNew;
+					this.imageMapCanvasPageHidden.Source = objBitmapImageNew;
 				}
 				this.imageMapCanvasPageHidden.MouseLeftButtonDown -= new MouseButtonEventHandler(this.imageMapCanvasPageHidden_MouseLeftButtonDown);
 				this.imageMapCanvasPageHidden.MouseLeftButtonDown += new MouseButtonEventHandler(this.imageMapCanvasPageHidden_MouseLeftButtonDown);
@@ -687,12 +687,12 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
 									lineGraphicFFT.StrokeThickness = .5;
 									lineGraphicFFT.X1 = (nIdx - 1);
 									if (dHeightGraphicFFTMax != 0)
-										lineGraphicFFT.Y1 = dHeightGraphicFFT - ((double)wfc.WavAnalyzer.Structure.WavStructure_A200.FFT.ListOfFFTs[nIdx - 1] / dHeightGraphicFFTMax);
+										lineGraphicFFT.Y1 = dHeightGraphicFFT - (wfc.WavAnalyzer.Structure.WavStructure_A200.FFT.ListOfFFTs[nIdx - 1] / dHeightGraphicFFTMax);
 									else
 										lineGraphicFFT.Y1 = 0;
 									lineGraphicFFT.X2 = nIdx;
 									if (dHeightGraphicFFTMax != 0)
-										lineGraphicFFT.Y2 = dHeightGraphicFFT - ((double)wfc.WavAnalyzer.Structure.WavStructure_A200.FFT.ListOfFFTs[nIdx] / dHeightGraphicFFTMax);
+										lineGraphicFFT.Y2 = dHeightGraphicFFT - (wfc.WavAnalyzer.Structure.WavStructure_A200.FFT.ListOfFFTs[nIdx] / dHeightGraphicFFTMax);
 									else
 										lineGraphicFFT.Y2 = 0;
 									canvasFFT.Children.Add(lineGraphicFFT);

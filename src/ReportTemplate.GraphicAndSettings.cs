@@ -108,11 +108,11 @@ internal sealed partial class ReportTemplate : Window, System.Windows.Markup.ICo
       // OverflowException for -32768, because 32768 does not fit in Int16.
       for (Int32 i = 0; i < Math.Min(arrayOfMax.Length, listOfMax.Count / 2); i++)
       {
-         arrayOfMax[i] = (Int16)Math.Abs(listOfMax[i]);
+         arrayOfMax[i] = Math.Abs(listOfMax[i]);
       }
       for (Int32 i = 0; i < Math.Min(arrayOfMin.Length, listOfMin.Count / 2); i++)
       {
-         arrayOfMin[i] = (Int16)Math.Abs(listOfMin[i]);
+         arrayOfMin[i] = Math.Abs(listOfMin[i]);
       }
 
       // The baseline is the bottom edge, or the vertical middle in zero-crossing mode. The middle
@@ -127,8 +127,8 @@ internal sealed partial class ReportTemplate : Window, System.Windows.Markup.ICo
       // 256. For any other length the canvas is left cleared.
       if (listOfMax.Count / 2 == 256 && listOfMin.Count / 2 == 256)
       {
-         Int32 inputMax                                     = (Int32)0;
-         Int32 inputMin                                     = (Int32)0;
+         Int32 inputMax                                     = 0;
+         Int32 inputMin                                     = 0;
          // Both buffers hold absolute values, so inputMax becomes the largest magnitude over both
          // buffers, and inputMin never goes below its start value of zero.
          for (Int32 n = 0; n < Math.Min(arrayOfMin.Length, arrayOfMax.Length); n++)
@@ -279,18 +279,18 @@ internal sealed partial class ReportTemplate : Window, System.Windows.Markup.ICo
       Int16[] arrayOfMin                                    = new Int16[ 256 ];
       for (Int32 i = 0; i < Math.Min(arrayOfMax.Length, listOfMax.Count / 2); i++)
       {
-         arrayOfMax[i] = (Int16)Math.Abs(listOfMax[i]);
+         arrayOfMax[i] = Math.Abs(listOfMax[i]);
       }
       for (Int32 i = 0; i < Math.Min(arrayOfMin.Length, listOfMin.Count / 2); i++)
       {
-         arrayOfMin[i] = (Int16)Math.Abs(listOfMin[i]);
+         arrayOfMin[i] = Math.Abs(listOfMin[i]);
       }
 
       // For list lengths other than 512 or 513, this also leaves only a cleared canvas.
       if (listOfMax.Count / 2 == 256 && listOfMin.Count / 2 == 256)
       {
-         Int32 inputMax                                     = (Int32)0;
-         Int32 inputMin                                     = (Int32)0;
+         Int32 inputMax                                     = 0;
+         Int32 inputMin                                     = 0;
          for (Int32 n = 0; n < Math.Min(arrayOfMin.Length, arrayOfMax.Length); n++)
          {
             inputMax                                        = Math.Max(inputMax, Math.Max(arrayOfMax[n], arrayOfMin[n]));

@@ -511,7 +511,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
 
                                 #region Set Label "Preview-Map" wieder auf "Preview-Map" zurück, falls durch eine Operation der Pfad hinten angehangen worden ist.
 
-                                ((Label)labelPreviewMaps).Content = labelPreviewMaps.Tag.ToString();
+                                labelPreviewMaps.Content = labelPreviewMaps.Tag.ToString();
 
                                 #endregion
 
@@ -720,7 +720,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                     _DictOfUcFileWavEntry.Remove(Path.GetFileName(s_OldFileOfWav));
                 }
 
-                ((Label)labelPreviewMaps).Content = string.Format("{0}{1}", labelPreviewMaps.Tag.ToString(), string.Format(": {0}", _Last_UC_FileWavEntry.FileOfWav_FileName.Replace("_", "__")));                        // Pfad für Datei in Label anhängen: z. B. MapPreview: Filename.csv
+                labelPreviewMaps.Content = string.Format("{0}{1}", labelPreviewMaps.Tag.ToString(), string.Format(": {0}", _Last_UC_FileWavEntry.FileOfWav_FileName.Replace("_", "__")));                        // Pfad für Datei in Label anhängen: z. B. MapPreview: Filename.csv
 
                 // The entry is marked OK when the new recording has a serial number and GPS is
                 // set.
