@@ -276,8 +276,8 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                                 {
                                     using (Tables.PdfDataCommon pdfDataCommon = new Tables.PdfDataCommon())
                                     {
-                                        if (pdfDataCommon.Update(new Dictionary<int, string>() { { 6, Database.Helper.GetStringValue(dlgMapViewer.Comment) } },
-                                                                 new Dictionary<int, string>() { { 1, wfc.PdfId.ToString() } }) > 0)
+                                        if (pdfDataCommon.Update(new Dictionary<int, string>() { { (int)Tables.PdfDataCommon.COLUMNS.COMMENT, Database.Helper.GetStringValue(dlgMapViewer.Comment) } },
+                                                                 new Dictionary<int, string>() { { (int)Tables.PdfDataCommon.COLUMNS.PDFID, wfc.PdfId.ToString() } }) > 0)
                                         {
                                             if (wfc.TypeOfWav == WavAnalyzer.WavStructure.TYPE_OF_WAV.A200)
                                             {
