@@ -388,10 +388,10 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
 
          // The value stays -1 only if ReadDefaultCustomerId is never reached. Whatever that call
          // returns decides which customer is marked default.
-         long clientId = -1;
+         long defaultCustomerId = -1;
          using (Clients tabClients = new Clients())
          {
-            clientId = tabClients.ReadDefaultCustomerId();
+            defaultCustomerId = tabClients.ReadDefaultCustomerId();
          }
          string cmdText = string.Format("select {0}, {1}, {2}, {3}, {4}, {5}, {6} from {7}", Customers.Columns[Customers.COLUMNS.ID], Customers.Columns[Customers.COLUMNS.NAME],
                                         Customers.Columns[Customers.COLUMNS.VALUE1], Customers.Columns[Customers.COLUMNS.VALUE2], Customers.Columns[Customers.COLUMNS.VALUE3],
@@ -437,7 +437,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                                                dict[Customers.Columns[Customers.COLUMNS.VALUE3]],
                                                dict[Customers.Columns[Customers.COLUMNS.VALUE4]],
                                                dict[Customers.Columns[Customers.COLUMNS.VALUE5]],
-                                               (Convert.ToInt64(dict[Customers.Columns[Customers.COLUMNS.ID]]) == clientId));
+                                               (Convert.ToInt64(dict[Customers.Columns[Customers.COLUMNS.ID]]) == defaultCustomerId));
                   // A duplicate ID throws here, because Add does not overwrite an existing key.
                   dictCustomers.Add(priority, cust);
                   if (cust.IsDefault)
