@@ -255,11 +255,11 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
 
 			#region Device Locarion, Serial.-No., Date-Time of Measurement
 
-			// Path, serial number and start time come from the analyser only when a file name is
+			// Location, serial number and start time come from the analyser only when a file name is
 			// set. Otherwise they stay empty and the marker text is shown instead.
-			string strDEVICE_PATH = string.Empty;
+			string strDEVICE_LOCATION = string.Empty;
 			if (! string.IsNullOrEmpty(wfc.FileOfWav))
-				strDEVICE_PATH = wfc.WavAnalyzer.Location[0];
+				strDEVICE_LOCATION = wfc.WavAnalyzer.Location[0];
 
 			string strDEVICE_SERIALNO = string.Empty;
 			if (!string.IsNullOrEmpty(wfc.FileOfWav))
@@ -275,7 +275,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
 			// dictionary already holds it.
 			Dictionary<string, string> dict = new Dictionary<string, string>();
 			dict.Add("___DEVICE_SERIALNO___", strDEVICE_SERIALNO);
-			dict.Add("___DEVICE_LOCATION___", strDEVICE_PATH);
+			dict.Add("___DEVICE_LOCATION___", strDEVICE_LOCATION);
 			dict.Add("___DEVICE_DATETIME_OF_MEAS___", strDEVICE_DATETIME_OF_MEAS);
 
 			foreach (KeyValuePair<string, string> kvp in dict)
@@ -301,8 +301,8 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
 					{
 						if (_DictOfCanvasPageObject.ContainsKey("___DEVICE_LOCATION___"))
 						{
-							if (!string.IsNullOrEmpty(strDEVICE_PATH))
-								(_DictOfCanvasPageObject["___DEVICE_LOCATION___"] as System.Windows.Controls.TextBlock).Text = string.Format("{0}",										strDEVICE_PATH);
+							if (!string.IsNullOrEmpty(strDEVICE_LOCATION))
+								(_DictOfCanvasPageObject["___DEVICE_LOCATION___"] as System.Windows.Controls.TextBlock).Text = string.Format("{0}",										strDEVICE_LOCATION);
 							else
 								(_DictOfCanvasPageObject["___DEVICE_LOCATION___"] as System.Windows.Controls.TextBlock).Text =											BLANK_DEVICE_DATA_FOR_MARKER;
 						}
@@ -793,7 +793,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
 				_DictOfWavFileContent != null &&
 				_DictOfWavFileContent.ContainsKey(_Last_UC_FileWavEntry.FileOfWav_FileName))
 			{
-				_Last_UC_FileWavEntry.SetAddress(strDEVICE_PATH);
+				_Last_UC_FileWavEntry.SetAddress(strDEVICE_LOCATION);
 
 				string strSignaturePlace = string.Empty;
 				string strSignatureDate = string.Empty;
