@@ -315,19 +315,16 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
 							// Only at init, yet, cause of format of CTRL:TextBlock.Marker:Text)
 							if ((_DictOfCanvasPageObject["___DEVICE_DATETIME_OF_MEAS___"] as System.Windows.Controls.TextBlock).Tag != null)
 							{
-								string strLabel = (_DictOfCanvasPageObject["___DEVICE_DATETIME_OF_MEAS___"] as TextBlock).Tag.ToString();
-								(_DictOfCanvasPageObject["___DEVICE_DATETIME_OF_MEAS___"] as System.Windows.Controls.TextBlock).Text = strLabel;
+								(_DictOfCanvasPageObject["___DEVICE_DATETIME_OF_MEAS___"] as System.Windows.Controls.TextBlock).Text = (_DictOfCanvasPageObject["___DEVICE_DATETIME_OF_MEAS___"] as TextBlock).Tag.ToString();
 							}
 
 							if (!string.IsNullOrEmpty(strDEVICE_DATETIME_OF_MEAS))
 							{
-								TextBlock textBlockDatetime = (_DictOfCanvasPageObject["___DEVICE_DATETIME_OF_MEAS___"] as TextBlock);
-								textBlockDatetime.Text += string.Format("{0}", strDEVICE_DATETIME_OF_MEAS);
+								(_DictOfCanvasPageObject["___DEVICE_DATETIME_OF_MEAS___"] as TextBlock).Text += string.Format("{0}", strDEVICE_DATETIME_OF_MEAS);
 							}
 							else
 							{
-								TextBlock textBlockDatetime = (_DictOfCanvasPageObject["___DEVICE_DATETIME_OF_MEAS___"] as TextBlock);
-								textBlockDatetime.Text += BLANK_DEVICE_DATA_FOR_MARKER;
+								(_DictOfCanvasPageObject["___DEVICE_DATETIME_OF_MEAS___"] as TextBlock).Text += BLANK_DEVICE_DATA_FOR_MARKER;
 							}
 						}
 					}

@@ -234,9 +234,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
 				for (int j = stackPanelScrollViewerFiles.Children.Count; j > 0; j--)
 				{
 					UIElement uiElement = stackPanelScrollViewerFiles.Children[j - 1];
-					string typeFullName = uiElement.GetType().FullName;
-
-					if (typeFullName.Equals("Jalnolin.EA20.Storage.USB.Transfer.Report.UC.FileWavEntry"))
+					if (uiElement.GetType().FullName.Equals("Jalnolin.EA20.Storage.USB.Transfer.Report.UC.FileWavEntry"))
 					{
 						FileWavEntry uc = (FileWavEntry)uiElement;
 						if (uc.FileOfWav.Equals(_Last_UC_FileWavEntry.FileOfWav))

@@ -449,8 +449,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop {
                 // The text shown for the measurement date, after variable replacement, is also
                 // kept in Tag, so it is still at hand after the visible text is changed.
                 if(this._DictOfCanvasPageObject.ContainsKey("___DEVICE_DATETIME_OF_MEAS___")) {
-                    var strTextBlockContent = (this._DictOfCanvasPageObject["___DEVICE_DATETIME_OF_MEAS___"] as TextBlock).Text;
-                    (this._DictOfCanvasPageObject["___DEVICE_DATETIME_OF_MEAS___"] as TextBlock).Tag = strTextBlockContent;
+                    (this._DictOfCanvasPageObject["___DEVICE_DATETIME_OF_MEAS___"] as TextBlock).Tag = (this._DictOfCanvasPageObject["___DEVICE_DATETIME_OF_MEAS___"] as TextBlock).Text;
                 }
             } else if(typeOfWav == TYPE_OF_WAV.C200) {
                 // For inch units, the column headers and the transmitter distance labels come from
@@ -812,8 +811,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop {
                 }
                 // The C200 measurement date also keeps its shown text in Tag.
                 if(this._DictOfCanvasPageObject.ContainsKey("___DEVICE_DATETIME_OF_MEAS___")) {
-                    var strTextBlockContent = (this._DictOfCanvasPageObject["___DEVICE_DATETIME_OF_MEAS___"] as TextBlock).Text;
-                    (this._DictOfCanvasPageObject["___DEVICE_DATETIME_OF_MEAS___"] as TextBlock).Tag = strTextBlockContent;
+                    (this._DictOfCanvasPageObject["___DEVICE_DATETIME_OF_MEAS___"] as TextBlock).Tag = (this._DictOfCanvasPageObject["___DEVICE_DATETIME_OF_MEAS___"] as TextBlock).Text;
                 }
             }
         }

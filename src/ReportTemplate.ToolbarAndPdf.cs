@@ -39,8 +39,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                 {
                     fileOfWavSaved = _Last_UC_FileWavEntry.FileOfWav_FileName;
                 }
-                SORT_FIELD sortField = ReadSortingFieldFromIni();
-                SortFileEntries(SORT_ORDER.ASC, sortField);
+                SortFileEntries(SORT_ORDER.ASC, ReadSortingFieldFromIni());
 
                 if (!string.IsNullOrEmpty(fileOfWavSaved))
                 {
@@ -73,8 +72,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                 {
                     fileOfWavSaved = _Last_UC_FileWavEntry.FileOfWav_FileName;
                 }
-                SORT_FIELD sortField = ReadSortingFieldFromIni();
-                SortFileEntries(SORT_ORDER.DESC, sortField);
+                SortFileEntries(SORT_ORDER.DESC, ReadSortingFieldFromIni());
 
                 if (!string.IsNullOrEmpty(fileOfWavSaved))
                 {
