@@ -224,7 +224,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                         // The dialog may have added, edited or re-flagged customers. Its
                         // dictionary replaces the local one before the default customer is looked
                         // for.
-                        _DictOfCustomers = dlg.DistOfCustomers;
+                        _DictOfCustomers = dlg.DictOfCustomers;
                         // The list view's ItemsSource is expected to be a List of Customer. The
                         // selected index points into that list.
                         List<UC.Window.SelectCustomerDlg.Customer> langCustomers = (List<UC.Window.SelectCustomerDlg.Customer>)dlg.lvCustomer.ItemsSource;

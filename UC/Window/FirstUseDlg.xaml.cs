@@ -96,7 +96,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.UC.Window
                 dlg.Owner = this;
                 if (dlg.ShowDialog().Value)
                 {
-                    DictOfCustomers = dlg.DistOfCustomers;
+                    DictOfCustomers = dlg.DictOfCustomers;
                     ShowCustomer();
                     Changed_Customer = true;
                 }

@@ -9,7 +9,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.UC.Window
     /// <summary>
     /// Lists the customers for editing (the grid's last row adds one), deletes them and marks the
     /// default. OK writes the list to the customers table and the default to the clients table;
-    /// the caller then reads the selected row of lvCustomer and DistOfCustomers.
+    /// the caller then reads the selected row of lvCustomer and DictOfCustomers.
     /// </summary>
     public partial class SelectCustomerDlg : System.Windows.Window, IDisposable
     {
@@ -31,7 +31,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.UC.Window
         {
             InitializeComponent();
             Title = title;
-            DistOfCustomers = customers;
+            DictOfCustomers = customers;
             foreach (Customers.Customer c in customers.Values)
             {
                 _Customers.Add(new Customer { Id = c.Id, Name = c.Name, Value0 = c.Value0, Value1 = c.Value1, Value2 = c.Value2, Value3 = c.Value3, Value4 = c.Value4, IsDefault = c.IsDefault });
@@ -40,7 +40,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.UC.Window
             lvCustomer.SelectedIndex = _Customers.FindIndex(c => c.Name == customerName);
         }
 
-        public Dictionary<long, Customers.Customer> DistOfCustomers { get; private set; }
+        public Dictionary<long, Customers.Customer> DictOfCustomers { get; private set; }
 
         private void btnDefault_Click(object sender, RoutedEventArgs e)
         {
@@ -77,7 +77,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.UC.Window
             Dictionary<long, Customers.Customer> dict = new Dictionary<long, Customers.Customer>();
             using (Customers table = new Customers())
             {
-                foreach (long id in DistOfCustomers.Keys)
+                foreach (long id in DictOfCustomers.Keys)
                 {
                     if (!_Customers.Exists(c => c.Id == id))
                     {
@@ -114,7 +114,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.UC.Window
                     clients.WriteDefaultCustomer(defaultCustomer.Id);
                 }
             }
-            DistOfCustomers = dict;
+            DictOfCustomers = dict;
             DialogResult = true;
         }
 
