@@ -642,17 +642,17 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
 								rectangleLowCut.Height = dHeightGraphicFFT;
 								stackPanel.Children.Add(rectangleLowCut);
 
-								Rectangle rectangleHighCutAndMinFilter = new Rectangle();
-								rectangleHighCutAndMinFilter.Fill = canvas.Background;
-								rectangleHighCutAndMinFilter.Width = border.Width * (nFilterHighCut - nFilterLowCut) / nFilterRange;
-								rectangleHighCutAndMinFilter.Height = dHeightGraphicFFT;
-								stackPanel.Children.Add(rectangleHighCutAndMinFilter);
+								Rectangle rectanglePassBand = new Rectangle();
+								rectanglePassBand.Fill = canvas.Background;
+								rectanglePassBand.Width = border.Width * (nFilterHighCut - nFilterLowCut) / nFilterRange;
+								rectanglePassBand.Height = dHeightGraphicFFT;
+								stackPanel.Children.Add(rectanglePassBand);
 
-								Rectangle rectangleLowCutAndMinFilter = new Rectangle();
-								rectangleLowCutAndMinFilter.Fill = new SolidColorBrush(System.Windows.Media.Colors.LightGray);
-								rectangleLowCutAndMinFilter.Width = border.Width * (nFilterRange - nFilterHighCut) / nFilterRange;
-								rectangleLowCutAndMinFilter.Height = dHeightGraphicFFT;
-								stackPanel.Children.Add(rectangleLowCutAndMinFilter);
+								Rectangle rectangleHighCut = new Rectangle();
+								rectangleHighCut.Fill = new SolidColorBrush(System.Windows.Media.Colors.LightGray);
+								rectangleHighCut.Width = border.Width * (nFilterRange - nFilterHighCut) / nFilterRange;
+								rectangleHighCut.Height = dHeightGraphicFFT;
+								stackPanel.Children.Add(rectangleHighCut);
 
 								Line line = new Line();
 								line.Stroke = new SolidColorBrush(System.Windows.Media.Colors.DarkGray);
