@@ -31,7 +31,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
 		{
 			// Nothing is filled when the content or its variable dictionary is missing, so the
 			// page keeps whatever it showed before.
-			if ((object)wfc == null || wfc.DictOfVariableContent == null)
+			if (wfc == null || wfc.DictOfVariableContent == null)
 				return;
 
 			#region Logo
@@ -52,7 +52,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
 				objBitmapImageNew.CacheOption = System.Windows.Media.Imaging.BitmapCacheOption.OnLoad;
 				objBitmapImageNew.UriSource = new Uri(wfc.DictOfVariableContent["___REPORT_RECT_LOGO___"].ToString());
 				objBitmapImageNew.EndInit();
-				(_DictOfCanvasPageObject["___REPORT_RECT_LOGO___"] as System.Windows.Controls.Image).Source = (ImageSource)objBitmapImageNew;
+				(_DictOfCanvasPageObject["___REPORT_RECT_LOGO___"] as System.Windows.Controls.Image).Source = objBitmapImageNew;
 			}
 
 			#endregion // Logo
@@ -255,11 +255,11 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
 
 			#region Device Locarion, Serial.-No., Date-Time of Measurement
 
-			// Path, serial number and start time come from the analyser only when a file name is
+			// Location, serial number and start time come from the analyser only when a file name is
 			// set. Otherwise they stay empty and the marker text is shown instead.
-			string strDEVICE_PATH = string.Empty;
+			string strDEVICE_LOCATION = string.Empty;
 			if (! string.IsNullOrEmpty(wfc.FileOfWav))
-				strDEVICE_PATH = wfc.WavAnalyzer.Location[0];
+				strDEVICE_LOCATION = wfc.WavAnalyzer.Location[0];
 
 			string strDEVICE_SERIALNO = string.Empty;
 			if (!string.IsNullOrEmpty(wfc.FileOfWav))
@@ -275,7 +275,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
 			// dictionary already holds it.
 			Dictionary<string, string> dict = new Dictionary<string, string>();
 			dict.Add("___DEVICE_SERIALNO___", strDEVICE_SERIALNO);
-			dict.Add("___DEVICE_LOCATION___", strDEVICE_PATH);
+			dict.Add("___DEVICE_LOCATION___", strDEVICE_LOCATION);
 			dict.Add("___DEVICE_DATETIME_OF_MEAS___", strDEVICE_DATETIME_OF_MEAS);
 
 			foreach (KeyValuePair<string, string> kvp in dict)
@@ -301,8 +301,8 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
 					{
 						if (_DictOfCanvasPageObject.ContainsKey("___DEVICE_LOCATION___"))
 						{
-							if (!string.IsNullOrEmpty(strDEVICE_PATH))
-								(_DictOfCanvasPageObject["___DEVICE_LOCATION___"] as System.Windows.Controls.TextBlock).Text = string.Format("{0}",										strDEVICE_PATH);
+							if (!string.IsNullOrEmpty(strDEVICE_LOCATION))
+								(_DictOfCanvasPageObject["___DEVICE_LOCATION___"] as System.Windows.Controls.TextBlock).Text = string.Format("{0}",										strDEVICE_LOCATION);
 							else
 								(_DictOfCanvasPageObject["___DEVICE_LOCATION___"] as System.Windows.Controls.TextBlock).Text =											BLANK_DEVICE_DATA_FOR_MARKER;
 						}
@@ -315,19 +315,16 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
 							// Only at init, yet, cause of format of CTRL:TextBlock.Marker:Text)
 							if ((_DictOfCanvasPageObject["___DEVICE_DATETIME_OF_MEAS___"] as System.Windows.Controls.TextBlock).Tag != null)
 							{
-								string strLabel = (_DictOfCanvasPageObject["___DEVICE_DATETIME_OF_MEAS___"] as TextBlock).Tag.ToString();
-								(_DictOfCanvasPageObject["___DEVICE_DATETIME_OF_MEAS___"] as System.Windows.Controls.TextBlock).Text = strLabel;
+								(_DictOfCanvasPageObject["___DEVICE_DATETIME_OF_MEAS___"] as System.Windows.Controls.TextBlock).Text = (_DictOfCanvasPageObject["___DEVICE_DATETIME_OF_MEAS___"] as TextBlock).Tag.ToString();
 							}
 
 							if (!string.IsNullOrEmpty(strDEVICE_DATETIME_OF_MEAS))
 							{
-								TextBlock textBlockDatetime = (_DictOfCanvasPageObject["___DEVICE_DATETIME_OF_MEAS___"] as TextBlock);
-								textBlockDatetime.Text += string.Format("{0}", strDEVICE_DATETIME_OF_MEAS);
+								(_DictOfCanvasPageObject["___DEVICE_DATETIME_OF_MEAS___"] as TextBlock).Text += string.Format("{0}", strDEVICE_DATETIME_OF_MEAS);
 							}
 							else
 							{
-								TextBlock textBlockDatetime = (_DictOfCanvasPageObject["___DEVICE_DATETIME_OF_MEAS___"] as TextBlock);
-								textBlockDatetime.Text += BLANK_DEVICE_DATA_FOR_MARKER;
+								(_DictOfCanvasPageObject["___DEVICE_DATETIME_OF_MEAS___"] as TextBlock).Text += BLANK_DEVICE_DATA_FOR_MARKER;
 							}
 						}
 					}
@@ -386,7 +383,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
 					objBitmapImageNew.CacheOption = System.Windows.Media.Imaging.BitmapCacheOption.OnLoad;
 					objBitmapImageNew.UriSource = new Uri(strPath, UriKind.Absolute);
 					objBitmapImageNew.EndInit();
-					this.imageMapCanvasPageHidden.Source = (ImageSource)objBitmapImageNew;
+					this.imageMapCanvasPageHidden.Source = objBitmapImageNew;
 				}
 				this.imageMapCanvasPageHidden.MouseLeftButtonDown -= new MouseButtonEventHandler(this.imageMapCanvasPageHidden_MouseLeftButtonDown);
 				this.imageMapCanvasPageHidden.MouseLeftButtonDown += new MouseButtonEventHandler(this.imageMapCanvasPageHidden_MouseLeftButtonDown);
@@ -645,17 +642,17 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
 								rectangleLowCut.Height = dHeightGraphicFFT;
 								stackPanel.Children.Add(rectangleLowCut);
 
-								Rectangle rectangleHighCutAndMinFilter = new Rectangle();
-								rectangleHighCutAndMinFilter.Fill = canvas.Background;
-								rectangleHighCutAndMinFilter.Width = border.Width * (nFilterHighCut - nFilterLowCut) / nFilterRange;
-								rectangleHighCutAndMinFilter.Height = dHeightGraphicFFT;
-								stackPanel.Children.Add(rectangleHighCutAndMinFilter);
+								Rectangle rectanglePassBand = new Rectangle();
+								rectanglePassBand.Fill = canvas.Background;
+								rectanglePassBand.Width = border.Width * (nFilterHighCut - nFilterLowCut) / nFilterRange;
+								rectanglePassBand.Height = dHeightGraphicFFT;
+								stackPanel.Children.Add(rectanglePassBand);
 
-								Rectangle rectangleLowCutAndMinFilter = new Rectangle();
-								rectangleLowCutAndMinFilter.Fill = new SolidColorBrush(System.Windows.Media.Colors.LightGray);
-								rectangleLowCutAndMinFilter.Width = border.Width * (nFilterRange - nFilterHighCut) / nFilterRange;
-								rectangleLowCutAndMinFilter.Height = dHeightGraphicFFT;
-								stackPanel.Children.Add(rectangleLowCutAndMinFilter);
+								Rectangle rectangleHighCut = new Rectangle();
+								rectangleHighCut.Fill = new SolidColorBrush(System.Windows.Media.Colors.LightGray);
+								rectangleHighCut.Width = border.Width * (nFilterRange - nFilterHighCut) / nFilterRange;
+								rectangleHighCut.Height = dHeightGraphicFFT;
+								stackPanel.Children.Add(rectangleHighCut);
 
 								Line line = new Line();
 								line.Stroke = new SolidColorBrush(System.Windows.Media.Colors.DarkGray);
@@ -687,12 +684,12 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
 									lineGraphicFFT.StrokeThickness = .5;
 									lineGraphicFFT.X1 = (nIdx - 1);
 									if (dHeightGraphicFFTMax != 0)
-										lineGraphicFFT.Y1 = dHeightGraphicFFT - ((double)wfc.WavAnalyzer.Structure.WavStructure_A200.FFT.ListOfFFTs[nIdx - 1] / dHeightGraphicFFTMax);
+										lineGraphicFFT.Y1 = dHeightGraphicFFT - (wfc.WavAnalyzer.Structure.WavStructure_A200.FFT.ListOfFFTs[nIdx - 1] / dHeightGraphicFFTMax);
 									else
 										lineGraphicFFT.Y1 = 0;
 									lineGraphicFFT.X2 = nIdx;
 									if (dHeightGraphicFFTMax != 0)
-										lineGraphicFFT.Y2 = dHeightGraphicFFT - ((double)wfc.WavAnalyzer.Structure.WavStructure_A200.FFT.ListOfFFTs[nIdx] / dHeightGraphicFFTMax);
+										lineGraphicFFT.Y2 = dHeightGraphicFFT - (wfc.WavAnalyzer.Structure.WavStructure_A200.FFT.ListOfFFTs[nIdx] / dHeightGraphicFFTMax);
 									else
 										lineGraphicFFT.Y2 = 0;
 									canvasFFT.Children.Add(lineGraphicFFT);
@@ -793,7 +790,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
 				_DictOfWavFileContent != null &&
 				_DictOfWavFileContent.ContainsKey(_Last_UC_FileWavEntry.FileOfWav_FileName))
 			{
-				_Last_UC_FileWavEntry.SetAddress(strDEVICE_PATH);
+				_Last_UC_FileWavEntry.SetAddress(strDEVICE_LOCATION);
 
 				string strSignaturePlace = string.Empty;
 				string strSignatureDate = string.Empty;
