@@ -113,7 +113,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Library.Tests
             using (PdfDataCommon t = new())
             {
                 Assert.Equal(pdfId, Convert.ToInt64(t.ExecuteScalar("select pdfid from pdfdatacommon where serialno = '1234' and wavfile = 'A200_1234_20260102030405.wav'")));
-                // SavePdfDataCommon, the comment of the map viewer, the customer of MainWindow
+                // SavePdfDataCommon, the comment of the map viewer, the customer of btnCustomers_Click
                 Assert.Equal(1, t.Update(new Dictionary<int, object> { { 2, "Client" }, { 16, 15 }, { 18, "notice" }, { 6, null }, { 14, "52,1" }, { 15, "13,4" } },
                                          new Dictionary<int, string> { { 1, pdfId.ToString() } }));
                 Assert.Equal(1, t.Update(new Dictionary<int, string> { { 6, Database.Helper.GetStringValue("it's") } }, new Dictionary<int, string> { { 1, pdfId.ToString() } }));
@@ -131,7 +131,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Library.Tests
                 Assert.True(row.IsNull(PdfDataCommon.Columns[PdfDataCommon.COLUMNS.LOGOFILE]));
             }
 
-            // SavePdfDataDevice (insert path), then MainWindow's customer update through the aliases
+            // SavePdfDataDevice (insert path), then btnCustomers_Click's customer update through the aliases
             DbTransaction trans = BaseTable.DbConnection.BeginTransaction();
             long graphId;
             using (PdfDataDevice t = new())

@@ -122,7 +122,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.UC.Window
         }
 
         /// <summary>
-        /// The checks of AddFileItems (ReportTemplate.13.xaml.cs) in the same order: exception,
+        /// The checks of AddFileItems (ReportTemplate.SignatureStatusBar.cs) in the same order: exception,
         /// structure, serial number, GPS flag, transmitter positions. A200 has one transmitter,
         /// the other types two.
         /// </summary>
