@@ -31,7 +31,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
             int count = _DictOfWavFileContent.Count;
 
 
-            Dictionary<string, string> dict_DownloadUrl = new Dictionary<string, string>();
+            Dictionary<string, string> dictOfLastFwByDevicePrefix = new Dictionary<string, string>();
 
             // This pairs every XML name with the download value of the firmware version that
             // carries the same key, compared without regard to case. Each version stops at its
@@ -43,12 +43,12 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                 {
                     if (string.Compare(kvpX.Value, kvpV.Key, true) == 0)
                     {
-                        if (dict_DownloadUrl.ContainsKey(kvpX.Key))
+                        if (dictOfLastFwByDevicePrefix.ContainsKey(kvpX.Key))
                         {
                             break;
                         }
 
-                        dict_DownloadUrl.Add(kvpX.Key, kvpV.Value);
+                        dictOfLastFwByDevicePrefix.Add(kvpX.Key, kvpV.Value);
 
                         break;
                     }
@@ -57,7 +57,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
 
             // The dialog asks for INI paths, map provider and HTML setting through events, so it
             // never touches App.IniFileValues itself.
-            using (Window.ConnectedDevicesDlg dlgConnectedDevicesDlg = new Window.ConnectedDevicesDlg(Title, _IsServiceMode, _SewBusParameter, dict_DownloadUrl))
+            using (Window.ConnectedDevicesDlg dlgConnectedDevicesDlg = new Window.ConnectedDevicesDlg(Title, _IsServiceMode, _SewBusParameter, dictOfLastFwByDevicePrefix))
             {
                 dlgConnectedDevicesDlg.AskForIniFileCommonEvent += new Window.ConnectedDevicesDlg.AskForIniFileCommonHandler(DlgConnectedDevicesDlg_AskForIniFileCommonEvent);
                 dlgConnectedDevicesDlg.AskForIniFileUserEvent += new Window.ConnectedDevicesDlg.AskForIniFileUserHandler(DlgConnectedDevicesDlg_AskForIniFileUserEvent);
