@@ -192,18 +192,18 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                             // A201. One A201 file is enough to suppress it.
                             if (this._DictOfWavFileContent.Count > 0)
                             {
-                                bool execute_C200_generation = true;
+                                bool execute_A200_generation = true;
                                 
                                 foreach (KeyValuePair<string, WavFileContent> keyValue in this._DictOfWavFileContent)
                                 {
                                     if (keyValue.Value.TypeOfWav == WavAnalyzerLib.WavStructure.TYPE_OF_WAV.A201)
                                     {
-                                        execute_C200_generation = false;
+                                        execute_A200_generation = false;
                                         break;
                                     }
                                 }
 
-                                if (execute_C200_generation == true)
+                                if (execute_A200_generation == true)
                                 {
                                     this.GeneratePagePreview(WavAnalyzerLib.WavStructure.TYPE_OF_WAV.A200);
                                 }
