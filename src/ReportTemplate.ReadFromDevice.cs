@@ -164,10 +164,10 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                                             // folder.
                                             WavAnalyzerLib wavAnalyzer = new WavAnalyzerLib(keyValue.Key.FileFullPath);
 
-                                            Dispatcher.Invoke((System.Action)(delegate ()
+                                            Dispatcher.Invoke(delegate ()
                                             {
                                                 tbMeasurementOpenFile_Click_Generate(wavAnalyzer, dlgConnectedDevicesDlg, "___TO_BE_DEFINED___", false, deleteNotOpenExistingFiles);
-                                            }));
+                                            });
                                         }
                                     }
                                     else
