@@ -270,15 +270,15 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                                         // metric.
                                         bool inMeter = (this._KindOfMeasSystem == KIND_OF_MEAS_SYSTEM.INCH ? false : true);
 
-                                        // Chunks 5 to 8 are cast to chunk 4, so all five sections
+                                        // Chunks 5 to 8 have the type of chunk 4, so all five sections
                                         // are read through the same fields.
                                         List<WavStructure_C200_ItemChunk.WavStructure_C200_ItemChunk4> listOfWavStructure_C200_ItemChunk4 = new List<WavStructure_C200_ItemChunk.WavStructure_C200_ItemChunk4>();
 
                                         listOfWavStructure_C200_ItemChunk4.Add(this._DictOfWavFileContent[this._Last_UC_FileWavEntry.FileOfWav_FileName].WavAnalyzer.Structure.WavStructure_C200_ItemChunk4);
-                                        listOfWavStructure_C200_ItemChunk4.Add((WavStructure_C200_ItemChunk.WavStructure_C200_ItemChunk4)this._DictOfWavFileContent[this._Last_UC_FileWavEntry.FileOfWav_FileName].WavAnalyzer.Structure.WavStructure_C200_ItemChunk5);
-                                        listOfWavStructure_C200_ItemChunk4.Add((WavStructure_C200_ItemChunk.WavStructure_C200_ItemChunk4)this._DictOfWavFileContent[this._Last_UC_FileWavEntry.FileOfWav_FileName].WavAnalyzer.Structure.WavStructure_C200_ItemChunk6);
-                                        listOfWavStructure_C200_ItemChunk4.Add((WavStructure_C200_ItemChunk.WavStructure_C200_ItemChunk4)this._DictOfWavFileContent[this._Last_UC_FileWavEntry.FileOfWav_FileName].WavAnalyzer.Structure.WavStructure_C200_ItemChunk7);
-                                        listOfWavStructure_C200_ItemChunk4.Add((WavStructure_C200_ItemChunk.WavStructure_C200_ItemChunk4)this._DictOfWavFileContent[this._Last_UC_FileWavEntry.FileOfWav_FileName].WavAnalyzer.Structure.WavStructure_C200_ItemChunk8);
+                                        listOfWavStructure_C200_ItemChunk4.Add(this._DictOfWavFileContent[this._Last_UC_FileWavEntry.FileOfWav_FileName].WavAnalyzer.Structure.WavStructure_C200_ItemChunk5);
+                                        listOfWavStructure_C200_ItemChunk4.Add(this._DictOfWavFileContent[this._Last_UC_FileWavEntry.FileOfWav_FileName].WavAnalyzer.Structure.WavStructure_C200_ItemChunk6);
+                                        listOfWavStructure_C200_ItemChunk4.Add(this._DictOfWavFileContent[this._Last_UC_FileWavEntry.FileOfWav_FileName].WavAnalyzer.Structure.WavStructure_C200_ItemChunk7);
+                                        listOfWavStructure_C200_ItemChunk4.Add(this._DictOfWavFileContent[this._Last_UC_FileWavEntry.FileOfWav_FileName].WavAnalyzer.Structure.WavStructure_C200_ItemChunk8);
 
                                         // A missing chunk still adds a row, and that row repeats
                                         // the values of the last chunk that was present. Example:
