@@ -513,29 +513,29 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                         // stays empty and ExecUploadOfFiles returns without showing any message.
                         foreach (SelectMeasurementToOpenDlg.MeasurementFile measurementFile in dlg.lvData.SelectedItems)
                         {
-                            String a200snd_file = measurementFile.WavFile;
+                            String wavFileName = measurementFile.WavFile;
                             // Entries with a null or empty WavFile name are skipped quietly rather
                             // than combined into a bare folder path.
-                            if (String.IsNullOrEmpty(a200snd_file) == false)
+                            if (String.IsNullOrEmpty(wavFileName) == false)
                             {
-                                String PATH_FULL_FILE_NAME_OF_A200SND = Path.Combine(App.IniFileValues.PATH_USERS_PUBLIC_JALNOLIN_EA20_STORAGE_USB_DATA_FILES,
-                                                                                    a200snd_file);
+                                String wavFile = Path.Combine(App.IniFileValues.PATH_USERS_PUBLIC_JALNOLIN_EA20_STORAGE_USB_DATA_FILES,
+                                                             wavFileName);
                                 // ADD TO DICTIONARY (RECORDING)
-                                if (File.Exists(PATH_FULL_FILE_NAME_OF_A200SND) == true &&
-                                    PATH_FULL_FILE_NAME_OF_A200SND.ToLower().EndsWith(".wav") == true)
+                                if (File.Exists(wavFile) == true &&
+                                    wavFile.ToLower().EndsWith(".wav") == true)
                                 {
                                     // The full path is the dictionary key, so selecting the same
                                     // recording twice makes Add throw; the value is the content
                                     // type sent with the file.
-                                    dictOfWavFiles.Add(PATH_FULL_FILE_NAME_OF_A200SND, "audio/wav");
+                                    dictOfWavFiles.Add(wavFile, "audio/wav");
 
-                                    String sndFile = WavAnalyzer.GetA200SndFromWavFileName(PATH_FULL_FILE_NAME_OF_A200SND);
+                                    String sndFile = WavAnalyzer.GetA200SndFromWavFileName(wavFile);
                                     if (File.Exists(sndFile) == true)
                                     {
                                         dictOfWavFiles.Add(sndFile, "text/plain");
                                     }
 
-                                    String svmFile = WavAnalyzer.GetC200SvmFromWavFileName(PATH_FULL_FILE_NAME_OF_A200SND);
+                                    String svmFile = WavAnalyzer.GetC200SvmFromWavFileName(wavFile);
                                     // The ContainsKey check keeps Add from throwing on a duplicate
                                     // key if this path was already added for an earlier selection.
                                     // The companion .snd file has no such check, so two selections
