@@ -207,7 +207,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                                 }
 
                                 using (global::Jalnolin.EA20.Storage.USB.Transfer.Library.Database.Tables.PdfDataCommon
-                                           pdfDataCommon_PreInitXcp = new
+                                           pdfDataCommon = new
                                                global::Jalnolin.EA20.Storage.USB.Transfer.Library.Database.Tables.PdfDataCommon())
                                 {
                                     // Writes place and date where the stored place is null, empty,
@@ -256,7 +256,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
 
                                     // ExecuteScalar runs the update here. Its return value is not
                                     // used.
-                                    pdfDataCommon_PreInitXcp.ExecuteScalar(query);
+                                    pdfDataCommon.ExecuteScalar(query);
                                 }
                                 #endregion
                             }
