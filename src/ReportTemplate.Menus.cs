@@ -253,8 +253,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
 						_WavFileContentEmpty.DictOfVariableContent["___CLIENT_ADDRESS_OF_SENDER___"]=txtClientAddressOfSender.Text;
 						if (_DictOfWavFileContent!=null)
 						{
-							var vDictOfWavFileContent=_DictOfWavFileContent;
-							foreach (var entry in vDictOfWavFileContent)
+							foreach (var entry in _DictOfWavFileContent)
 							{ entry.Value.DictOfVariableContent["___CLIENT_ADDRESS_OF_SENDER___"]=txtClientAddressOfSender.Text; }
 						}
 
@@ -297,8 +296,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
 						_WavFileContentEmpty.DictOfVariableContent["___CLIENT_CUSTOMER_5___"]=_DefaultCustomer.Value4;
 						if (_DictOfWavFileContent!=null)
 						{
-							var vDictOfWavFileContent=_DictOfWavFileContent;
-							foreach (var entry in vDictOfWavFileContent)
+							foreach (var entry in _DictOfWavFileContent)
 							{
 								entry.Value.DictOfVariableContent["___REPORT_SIGNATURE_DATE___"]=_SignatureDate.ToShortDateString();
 								entry.Value.DictOfVariableContent["___CLIENT_CUSTOMER_1___"]=_DefaultCustomer.Value0;
@@ -356,8 +354,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
 					_WavFileContentEmpty.DictOfVariableContent["___REPORT_SIGNATURE_PLACE___"]=_SignaturePlace;
 					if (_DictOfWavFileContent!=null)
 					{
-						var vDictOfWavFileContent=_DictOfWavFileContent;
-						foreach (var entry in vDictOfWavFileContent)
+						foreach (var entry in _DictOfWavFileContent)
 						{
 							entry.Value.DictOfVariableContent["___REPORT_SIGNATURE_DATE___"]=_SignatureDate.ToShortDateString();
 							entry.Value.DictOfVariableContent["___REPORT_SIGNATURE_PLACE___"]=_SignaturePlace;
