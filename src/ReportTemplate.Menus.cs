@@ -428,7 +428,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
 					// The progress bar is shown while the selected PDFs are opened and set back to
 					// its former visibility afterwards; DoEvents lets it render before the loop
 					// runs.
-					var vVisibility=statusBarItemProgressBarProgress.Visibility;
+					var visibility=statusBarItemProgressBarProgress.Visibility;
 					statusBarItemProgressBarProgress.Visibility=Visibility.Visible;
 					DoEvents();
 
@@ -446,7 +446,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
 						}
 					}
 
-					statusBarItemProgressBarProgress.Visibility=vVisibility;
+					statusBarItemProgressBarProgress.Visibility=visibility;
 				}
 			}
 		}
