@@ -493,7 +493,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                         App.ArgsContains("-gps"), App.ArgsContains("-sn"),
                         App.IniFileValues.SetHtmlFileToLocal.Value, strUseMapProvider, useFilledGraphics, useBlackOrWhiteGraphics, _DictOfSerialNrs, fileName))
                     {
-                        dlg.Owner = (System.Windows.Window)this;
+                        dlg.Owner = this;
                         dlg.ShowDialog();
 
                         // The row is updated only when the serial number and both transmitter
