@@ -157,11 +157,11 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
             menuViewToolbarSmall.IsChecked = false;
             menuViewToolbarLarge.IsChecked = false;
 
-            if (tbMeasurementReadFromDevice.Width == 38)
+            if (tbMeasurementReadFromDevice.Width == (int)TOOLBAR_SIZE.SMALL)
             {
                 menuViewToolbarSmall.IsChecked = true;
             }
-            if (tbMeasurementReadFromDevice.Width == 54)
+            if (tbMeasurementReadFromDevice.Width == (int)TOOLBAR_SIZE.LARGE)
             {
                 menuViewToolbarLarge.IsChecked = true;
             }
