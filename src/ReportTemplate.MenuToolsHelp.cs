@@ -30,12 +30,12 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
             {
                 // "metrisch" and "metric" both select metric, compared case-insensitively. Any
                 // other value, including an empty one, falls through to automatic.
-                string uiSystem = IniFile.ReadFromIni(App.IniFileValues.IniFile_User, IniFile.INI_SECTION.GUI, "UnitSystem", "auto");
-                if (!string.IsNullOrEmpty(uiSystem) && (string.Compare(uiSystem, "metrisch", true) == 0 || string.Compare(uiSystem, "metric", true) == 0))
+                string unitSystem = IniFile.ReadFromIni(App.IniFileValues.IniFile_User, IniFile.INI_SECTION.GUI, "UnitSystem", "auto");
+                if (!string.IsNullOrEmpty(unitSystem) && (string.Compare(unitSystem, "metrisch", true) == 0 || string.Compare(unitSystem, "metric", true) == 0))
                 {
                     dlg.rbUnitsMetric.IsChecked = true;
                 }
-                else if (!string.IsNullOrEmpty(uiSystem) && string.Compare(uiSystem, "inch", true) == 0)
+                else if (!string.IsNullOrEmpty(unitSystem) && string.Compare(unitSystem, "inch", true) == 0)
                 {
                     dlg.rbUnitsInch.IsChecked = true;
                 }
