@@ -384,8 +384,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                 {
                     if (string.Compare(kv.Key, "SewBus", true) == 0)
                     {
-                        string value = kv.Value;
-                        string[] values = value.Split(new string[] { "#" }, StringSplitOptions.None);
+                        string[] values = kv.Value.Split(new string[] { "#" }, StringSplitOptions.None);
                         // Split always returns at least one element, so this branch does not
                         // trigger in practice. An invalid device prefix stops processing without
                         // adding anything.
@@ -487,11 +486,9 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                     {
                     }
 
-                    string strUseMapProvider = App.IniFileValues.MapProvider.Value;
-
                     using (WavViewerDlg dlg = new WavViewerDlg(Title, App.IniFileValues.IniFile_Common, App.IniFileValues.IniFile_User,
                         App.ArgsContains("-gps"), App.ArgsContains("-sn"),
-                        App.IniFileValues.SetHtmlFileToLocal.Value, strUseMapProvider, useFilledGraphics, useBlackOrWhiteGraphics, _DictOfSerialNrs, fileName))
+                        App.IniFileValues.SetHtmlFileToLocal.Value, App.IniFileValues.MapProvider.Value, useFilledGraphics, useBlackOrWhiteGraphics, _DictOfSerialNrs, fileName))
                     {
                         dlg.Owner = this;
                         dlg.ShowDialog();
