@@ -227,16 +227,16 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                         _DictOfCustomers = dlg.DistOfCustomers;
                         // The list view's ItemsSource is expected to be a List of Customer. The
                         // selected index points into that list.
-                        List<UC.Window.SelectCustomerDlg.Customer> langCustomers = (List<UC.Window.SelectCustomerDlg.Customer>)dlg.lvCustomer.ItemsSource;
+                        List<UC.Window.SelectCustomerDlg.Customer> listOfCustomers = (List<UC.Window.SelectCustomerDlg.Customer>)dlg.lvCustomer.ItemsSource;
                         Database.Tables.Customers.Customer customer = new Database.Tables.Customers.Customer(
-                            langCustomers[dlg.lvCustomer.SelectedIndex].Id
-                            , langCustomers[dlg.lvCustomer.SelectedIndex].Name
-                            , langCustomers[dlg.lvCustomer.SelectedIndex].Value0
-                            , langCustomers[dlg.lvCustomer.SelectedIndex].Value1
-                            , langCustomers[dlg.lvCustomer.SelectedIndex].Value2
-                            , langCustomers[dlg.lvCustomer.SelectedIndex].Value3
-                            , langCustomers[dlg.lvCustomer.SelectedIndex].Value4
-                            , langCustomers[dlg.lvCustomer.SelectedIndex].IsDefault);
+                            listOfCustomers[dlg.lvCustomer.SelectedIndex].Id
+                            , listOfCustomers[dlg.lvCustomer.SelectedIndex].Name
+                            , listOfCustomers[dlg.lvCustomer.SelectedIndex].Value0
+                            , listOfCustomers[dlg.lvCustomer.SelectedIndex].Value1
+                            , listOfCustomers[dlg.lvCustomer.SelectedIndex].Value2
+                            , listOfCustomers[dlg.lvCustomer.SelectedIndex].Value3
+                            , listOfCustomers[dlg.lvCustomer.SelectedIndex].Value4
+                            , listOfCustomers[dlg.lvCustomer.SelectedIndex].IsDefault);
 
                         this.SetCustomerValues(customer);
 
