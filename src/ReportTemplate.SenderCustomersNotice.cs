@@ -325,18 +325,18 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                         {
                             using (Database.Tables.PdfDataCommon dbPdfDataCommon = new Library.Database.Tables.PdfDataCommon())
                             {
-                                foreach (KeyValuePair<string, UC.Window.ReportTemplate.WavFileContent> flat in _DictOfWavFileContent)
+                                foreach (KeyValuePair<string, UC.Window.ReportTemplate.WavFileContent> pair in _DictOfWavFileContent)
                                 {
                                     // Reports whose map viewer the user accepted keep their
                                     // customer. All others get the new values in memory and in the
                                     // database.
-                                    if (!flat.Value.MapViewerAcceptedByUser)
+                                    if (!pair.Value.MapViewerAcceptedByUser)
                                     {
-                                        flat.Value.DictOfVariableContent["___CLIENT_CUSTOMER_1___"] = customer.Value0;
-                                        flat.Value.DictOfVariableContent["___CLIENT_CUSTOMER_2___"] = customer.Value1;
-                                        flat.Value.DictOfVariableContent["___CLIENT_CUSTOMER_3___"] = customer.Value2;
-                                        flat.Value.DictOfVariableContent["___CLIENT_CUSTOMER_4___"] = customer.Value3;
-                                        flat.Value.DictOfVariableContent["___CLIENT_CUSTOMER_5___"] = customer.Value4;
+                                        pair.Value.DictOfVariableContent["___CLIENT_CUSTOMER_1___"] = customer.Value0;
+                                        pair.Value.DictOfVariableContent["___CLIENT_CUSTOMER_2___"] = customer.Value1;
+                                        pair.Value.DictOfVariableContent["___CLIENT_CUSTOMER_3___"] = customer.Value2;
+                                        pair.Value.DictOfVariableContent["___CLIENT_CUSTOMER_4___"] = customer.Value3;
+                                        pair.Value.DictOfVariableContent["___CLIENT_CUSTOMER_5___"] = customer.Value4;
 
                                         dbPdfDataCommon.Update(
                                             new Dictionary<int, object>() { 
@@ -348,7 +348,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                                                 , { (int)Database.Tables.PdfDataCommon.COLUMNS.CLIENTDETAIL5, customer.Value4 }
                                             }
                                             , new Dictionary<int, string>() {
-                                                { 1, flat.Value.PdfId.ToString() }
+                                                { 1, pair.Value.PdfId.ToString() }
                                             }
                                         );
                                     }
