@@ -532,8 +532,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
 
                               if (string.Compare(tagKind, "trigger", true) == 0)
                               {
-                                String sql = attrib.Value;
-                                dbConnectionSQLite.ExecuteNonQuery(sql);
+                                dbConnectionSQLite.ExecuteNonQuery(attrib.Value);
                                 continue;
                               }
 
