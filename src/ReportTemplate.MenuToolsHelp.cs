@@ -190,50 +190,50 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
         /// </summary>
         private void SetToolbarSize(TOOLBAR_SIZE size)
         {
-            tbMeasurementReadFromDevice.Width = (double)(int)size;
-            tbMeasurementReadFromDevice.Height = (double)(int)size;
+            tbMeasurementReadFromDevice.Width = (int)size;
+            tbMeasurementReadFromDevice.Height = (int)size;
 
-            tbMeasurementEdit.Width = (double)(int)size;
-            tbMeasurementEdit.Height = (double)(int)size;
+            tbMeasurementEdit.Width = (int)size;
+            tbMeasurementEdit.Height = (int)size;
 
-            tbMeasurementPlayWav.Width = (double)(int)size;
-            tbMeasurementPlayWav.Height = (double)(int)size;
+            tbMeasurementPlayWav.Width = (int)size;
+            tbMeasurementPlayWav.Height = (int)size;
 
-            tbMeasurementOpenFile.Width = (double)(int)size;
-            tbMeasurementOpenFile.Height = (double)(int)size;
+            tbMeasurementOpenFile.Width = (int)size;
+            tbMeasurementOpenFile.Height = (int)size;
 
-            tbFilesSortingAsc.Width = (double)(int)size;
-            tbFilesSortingAsc.Height = (double)(int)size;
+            tbFilesSortingAsc.Width = (int)size;
+            tbFilesSortingAsc.Height = (int)size;
 
-            tbFilesSortingDesc.Width = (double)(int)size;
-            tbFilesSortingDesc.Height = (double)(int)size;
+            tbFilesSortingDesc.Width = (int)size;
+            tbFilesSortingDesc.Height = (int)size;
 
-            tbMeasurementCloseFile.Width = (double)(int)size;
-            tbMeasurementCloseFile.Height = (double)(int)size;
+            tbMeasurementCloseFile.Width = (int)size;
+            tbMeasurementCloseFile.Height = (int)size;
 
-            tbZoomIn.Width = (double)(int)size;
-            tbZoomIn.Height = (double)(int)size;
+            tbZoomIn.Width = (int)size;
+            tbZoomIn.Height = (int)size;
 
-            tbZoomOut.Width = (double)(int)size;
-            tbZoomOut.Height = (double)(int)size;
+            tbZoomOut.Width = (int)size;
+            tbZoomOut.Height = (int)size;
 
-            tbGeneratePdf.Width = (double)(int)size;
-            tbGeneratePdf.Height = (double)(int)size;
+            tbGeneratePdf.Width = (int)size;
+            tbGeneratePdf.Height = (int)size;
 
-            tbDataLogo.Width = (double)(int)size;
-            tbDataLogo.Height = (double)(int)size;
+            tbDataLogo.Width = (int)size;
+            tbDataLogo.Height = (int)size;
 
-            tbDataSenderAddress.Width = (double)(int)size;
-            tbDataSenderAddress.Height = (double)(int)size;
+            tbDataSenderAddress.Width = (int)size;
+            tbDataSenderAddress.Height = (int)size;
 
-            tbDataCustomer.Width = (double)(int)size;
-            tbDataCustomer.Height = (double)(int)size;
+            tbDataCustomer.Width = (int)size;
+            tbDataCustomer.Height = (int)size;
 
-            tbDataNotice.Width = (double)(int)size;
-            tbDataNotice.Height = (double)(int)size;
+            tbDataNotice.Width = (int)size;
+            tbDataNotice.Height = (int)size;
 
-            tbDataSignature.Width = (double)(int)size;
-            tbDataSignature.Height = (double)(int)size;
+            tbDataSignature.Width = (int)size;
+            tbDataSignature.Height = (int)size;
         }
 
         /// <summary>
