@@ -31,7 +31,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
             int count = _DictOfWavFileContent.Count;
 
 
-            Dictionary<string, string> dict_DownloadUrl = new Dictionary<string, string>();
+            Dictionary<string, string> dictOfLastFwByDevicePrefix = new Dictionary<string, string>();
 
             // This pairs every XML name with the download value of the firmware version that
             // carries the same key, compared without regard to case. Each version stops at its
@@ -43,12 +43,12 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                 {
                     if (string.Compare(kvpX.Value, kvpV.Key, true) == 0)
                     {
-                        if (dict_DownloadUrl.ContainsKey(kvpX.Key))
+                        if (dictOfLastFwByDevicePrefix.ContainsKey(kvpX.Key))
                         {
                             break;
                         }
 
-                        dict_DownloadUrl.Add(kvpX.Key, kvpV.Value);
+                        dictOfLastFwByDevicePrefix.Add(kvpX.Key, kvpV.Value);
 
                         break;
                     }
@@ -57,7 +57,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
 
             // The dialog asks for INI paths, map provider and HTML setting through events, so it
             // never touches App.IniFileValues itself.
-            using (Window.ConnectedDevicesDlg dlgConnectedDevicesDlg = new Window.ConnectedDevicesDlg(Title, _IsServiceMode, _SewBusParameter, dict_DownloadUrl))
+            using (Window.ConnectedDevicesDlg dlgConnectedDevicesDlg = new Window.ConnectedDevicesDlg(Title, _IsServiceMode, _SewBusParameter, dictOfLastFwByDevicePrefix))
             {
                 dlgConnectedDevicesDlg.AskForIniFileCommonEvent += new Window.ConnectedDevicesDlg.AskForIniFileCommonHandler(DlgConnectedDevicesDlg_AskForIniFileCommonEvent);
                 dlgConnectedDevicesDlg.AskForIniFileUserEvent += new Window.ConnectedDevicesDlg.AskForIniFileUserHandler(DlgConnectedDevicesDlg_AskForIniFileUserEvent);
@@ -164,10 +164,10 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                                             // folder.
                                             WavAnalyzerLib wavAnalyzer = new WavAnalyzerLib(keyValue.Key.FileFullPath);
 
-                                            Dispatcher.Invoke((System.Action)(delegate ()
+                                            Dispatcher.Invoke(delegate ()
                                             {
                                                 tbMeasurementOpenFile_Click_Generate(wavAnalyzer, dlgConnectedDevicesDlg, "___TO_BE_DEFINED___", false, deleteNotOpenExistingFiles);
-                                            }));
+                                            });
                                         }
                                     }
                                     else
@@ -192,18 +192,18 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                             // A201. One A201 file is enough to suppress it.
                             if (this._DictOfWavFileContent.Count > 0)
                             {
-                                bool execute_C200_generation = true;
+                                bool execute_A200_generation = true;
                                 
                                 foreach (KeyValuePair<string, WavFileContent> keyValue in this._DictOfWavFileContent)
                                 {
                                     if (keyValue.Value.TypeOfWav == WavAnalyzerLib.WavStructure.TYPE_OF_WAV.A201)
                                     {
-                                        execute_C200_generation = false;
+                                        execute_A200_generation = false;
                                         break;
                                     }
                                 }
 
-                                if (execute_C200_generation == true)
+                                if (execute_A200_generation == true)
                                 {
                                     this.GeneratePagePreview(WavAnalyzerLib.WavStructure.TYPE_OF_WAV.A200);
                                 }
@@ -270,15 +270,15 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                                         // metric.
                                         bool inMeter = (this._KindOfMeasSystem == KIND_OF_MEAS_SYSTEM.INCH ? false : true);
 
-                                        // Chunks 5 to 8 are cast to chunk 4, so all five sections
+                                        // Chunks 5 to 8 have the type of chunk 4, so all five sections
                                         // are read through the same fields.
                                         List<WavStructure_C200_ItemChunk.WavStructure_C200_ItemChunk4> listOfWavStructure_C200_ItemChunk4 = new List<WavStructure_C200_ItemChunk.WavStructure_C200_ItemChunk4>();
 
                                         listOfWavStructure_C200_ItemChunk4.Add(this._DictOfWavFileContent[this._Last_UC_FileWavEntry.FileOfWav_FileName].WavAnalyzer.Structure.WavStructure_C200_ItemChunk4);
-                                        listOfWavStructure_C200_ItemChunk4.Add((WavStructure_C200_ItemChunk.WavStructure_C200_ItemChunk4)this._DictOfWavFileContent[this._Last_UC_FileWavEntry.FileOfWav_FileName].WavAnalyzer.Structure.WavStructure_C200_ItemChunk5);
-                                        listOfWavStructure_C200_ItemChunk4.Add((WavStructure_C200_ItemChunk.WavStructure_C200_ItemChunk4)this._DictOfWavFileContent[this._Last_UC_FileWavEntry.FileOfWav_FileName].WavAnalyzer.Structure.WavStructure_C200_ItemChunk6);
-                                        listOfWavStructure_C200_ItemChunk4.Add((WavStructure_C200_ItemChunk.WavStructure_C200_ItemChunk4)this._DictOfWavFileContent[this._Last_UC_FileWavEntry.FileOfWav_FileName].WavAnalyzer.Structure.WavStructure_C200_ItemChunk7);
-                                        listOfWavStructure_C200_ItemChunk4.Add((WavStructure_C200_ItemChunk.WavStructure_C200_ItemChunk4)this._DictOfWavFileContent[this._Last_UC_FileWavEntry.FileOfWav_FileName].WavAnalyzer.Structure.WavStructure_C200_ItemChunk8);
+                                        listOfWavStructure_C200_ItemChunk4.Add(this._DictOfWavFileContent[this._Last_UC_FileWavEntry.FileOfWav_FileName].WavAnalyzer.Structure.WavStructure_C200_ItemChunk5);
+                                        listOfWavStructure_C200_ItemChunk4.Add(this._DictOfWavFileContent[this._Last_UC_FileWavEntry.FileOfWav_FileName].WavAnalyzer.Structure.WavStructure_C200_ItemChunk6);
+                                        listOfWavStructure_C200_ItemChunk4.Add(this._DictOfWavFileContent[this._Last_UC_FileWavEntry.FileOfWav_FileName].WavAnalyzer.Structure.WavStructure_C200_ItemChunk7);
+                                        listOfWavStructure_C200_ItemChunk4.Add(this._DictOfWavFileContent[this._Last_UC_FileWavEntry.FileOfWav_FileName].WavAnalyzer.Structure.WavStructure_C200_ItemChunk8);
 
                                         // A missing chunk still adds a row, and that row repeats
                                         // the values of the last chunk that was present. Example:

@@ -30,12 +30,12 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
             {
                 // "metrisch" and "metric" both select metric, compared case-insensitively. Any
                 // other value, including an empty one, falls through to automatic.
-                string uiSystem = IniFile.ReadFromIni(App.IniFileValues.IniFile_User, IniFile.INI_SECTION.GUI, "UnitSystem", "auto");
-                if (!string.IsNullOrEmpty(uiSystem) && (string.Compare(uiSystem, "metrisch", true) == 0 || string.Compare(uiSystem, "metric", true) == 0))
+                string unitSystem = IniFile.ReadFromIni(App.IniFileValues.IniFile_User, IniFile.INI_SECTION.GUI, "UnitSystem", "auto");
+                if (!string.IsNullOrEmpty(unitSystem) && (string.Compare(unitSystem, "metrisch", true) == 0 || string.Compare(unitSystem, "metric", true) == 0))
                 {
                     dlg.rbUnitsMetric.IsChecked = true;
                 }
-                else if (!string.IsNullOrEmpty(uiSystem) && string.Compare(uiSystem, "inch", true) == 0)
+                else if (!string.IsNullOrEmpty(unitSystem) && string.Compare(unitSystem, "inch", true) == 0)
                 {
                     dlg.rbUnitsInch.IsChecked = true;
                 }
@@ -157,11 +157,11 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
             menuViewToolbarSmall.IsChecked = false;
             menuViewToolbarLarge.IsChecked = false;
 
-            if (tbMeasurementReadFromDevice.Width == 38)
+            if (tbMeasurementReadFromDevice.Width == (int)TOOLBAR_SIZE.SMALL)
             {
                 menuViewToolbarSmall.IsChecked = true;
             }
-            if (tbMeasurementReadFromDevice.Width == 54)
+            if (tbMeasurementReadFromDevice.Width == (int)TOOLBAR_SIZE.LARGE)
             {
                 menuViewToolbarLarge.IsChecked = true;
             }
@@ -190,50 +190,50 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
         /// </summary>
         private void SetToolbarSize(TOOLBAR_SIZE size)
         {
-            tbMeasurementReadFromDevice.Width = (double)(int)size;
-            tbMeasurementReadFromDevice.Height = (double)(int)size;
+            tbMeasurementReadFromDevice.Width = (int)size;
+            tbMeasurementReadFromDevice.Height = (int)size;
 
-            tbMeasurementEdit.Width = (double)(int)size;
-            tbMeasurementEdit.Height = (double)(int)size;
+            tbMeasurementEdit.Width = (int)size;
+            tbMeasurementEdit.Height = (int)size;
 
-            tbMeasurementPlayWav.Width = (double)(int)size;
-            tbMeasurementPlayWav.Height = (double)(int)size;
+            tbMeasurementPlayWav.Width = (int)size;
+            tbMeasurementPlayWav.Height = (int)size;
 
-            tbMeasurementOpenFile.Width = (double)(int)size;
-            tbMeasurementOpenFile.Height = (double)(int)size;
+            tbMeasurementOpenFile.Width = (int)size;
+            tbMeasurementOpenFile.Height = (int)size;
 
-            tbFilesSortingAsc.Width = (double)(int)size;
-            tbFilesSortingAsc.Height = (double)(int)size;
+            tbFilesSortingAsc.Width = (int)size;
+            tbFilesSortingAsc.Height = (int)size;
 
-            tbFilesSortingDesc.Width = (double)(int)size;
-            tbFilesSortingDesc.Height = (double)(int)size;
+            tbFilesSortingDesc.Width = (int)size;
+            tbFilesSortingDesc.Height = (int)size;
 
-            tbMeasurementCloseFile.Width = (double)(int)size;
-            tbMeasurementCloseFile.Height = (double)(int)size;
+            tbMeasurementCloseFile.Width = (int)size;
+            tbMeasurementCloseFile.Height = (int)size;
 
-            tbZoomIn.Width = (double)(int)size;
-            tbZoomIn.Height = (double)(int)size;
+            tbZoomIn.Width = (int)size;
+            tbZoomIn.Height = (int)size;
 
-            tbZoomOut.Width = (double)(int)size;
-            tbZoomOut.Height = (double)(int)size;
+            tbZoomOut.Width = (int)size;
+            tbZoomOut.Height = (int)size;
 
-            tbGeneratePdf.Width = (double)(int)size;
-            tbGeneratePdf.Height = (double)(int)size;
+            tbGeneratePdf.Width = (int)size;
+            tbGeneratePdf.Height = (int)size;
 
-            tbDataLogo.Width = (double)(int)size;
-            tbDataLogo.Height = (double)(int)size;
+            tbDataLogo.Width = (int)size;
+            tbDataLogo.Height = (int)size;
 
-            tbDataSenderAddress.Width = (double)(int)size;
-            tbDataSenderAddress.Height = (double)(int)size;
+            tbDataSenderAddress.Width = (int)size;
+            tbDataSenderAddress.Height = (int)size;
 
-            tbDataCustomer.Width = (double)(int)size;
-            tbDataCustomer.Height = (double)(int)size;
+            tbDataCustomer.Width = (int)size;
+            tbDataCustomer.Height = (int)size;
 
-            tbDataNotice.Width = (double)(int)size;
-            tbDataNotice.Height = (double)(int)size;
+            tbDataNotice.Width = (int)size;
+            tbDataNotice.Height = (int)size;
 
-            tbDataSignature.Width = (double)(int)size;
-            tbDataSignature.Height = (double)(int)size;
+            tbDataSignature.Width = (int)size;
+            tbDataSignature.Height = (int)size;
         }
 
         /// <summary>
@@ -384,8 +384,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                 {
                     if (string.Compare(kv.Key, "SewBus", true) == 0)
                     {
-                        string value = kv.Value;
-                        string[] values = value.Split(new string[] { "#" }, StringSplitOptions.None);
+                        string[] values = kv.Value.Split(new string[] { "#" }, StringSplitOptions.None);
                         // Split always returns at least one element, so this branch does not
                         // trigger in practice. An invalid device prefix stops processing without
                         // adding anything.
@@ -487,13 +486,11 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.Desktop
                     {
                     }
 
-                    string strUseMapProvider = App.IniFileValues.MapProvider.Value;
-
                     using (WavViewerDlg dlg = new WavViewerDlg(Title, App.IniFileValues.IniFile_Common, App.IniFileValues.IniFile_User,
                         App.ArgsContains("-gps"), App.ArgsContains("-sn"),
-                        App.IniFileValues.SetHtmlFileToLocal.Value, strUseMapProvider, useFilledGraphics, useBlackOrWhiteGraphics, _DictOfSerialNrs, fileName))
+                        App.IniFileValues.SetHtmlFileToLocal.Value, App.IniFileValues.MapProvider.Value, useFilledGraphics, useBlackOrWhiteGraphics, _DictOfSerialNrs, fileName))
                     {
-                        dlg.Owner = (System.Windows.Window)this;
+                        dlg.Owner = this;
                         dlg.ShowDialog();
 
                         // The row is updated only when the serial number and both transmitter
