@@ -223,7 +223,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Library.Tests
             string name = own.GenerateNewFileName("103 01 999999");
             Assert.Equal("10401123456_20240508101530.wav", name);
             Assert.Equal("10301999999_20240506070809.wav", none.GenerateNewFileName("103 01 999999"));
-            // CreatePdf (5.xaml.cs:145-154) and GenerateMap (ReportTemplate.Map.cs:187-195)
+            // CreatePdf (ReportTemplate.PdfStorage.cs) and GenerateMap (ReportTemplate.Map.cs)
             Assert.True(name.Length >= "aaabbcccccc?yyyyMMddHHmmss.wav".Length);
             Assert.Equal(new DateTime(2024, 5, 8, 10, 15, 30), DateTime.ParseExact(name.Substring(12, 14), "yyyyMMddHHmmss", null));
             Assert.Equal("104 01 123456", $"{name.Substring(0, 3)} {name.Substring(3, 2)} {name.Substring(5, 6)}");

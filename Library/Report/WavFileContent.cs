@@ -103,7 +103,7 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.UC.Window
                         : new[] { s.WavStructure_C200_ItemChunk4, s.WavStructure_C200_ItemChunk5, s.WavStructure_C200_ItemChunk6, s.WavStructure_C200_ItemChunk7, s.WavStructure_C200_ItemChunk8 };
                     if (sections.Any(x => x != null))
                     {
-                        // As the window does (12.xaml.cs): a missing section repeats the one before.
+                        // As the window does (ReportTemplate.ReadFromDevice.cs): a missing section repeats the one before.
                         // The material stays the device's number; the report translates it.
                         var last = new WavAnalyzer.WavStructure_C200_ItemChunk.WavStructure_C200_ItemChunk4();
                         for (int i = 0; i < sections.Length; i++)
