@@ -63,8 +63,8 @@ namespace Jalnolin.EA20.Storage.USB.Transfer.Report.UC.Window
             {
                 // Pipe sections 1-5 (item chunks 4-8), as the main window fills the page's table.
                 WavAnalyzer.WavStructure s = wa.Structure;
-                ItemChunk4[] chunks = { s.WavStructure_C200_ItemChunk4, (ItemChunk4)s.WavStructure_C200_ItemChunk5, (ItemChunk4)s.WavStructure_C200_ItemChunk6,
-                                        (ItemChunk4)s.WavStructure_C200_ItemChunk7, (ItemChunk4)s.WavStructure_C200_ItemChunk8 };
+                ItemChunk4[] chunks = { s.WavStructure_C200_ItemChunk4, s.WavStructure_C200_ItemChunk5, s.WavStructure_C200_ItemChunk6,
+                                        s.WavStructure_C200_ItemChunk7, s.WavStructure_C200_ItemChunk8 };
                 List<ReportTemplate.WavFileContent.PipeData> pipes = new List<ReportTemplate.WavFileContent.PipeData>();
                 for (int i = 0; i < chunks.Length; i++)
                 {
